@@ -37,16 +37,16 @@ namespace DPSF
 		/// <summary>
 		/// Raised when the device is being disposed
 		/// </summary>
-		public event EventHandler DeviceDisposing;
+		public event EventHandler<EventArgs> DeviceDisposing;
 		
 		//These empty events are required by the interface
-		public event EventHandler DeviceReset;
+		public event EventHandler<EventArgs> DeviceReset;
 		/// <summary>
 		/// This class never raises these events, so listeners are not told of a device reset or
 		/// recreation.
 		/// </summary>
-		public event EventHandler DeviceResetting;
-		public event EventHandler DeviceCreated;
+		public event EventHandler<EventArgs> DeviceResetting;
+		public event EventHandler<EventArgs> DeviceCreated;
 
 		/// <summary>
 		/// The graphics device
