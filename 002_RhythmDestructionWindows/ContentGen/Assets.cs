@@ -1,0 +1,9 @@
+namespace ContentGen
+{
+    static class Assets
+    {
+        public static void Write(string sourceDir, string outputDir)
+        {
+        }
+    }
+}

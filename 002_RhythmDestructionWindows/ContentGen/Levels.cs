@@ -1,0 +1,9 @@
+namespace ContentGen
+{
+    static class Levels
+    {
+        public static void Write(string sourceDir, string outputDir)
+        {
+        }
+    }
+}
