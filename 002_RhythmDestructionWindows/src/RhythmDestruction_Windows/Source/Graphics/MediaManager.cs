@@ -93,6 +93,16 @@ namespace RhythmDestruction_Windows.Source.Graphics
             return m_RDTextures.Count - 1;
         }
         
+        public int LoadImage(ContentManager content, string fileName)
+        {
+            return LoadImage(content, fileName, 1, 1, 1, 1.0f);
+        }
+
+        public int LoadImage(ContentManager content, string fileName, int numFrames, int FrameWidth, int FrameHeight)
+        {
+            return LoadImage(content, fileName, numFrames, FrameWidth, FrameHeight, 1.0f);
+        }
+
         public int LoadImage(ContentManager content, string fileName, int numFrames, int FrameWidth, int FrameHeight, float Scale)
         {
             for (int i = 0; i < m_Content.Count; i++)
@@ -185,6 +195,11 @@ namespace RhythmDestruction_Windows.Source.Graphics
             // isCurrentBoss is not passed on, and specular values are fixed at 2.0 power and 0.2
             // intensity.
             return LoadModel(content, fileName, textureName, false, null, 2.0f, 0.2f);
+        }
+
+        public int LoadModel(ContentManager content, string fileName, string textureName, bool isCurrentBoss, string specularName)
+        {
+            return LoadModel(content, fileName, textureName, isCurrentBoss, specularName, 2.0f, 0.2f);
         }
 
         public int LoadModel(ContentManager content, string fileName, string textureName, bool isCurrentBoss, string specularName, float specularPower, float specularIntensity)

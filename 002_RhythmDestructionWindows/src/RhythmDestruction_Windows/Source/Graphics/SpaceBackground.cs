@@ -162,7 +162,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
             // The backdrop moves five times as far as the camera, offset by 28 to the left.
             bgPos.X = -cameraXPos * 5 - 28;
 
-            if (GameEngine.graphicsSettings >= GameEngine.GraphicsSettings.MEDIUM)
+            if (GameEngine.graphicsSettings >= GameEngine.GRAPHICS_QUALITY.MEDIUM)
             {
                 for (int i = 0; i < stars.Count; i++)
                 {
@@ -185,7 +185,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
 
             GameEngine.Instance.getMainSpriteBatch().End();
 
-            if (GameEngine.graphicsSettings >= GameEngine.GraphicsSettings.MEDIUM)
+            if (GameEngine.graphicsSettings >= GameEngine.GRAPHICS_QUALITY.MEDIUM)
             {
                 // Additive blending lets overlapping stars brighten the scene instead of covering
                 // it.

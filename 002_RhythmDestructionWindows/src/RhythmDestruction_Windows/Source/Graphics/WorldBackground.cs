@@ -158,7 +158,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
         /// </summary>
         public void DrawGasLayeras()
         {
-            if (GameEngine.graphicsSettings < GameEngine.GraphicsSettings.MEDIUM) return; // performance
+            if (GameEngine.graphicsSettings < GameEngine.GRAPHICS_QUALITY.MEDIUM) return; // performance
 
             switch (backgroundType)
             {

@@ -557,7 +557,7 @@ namespace RhythmDestruction_Windows.Source.Map
             {
                 // During the asteroid field, the explosion is moved forward by the distance notes
                 // travel since the first dangerous section started: elapsed ms × BPM × NOTE_SPEED.
-                loc = new Vector3(matrix.Translation.X, matrix.Translation.Y, matrix.Translation.Z + ((RhythmEngine.Instance.getMSecIn() - RhythmEngine.Instance.SongNotes.dangerousSections[0].msIntoSong) * RhythmEngine.Instance.getBPM()) * RhythmEngine.NOTE_SPEED);
+                loc = new Vector3(matrix.Translation.X, matrix.Translation.Y, matrix.Translation.Z + (float)(((RhythmEngine.Instance.getMSecIn() - RhythmEngine.Instance.SongNotes.dangerousSections[0].msIntoSong) * RhythmEngine.Instance.getBPM()) * RhythmEngine.NOTE_SPEED));
                 // The camera target Z plus 6 is added so the explosion lines up with the view at
                 // any camera distance.
                 loc.Z += Engine3D.Instance.GetCamera().Target.Z + 6; // this makes it the correct regardless of cam distance

@@ -10,6 +10,13 @@ namespace RhythmDestruction_Windows.Source.Menu
 {
     public class MenuItem
     {
+        /// <summary>
+        /// GetState() values of the expandable panels: WAITING is the open one.
+        /// </summary>
+        public static class ITEM_STATE
+        {
+            public const int WAITING = (int)MenuItemCategory.TabState.EXPANDED;
+        }
         private Vector2 position;
         private Vector2 textPos;
         private int spriteIdx;

@@ -41,6 +41,15 @@ namespace RhythmDestruction_Windows.Source.Menu
             EXIT_GAME = 999999
         };
 
+        /// <summary>
+        /// Screens outside SCREEN_IDS. No Facebook screen is in menuScreens, so CurrentScreenIdx
+        /// never equals SCREEN_FACEBOOK.
+        /// </summary>
+        public enum MenuScreenIndex
+        {
+            SCREEN_FACEBOOK = 10
+        };
+
         public enum INPUT_ACTION
         {
             UP,

@@ -393,7 +393,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             {
                 if (warnings[i] != "")
                 {
-                    MediaManager.Instance.ContentList[xMark].spriteContainer.Draw(sb, new Vector2(397, start + padding * i), Color.Red);
+                    MediaManager.Instance.ContentList[xMark].spriteContainer.DrawWholeImage(sb, new Vector2(397, start + padding * i), Color.Red);
                 }
             }
         }

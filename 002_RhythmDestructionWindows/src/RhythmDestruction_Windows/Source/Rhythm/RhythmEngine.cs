@@ -18,6 +18,15 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 {        
     public sealed class RhythmEngine
     {
+        /// <summary>
+        /// Note grades (Note.getGrade()) read as timing results.
+        /// </summary>
+        public enum TIME_RESULT
+        {
+            BEST = Note.FANTASTIC,
+            NO_HIT = Note.NO_GRADE
+        }
+
         private static int DEBUG_MUSIC_OFFSET = 400;
         private static readonly RhythmEngine m_RhythmEngineInstance = new RhythmEngine();
         public static int AUDIO_OFFSET = 0;

@@ -276,7 +276,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
                             target.attackWallOnRhythm[0].matrix.Translation.X,
                             target.attackWallOnRhythm[0].matrix.Translation.Y,
                             target.attackWallOnRhythm[0].matrix.Translation.Z +
-                                (RhythmEngine.Instance.getMSecIn() - RhythmEngine.Instance.SongNotes.dangerousSections[0].msIntoSong) * RhythmEngine.Instance.getBPM() * RhythmEngine.NOTE_SPEED);
+                                (float)((RhythmEngine.Instance.getMSecIn() - RhythmEngine.Instance.SongNotes.dangerousSections[0].msIntoSong) * RhythmEngine.Instance.getBPM() * RhythmEngine.NOTE_SPEED));
 
                         dist.Z += Engine3D.Instance.GetCamera().Position.Z;
                     }
