@@ -1912,12 +1912,12 @@ namespace RhythmDestruction_Windows.Source.Engine
 
         public void WriteOptionsToGameConfig()
         {
-            String fileLocation = "Config\\gameConfig.ini";
+            String fileLocation = "Config/gameConfig.ini";
 
             // INITIALIZE CONFIG DIR
-            if (!Directory.Exists("Config\\"))
+            if (!Directory.Exists("Config/"))
             {
-                Directory.CreateDirectory("Config\\");
+                Directory.CreateDirectory("Config/");
             }
 
             // INITIALIZE CONFIG FILE
@@ -1995,13 +1995,13 @@ namespace RhythmDestruction_Windows.Source.Engine
 
         public void BootProcess()
         {
-            String fileLocation = "Config\\gameConfig.ini";
+            String fileLocation = "Config/gameConfig.ini";
 
-            if (!Directory.Exists("Config\\") || !File.Exists(fileLocation))
+            if (!Directory.Exists("Config/") || !File.Exists(fileLocation))
             {
                 // INITIALIZE CONFIG DIR
-                if (!Directory.Exists("Config\\"))
-                    Directory.CreateDirectory("Config\\");
+                if (!Directory.Exists("Config/"))
+                    Directory.CreateDirectory("Config/");
 
                 // INITIALIZE CONFIG FILE
                 TextWriter stream = new StreamWriter(fileLocation);

@@ -245,7 +245,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
             Model collisionModel = null;
             // The collision file is optional; without it the model keeps empty collision groups
             // and no turret positions.
-            if (File.Exists(content.RootDirectory + "\\" + collisionName + ".xnb"))
+            if (File.Exists((content.RootDirectory + "\\" + collisionName + ".xnb").Replace('\\', '/')))
             {
                 collisionModel = content.Load<Model>(collisionName);
                 for (int count = 0; count < collisionModel.Meshes.Count; count++)

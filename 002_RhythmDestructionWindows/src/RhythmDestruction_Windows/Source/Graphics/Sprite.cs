@@ -59,7 +59,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
         // loads the graphics for the sprite
         public void LoadContent(string theAssetName)
         {
-            mSpriteTexture = Texture2D.FromFile(Program.game.GraphicsDevice, theAssetName);
+            mSpriteTexture = Texture2D.FromFile(Program.game.GraphicsDevice, theAssetName.Replace('\\', '/'));
             // Same full-texture crop reset as the content-pipeline load.
             ChangeSourceRectangle(0, 0, mSpriteTexture.Width, mSpriteTexture.Height);
         }

@@ -232,7 +232,7 @@ namespace RhythmDestruction_Windows.Source.Helper
             desCrypto.Key = ASCIIEncoding.ASCII.GetBytes(sKey);
             desCrypto.IV = ASCIIEncoding.ASCII.GetBytes(sKey);
 
-            FileStream fsInput = new FileStream(sInputFilename, FileMode.Open, FileAccess.Read);
+            FileStream fsInput = new FileStream(sInputFilename.Replace('\\', '/'), FileMode.Open, FileAccess.Read);
 
             ICryptoTransform desdecrypt = desCrypto.CreateDecryptor();
             CryptoStream cryptostreamDecr = new CryptoStream(fsInput, desdecrypt, CryptoStreamMode.Read);

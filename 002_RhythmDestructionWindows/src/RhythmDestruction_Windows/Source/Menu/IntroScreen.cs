@@ -318,7 +318,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                             // set here and cleared by LoginToAccount, so only one login attempt
                             // runs at a time while the state stays LoggingInNow.
                             serverPingThread = new Thread(new ThreadStart(LoginToAccount));
-                            serverPingThread.SetApartmentState(ApartmentState.STA);
+                            if (OperatingSystem.IsWindows()) serverPingThread.SetApartmentState(ApartmentState.STA);
                             serverPingThread.Start();
                         }
                         break;

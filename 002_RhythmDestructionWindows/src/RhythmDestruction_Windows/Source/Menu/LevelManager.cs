@@ -265,7 +265,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             Crypto3DES crip = new Crypto3DES();
 
 
-            string txt = File.ReadAllText("Content\\Levels\\levels.dat");
+            string txt = File.ReadAllText("Content/Levels/levels.dat");
             string decrypt = crip.Decrypt3DES(txt);
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.IgnoreComments = true;

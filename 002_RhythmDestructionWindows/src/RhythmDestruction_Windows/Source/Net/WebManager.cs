@@ -140,9 +140,9 @@ namespace RhythmDestruction_Windows.Source.Net
         public void LaunchWebsite(string state)
         {
             if(state == "download")
-                Process.Start("http://www.game-site.example/update.php");
+                Process.Start(new ProcessStartInfo("http://www.game-site.example/update.php") { UseShellExecute = true });
             else if(state == "lostPassword")
-                Process.Start("http://www.game-site.example/lostPassword.php");
+                Process.Start(new ProcessStartInfo("http://www.game-site.example/lostPassword.php") { UseShellExecute = true });
 
             Program.game.ExitGame();
         }
