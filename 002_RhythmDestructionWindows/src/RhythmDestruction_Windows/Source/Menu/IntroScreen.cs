@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows.Source.Graphics;
 using RhythmDestruction_Windows.Source.Helper;
-using RhythmDestruction_Windows.Source.Helper.Input;
 using RhythmDestruction_Windows.Source.UI;
 using RhythmDestruction_Windows.Source.Net;
 using System.Threading;

@@ -7,7 +7,6 @@ using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Graphics;
 using RhythmDestruction_Windows.Source.Helper.Graphics;
 using RhythmDestruction_Windows.Source.Helper;
-using RhythmDestruction_Windows.Source.Helper.Input;
 using RhythmDestruction_Windows.Source.Rhythm;
 using RhythmDestruction_Windows.Source.UI;
 using System;

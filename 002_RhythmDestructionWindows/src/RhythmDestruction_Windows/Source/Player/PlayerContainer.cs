@@ -9,7 +9,7 @@ using RhythmDestruction_Windows.Source.Engine.Graphics3D.Meshes;
 
 using Microsoft.Xna.Framework;
 using RhythmDestruction_Windows.Source.Helper;
-using RhythmDestruction_Windows.Source.Helper.Input;
+using static RhythmDestruction_Windows.Source.Helper.Input;
 using DPSF.ParticleSystems;
 using RhythmDestruction_Windows.Source.Graphics;
 using DPSF;

@@ -54,6 +54,57 @@ namespace RhythmDestruction_Windows.Source.UI
         }
 
         /// <summary>
+        /// Draws text inside the rectangle with a batch already begun. Text longer than the
+        /// rectangle's width is wrapped into lines (a zero width keeps one line, placed against
+        /// the rectangle's corner).
+        /// </summary>
+        public static void DrawText(SpriteBatch sb, Font font, string text, Rectangle rect,
+            TextHorizontalAlignment horizontal, TextVerticalAlignment vertical, Color color)
+        {
+            SpriteFont spriteFont = GetSpriteFont(font);
+            string[] lines = rect.Width > 0 ? TextToLines(text, spriteFont, rect.Width) : new string[] { text };
+            int textHeight = lines.Length * spriteFont.LineSpacing;
+
+            float y = rect.Y;
+            if (vertical == TextVerticalAlignment.Center)
+                y += (rect.Height - textHeight) / 2;
+            else if (vertical == TextVerticalAlignment.Bottom)
+                y += rect.Height - textHeight;
+
+            for (int i = 0; i < lines.Length; i++)
+            {
+                float width = spriteFont.MeasureString(lines[i]).X;
+                float x = rect.X;
+                if (horizontal == TextHorizontalAlignment.Center)
+                    x += (rect.Width - width) / 2;
+                else if (horizontal == TextHorizontalAlignment.Right)
+                    x += rect.Width - width;
+
+                sb.DrawString(spriteFont, lines[i], new Vector2((int)x, (int)y), color);
+                y += spriteFont.LineSpacing;
+            }
+        }
+
+        private static SpriteFont GetSpriteFont(Font font)
+        {
+            switch (font)
+            {
+                case Font.LargeFont: return LargeFont;
+                case Font.MediumFont: return MediumFont;
+                case Font.SmallFont: return SmallFont;
+                case Font.ResultsScreenScore: return ResultsScreenScore;
+                case Font.HudFont: return HudFont;
+                case Font.VerySmallFont: return VerySmallFont;
+                case Font.LevelSelectFont: return LevelSelectFont;
+                case Font.ArialBlack12: return ArialBlack12Font;
+                case Font.ArialBlack14: return ArialBlack14Font;
+                case Font.Arial14: return Arial14Font;
+                case Font.Arial8: return Arial8Font;
+                default: return Arial12Font;
+            }
+        }
+
+        /// <summary>
         /// Given a string, return an array of strings that is appropriate to fit a certain 
         /// width, given the width in pixels. If a space doesn't exist, it ignores the width.
         /// It throws it on the same line
