@@ -8,14 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 namespace RhythmDestruction_Windows.Source.Helper
 {
     /// <summary>
-    /// Values of BitmapFont.ALIGNMENT.
-    /// </summary>
-    public static class TextAlignment
-    {
-        public const int LEFT = 0;
-    }
-
-    /// <summary>
     /// A font drawn from glyph images, described by an XML file:
     /// &lt;font&gt; holds &lt;bitmaps&gt; with &lt;bitmap id="0" name="image.png" size="WxH"/&gt; (name is
     /// relative to the XML's folder) and &lt;glyphs&gt; with
@@ -29,7 +21,7 @@ namespace RhythmDestruction_Windows.Source.Helper
         /// <summary>
         /// 0 draws text from x rightwards, 1 centres it on x.
         /// </summary>
-        public int ALIGNMENT = TextAlignment.LEFT;
+        public int ALIGNMENT = UI.TextAlignment.LEFT;
 
         private string folder;
         private Dictionary<int, BitmapInfo> bitmaps = new Dictionary<int, BitmapInfo>();
