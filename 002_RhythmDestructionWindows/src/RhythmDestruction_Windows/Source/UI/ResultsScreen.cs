@@ -2043,7 +2043,7 @@ namespace RhythmDestruction_Windows.Source.UI
                             // Go with no shooting
                             if (noShooting && collectedAllPowerups && livesLost == 0)
                             {
-                                goalsCompleted.Add(2);
+                                goalsCompleted.Add(1);
                             }
 
                             // Goal 2 Go with full combo
