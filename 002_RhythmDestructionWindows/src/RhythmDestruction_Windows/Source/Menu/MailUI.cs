@@ -38,7 +38,7 @@ namespace RhythmDestruction_Windows.Source.Menu
         public void LoadContent()
         {
             sendButton = new PopupButton("Send");
-            sendButton.callback = delegate { SendMessage(); };
+            sendButton.callback = delegate { SendMessage(popup.inputBox.text); };
 
             cancelButton = new PopupButton("Cancel");
             cancelButton.callback = delegate { Close(); };
@@ -58,7 +58,6 @@ namespace RhythmDestruction_Windows.Source.Menu
             this.reading = reading;
 
             popup = new Popup();
-            popup.title = otherUser;
 
             if (reading)
             {
@@ -126,12 +125,11 @@ namespace RhythmDestruction_Windows.Source.Menu
         }
 
         /// <summary>
-        /// Posts the typed message to otherUser and closes the window. An empty message is not
-        /// sent and the window stays open.
+        /// Posts message to otherUser and closes the window; Send passes the typed text. An empty
+        /// message is not sent and the window stays open.
         /// </summary>
-        private void SendMessage()
+        public void SendMessage(string message)
         {
-            string message = popup.inputBox.text;
             if (message.Trim() == "")
             {
                 return;

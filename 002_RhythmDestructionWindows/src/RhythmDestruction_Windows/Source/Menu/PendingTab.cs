@@ -222,7 +222,7 @@ namespace RhythmDestruction_Windows.Source.Menu
         /// Sends 1 to accept or 2 to decline, as FriendsOnlineHud.AcceptCurrentChallenge does, then
         /// re-pings so the lists reload from the server.
         /// </summary>
-        private void AnswerChallenge(Challenge c, bool accept)
+        public void AnswerChallenge(Challenge c, bool accept)
         {
             int dec = 2;
             if (accept)
