@@ -26,10 +26,13 @@ namespace DPSF
 		[NonSerialized] private DepthStencilState mcDepthStencilState;
 		[NonSerialized] private RasterizerState mcRasterizerState;
 		private RenderState mcRenderState = new RenderState();
+		private Game mcGame;
+		private GraphicsDevice mcGraphicsDevice;
+		private ContentManager mcContentManager;
 
 		protected DPSFParticleSystem(Game cGame)
 		{
-			Game = cGame;
+			mcGame = cGame;
 			ActiveParticles = new LinkedList<TParticle>();
 			Emitter = new ParticleEmitter();
 			InitialProperties = new ParticleInitialProperties();
@@ -39,9 +42,6 @@ namespace DPSF
 			RandomNumber = new RandomNumbers();
 		}
 
-		public Game Game { get; private set; }
-		public GraphicsDevice GraphicsDevice { get; private set; }
-		public ContentManager ContentManager { get; private set; }
 		/// <summary>Unique per system, never negative.</summary>
 		public int ID { get { return miID; } }
 		public LinkedList<TParticle> ActiveParticles { get; private set; }
@@ -76,8 +76,8 @@ namespace DPSF
 		/// </summary>
 		protected void InitializeParticleSystem(GraphicsDevice cGraphicsDevice, ContentManager cContentManager, int iMaxParticles, string sTextureAssetName)
 		{
-			GraphicsDevice = cGraphicsDevice;
-			ContentManager = cContentManager;
+			mcGraphicsDevice = cGraphicsDevice;
+			mcContentManager = cContentManager;
 			miMaxParticles = iMaxParticles;
 			if (cContentManager != null && sTextureAssetName != null)
 				Texture = cContentManager.Load<Texture2D>(sTextureAssetName);
@@ -327,11 +327,9 @@ namespace DPSF
 		/// </summary>
 		public void Draw()
 		{
-			GraphicsDevice cDevice = GraphicsDevice;
+			GraphicsDevice cDevice = mcGraphicsDevice;
 			if (cDevice == null || Texture == null || ActiveParticles.Count == 0)
 				return;
-			if (mcBlendState == null)
-				InitializeParticleSystem(cDevice, ContentManager, miMaxParticles, null);
 
 			SetEffectParameters();
 			int iCount = Math.Min(ActiveParticles.Count, short.MaxValue / 4);

@@ -23,6 +23,16 @@ namespace DPSF.ParticleSystems {
             : base(cGame) {
         }
 
+        /// <summary>
+        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// </summary>
+        public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
+        {
+            InitializeParticleSystem(cGraphicsDevice, cContentManager, 1000, "Particles\\particle");
+            LoadFireRingEvents();
+            Emitter.ParticlesPerSecond = 200;
+        }
+
         protected override void SetEffectParameters() {
             // Allow the inherited class to set any effect parameters it has
             base.SetEffectParameters();

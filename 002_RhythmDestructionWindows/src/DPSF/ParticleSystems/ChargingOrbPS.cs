@@ -19,6 +19,15 @@ namespace DPSF.ParticleSystems
 
         public ChargingOrbPS(Game cGame) : base(cGame) { }
 
+        /// <summary>
+        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// </summary>
+        public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
+        {
+            InitializeParticleSystem(cGraphicsDevice, cContentManager, 1000, "Particles\\chargingOrb");
+            InitProperties();
+        }
+
         protected override void SetEffectParameters()
         {
             base.SetEffectParameters();

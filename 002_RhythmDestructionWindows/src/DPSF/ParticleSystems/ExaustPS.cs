@@ -15,6 +15,15 @@ namespace DPSF.ParticleSystems
         public ExaustPS(Game cGame) : base(cGame) { }
 
         /// <summary>
+        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// </summary>
+        public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
+        {
+            InitializeParticleSystem(cGraphicsDevice, cContentManager, 1000, "Particles\\particle");
+            LoadRandomEvents();
+        }
+
+        /// <summary>
         /// Overrides the render state to use additive blending for the destination.
         /// </summary>
         /// <param name="cRenderState">The current render state</param>

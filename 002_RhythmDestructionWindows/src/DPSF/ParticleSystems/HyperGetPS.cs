@@ -15,6 +15,16 @@ namespace DPSF.ParticleSystems
     {
         public HyperGetPS(Game cGame) : base(cGame) { }
 
+        /// <summary>
+        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// </summary>
+        public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
+        {
+            InitializeParticleSystem(cGraphicsDevice, cContentManager, 1000, "Particles\\particle");
+            LoadRandomEvents();
+            Emitter.EmitParticlesAutomatically = false;
+        }
+
         protected override void SetRenderState(RenderState cRenderState)
         {
             base.SetRenderState(cRenderState);

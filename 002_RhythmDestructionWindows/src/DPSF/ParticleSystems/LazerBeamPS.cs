@@ -87,7 +87,7 @@ namespace DPSF.ParticleSystems
         public void Draw()
         {
             // Additive blending makes overlapping particles brighten into a glow.
-            RhythmDestruction_Windows.Program.game.SpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.BackToFront, SaveStateMode.SaveState);
+            RhythmDestruction_Windows.Program.game.SpriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.Additive);
             for (int i = 0; i < numToDraw; i++)
             {
                 ParticleEngine.Instance.specialParticle.Draw(RhythmDestruction_Windows.Program.game.SpriteBatch, positions[i], Color.LightBlue, rots[i], new Vector2(32, 32), 1.0f);

@@ -6,7 +6,6 @@ using System.IO;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 
 using DPSF;
 using DPSF.ParticleInitializers;
@@ -36,6 +35,15 @@ namespace DPSF.ParticleSystems
         public Vector3 destinationPos, lastPos;
 
         public LazerBeamSpherePS(Game cGame) : base(cGame) { ID = UNIQUE_ID++; }
+
+        /// <summary>
+        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// </summary>
+        public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
+        {
+            InitializeParticleSystem(cGraphicsDevice, cContentManager, 1000, "Particles\\particle");
+            LoadRandomEvents();
+        }
 
         protected override void SetRenderState(RenderState cRenderState)
         {

@@ -34,6 +34,17 @@ namespace DPSF.ParticleSystems
         }
 
         /// <summary>
+        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// </summary>
+        public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
+        {
+            InitializeParticleSystem(cGraphicsDevice, cContentManager, 1000, "Particles\\particle");
+            LoadRandomEvents();
+            Emitter.ParticlesPerSecond = 50;
+            Emitter.EmitParticlesAutomatically = true;
+        }
+
+        /// <summary>
         /// Only affects particles while UpdatePos is a registered event, which LoadRandomEvents
         /// sets up and the spiral and tube setups do not.
         /// </summary>

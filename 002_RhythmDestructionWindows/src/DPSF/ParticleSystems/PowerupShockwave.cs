@@ -40,11 +40,21 @@ namespace DPSF.ParticleSystems
         }
 
         /// <summary>
+        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// </summary>
+        public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
+        {
+            InitializeParticleSystem(cGraphicsDevice, cContentManager, 1000, "Particles\\shockwaveRing");
+            LoadRandomEvents();
+            Emitter.EmitParticlesAutomatically = false;
+        }
+
+        /// <summary>
         /// Overriding the base SetRenderState() in DefaultTexturedQuadParticleSystem
         /// because we want the destination blend to be Blend.One, which gives additive blending.
         /// </summary>
         /// <param name="cRenderState"></param>
-        protected override void SetRenderState(Microsoft.Xna.Framework.Graphics.RenderState cRenderState)
+        protected override void SetRenderState(RenderState cRenderState)
         {
             base.SetRenderState(cRenderState);   // Call base
 

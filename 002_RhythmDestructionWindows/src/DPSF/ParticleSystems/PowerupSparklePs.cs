@@ -6,7 +6,6 @@ using System.IO;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 
 using DPSF;
 using DPSF.ParticleInitializers;
@@ -27,6 +26,17 @@ namespace DPSF.ParticleSystems
     class PowerupSparklePS : DefaultPointSpriteParticleSystem
     {
         public PowerupSparklePS(Game cGame) : base(cGame) { }
+
+        /// <summary>
+        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// </summary>
+        public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
+        {
+            InitializeParticleSystem(cGraphicsDevice, cContentManager, 1000, "Particles\\particle");
+            LoadRandomEvents();
+            Emitter.ParticlesPerSecond = 30;
+            Emitter.EmitParticlesAutomatically = true;
+        }
 
         private bool bp;
         /// <summary>

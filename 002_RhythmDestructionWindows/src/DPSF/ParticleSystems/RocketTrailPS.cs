@@ -15,6 +15,15 @@ namespace DPSF.ParticleSystems
 		{
 		}
 
+        /// <summary>
+        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// </summary>
+        public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
+        {
+            InitializeParticleSystem(cGraphicsDevice, cContentManager, 1000, "Particles\\particle");
+            LoadRandomEvents();
+        }
+
         public bool FallFast { get { return m_FallFast; } set { m_FallFast = value; } }
 
         /// <summary>

@@ -15,6 +15,16 @@ namespace DPSF.ParticleSystems
 		/// </summary>
 		public ShockwavePS(Game cGame) : base(cGame) { }
 
+		/// <summary>
+		/// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+		/// </summary>
+		public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
+		{
+			InitializeParticleSystem(cGraphicsDevice, cContentManager, 1000, "Particles\\shockwaveRing");
+			LoadRandomEvents();
+			Emitter.EmitParticlesAutomatically = false;
+		}
+
         bool fallFast = false;
 
         public bool FallFast
