@@ -26,13 +26,11 @@ namespace DPSF
 		[NonSerialized] private DepthStencilState mcDepthStencilState;
 		[NonSerialized] private RasterizerState mcRasterizerState;
 		private RenderState mcRenderState = new RenderState();
-		private Game mcGame;
 		private GraphicsDevice mcGraphicsDevice;
 		private ContentManager mcContentManager;
 
 		protected DPSFParticleSystem(Game cGame)
 		{
-			mcGame = cGame;
 			ActiveParticles = new LinkedList<TParticle>();
 			Emitter = new ParticleEmitter();
 			InitialProperties = new ParticleInitialProperties();
