@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -25,7 +24,7 @@ namespace RhythmDestruction_Windows
         Effect bloomExtractEffect;
         Effect bloomCombineEffect;
         Effect gaussianBlurEffect;
-        ResolveTexture2D resolveTarget;
+        RenderTarget2D resolveTarget;
         RenderTarget2D renderTarget1;
         RenderTarget2D renderTarget2;
         
@@ -141,13 +140,13 @@ namespace RhythmDestruction_Windows
 
             SurfaceFormat format = pp.BackBufferFormat;
 
-            resolveTarget = new ResolveTexture2D(GraphicsDevice, width, height, 1, format);
+            resolveTarget = new RenderTarget2D(GraphicsDevice, width, height, false, format, pp.DepthStencilFormat, pp.MultiSampleCount, RenderTargetUsage.PreserveContents);
 
             width /= 2;
             height /= 2;
 
-            renderTarget1 = new RenderTarget2D(GraphicsDevice, width, height, 1, format, GraphicsDevice.DepthStencilBuffer.MultiSampleType, GraphicsDevice.PresentationParameters.MultiSampleQuality);
-            renderTarget2 = new RenderTarget2D(GraphicsDevice, width, height, 1, format, GraphicsDevice.DepthStencilBuffer.MultiSampleType, GraphicsDevice.PresentationParameters.MultiSampleQuality);
+            renderTarget1 = new RenderTarget2D(GraphicsDevice, width, height, false, format, DepthFormat.None);
+            renderTarget2 = new RenderTarget2D(GraphicsDevice, width, height, false, format, DepthFormat.None);
         }
 
 
@@ -157,8 +156,24 @@ namespace RhythmDestruction_Windows
         #region Draw
 
 
+        /// <summary>
+        /// Where the frame is drawn: the scene target from BeginDraw until Draw reads it while
+        /// bloom is on, otherwise null (the back buffer).
+        /// </summary>
+        public RenderTarget2D FrameTarget { get; private set; }
+
+        /// <summary>
+        /// Called at the start of the game's Draw, so that the frame is drawn into the scene target.
+        /// </summary>
+        public void BeginDraw()
+        {
+            FrameTarget = GameEngine.Instance.BLOOM_ENABLED ? resolveTarget : null;
+            GraphicsDevice.SetRenderTarget(FrameTarget);
+        }
+
         public override void Draw(GameTime gameTime)
         {
+            FrameTarget = null;
             // With bloom disabled this component draws nothing and the flash state stays where it
             // was.
             if (GameEngine.Instance.BLOOM_ENABLED)
@@ -182,10 +197,6 @@ namespace RhythmDestruction_Windows
                     blurChange = 0.0F;
                     blurOffset = 0.0F;
                 }
-                // Resolve the scene into a texture so we can
-                // use it in the bloom process.
-                GraphicsDevice.ResolveBackBuffer(resolveTarget);
-
                 //
                 // Pass 1: draw the scene into rendertarget 1, using a
                 // shader that extracts only the brightest parts of the image.
@@ -200,7 +211,7 @@ namespace RhythmDestruction_Windows
                 //
                 SetBlurEffectParameters(1.0f / (float)renderTarget1.Width, 0);
 
-                DrawFullscreenQuad(renderTarget1.GetTexture(), renderTarget2, gaussianBlurEffect, IntermediateBuffer.BlurredHorizontally);
+                DrawFullscreenQuad(renderTarget1, renderTarget2, gaussianBlurEffect, IntermediateBuffer.BlurredHorizontally);
 
                 //
                 // Pass 3: draw from rendertarget 2 back into rendertarget 1,
@@ -208,14 +219,14 @@ namespace RhythmDestruction_Windows
                 //
                 SetBlurEffectParameters(0, 1.0f / (float)renderTarget1.Height);
 
-                DrawFullscreenQuad(renderTarget2.GetTexture(), renderTarget1, gaussianBlurEffect, IntermediateBuffer.BlurredBothWays);
+                DrawFullscreenQuad(renderTarget2, renderTarget1, gaussianBlurEffect, IntermediateBuffer.BlurredBothWays);
 
                 //
                 // Pass 4: draw both rendertarget 1 and the original scene
                 // image back into the main backbuffer, using a shader that
                 // combines them to produce the final bloomed result.
                 //
-                GraphicsDevice.SetRenderTarget(0, null);
+                GraphicsDevice.SetRenderTarget(null);
 
                 EffectParameterCollection parameters = bloomCombineEffect.Parameters;
 
@@ -231,7 +242,7 @@ namespace RhythmDestruction_Windows
 
                 Viewport viewport = GraphicsDevice.Viewport;
 
-                DrawFullscreenQuad(renderTarget1.GetTexture(), viewport.Width, viewport.Height, bloomCombineEffect, IntermediateBuffer.FinalResult);
+                DrawFullscreenQuad(renderTarget1, viewport.Width, viewport.Height, bloomCombineEffect, IntermediateBuffer.FinalResult);
             }
         }
 
@@ -242,11 +253,11 @@ namespace RhythmDestruction_Windows
         /// </summary>
         void DrawFullscreenQuad(Texture2D texture, RenderTarget2D renderTarget, Effect effect, IntermediateBuffer currentBuffer)
         {
-            GraphicsDevice.SetRenderTarget(0, renderTarget);
+            GraphicsDevice.SetRenderTarget(renderTarget);
 
             DrawFullscreenQuad(texture, renderTarget.Width, renderTarget.Height, effect, currentBuffer);
 
-            GraphicsDevice.SetRenderTarget(0, null);
+            GraphicsDevice.SetRenderTarget(null);
         }
 
 
@@ -258,7 +269,7 @@ namespace RhythmDestruction_Windows
         {
             // Immediate mode applies SpriteBatch's render states at Begin, so the effect begun
             // after it supplies the pixel shader used by the draw.
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
 
             // Begin the custom effect, if it is currently enabled. If the user
             // has selected one of the show intermediate buffer options, we still
@@ -266,20 +277,12 @@ namespace RhythmDestruction_Windows
             // but might need to skip applying the custom pixel shader.
             if (showBuffer >= currentBuffer)
             {
-                effect.Begin();
-                effect.CurrentTechnique.Passes[0].Begin();
+                effect.CurrentTechnique.Passes[0].Apply();
             }
 
             // Draw the quad.
             spriteBatch.Draw(texture, new Rectangle(0, 0, width, height), Color.White);
             spriteBatch.End();
-
-            // End the custom effect.
-            if (showBuffer >= currentBuffer)
-            {
-                effect.CurrentTechnique.Passes[0].End();
-                effect.End();
-            }
         }
 
 

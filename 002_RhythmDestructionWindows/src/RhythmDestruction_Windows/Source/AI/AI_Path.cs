@@ -4,7 +4,6 @@ using System.Linq;
 
 using Microsoft.Xna.Framework;
 using RhythmDestruction_Windows.Source.Map;
-using RhythmDestruction_Windows.Source.Maneuver;
 using RhythmDestruction_Windows.Source.Rhythm;
 
 namespace RhythmDestruction_Windows.Source.AI

@@ -1,13 +1,11 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using RhythmDestruction_Windows.Source.EnemyPath;
 using DPSF.ParticleSystems;
 using RhythmDestruction_Windows.Source;
 using RhythmDestruction_Windows.Source.Baddy.BulletManagement;
 using RhythmDestruction_Windows.Source.Rhythm;
 using RhythmDestruction_Windows.Source.Engine;
-using RhythmDestruction_Windows.Source.Engine.Comparators;
 using RhythmDestruction_Windows.Source.Player;
 using RhythmDestruction_Windows.Source.Helper;
 using RhythmDestruction_Windows.Source.Map;

@@ -1,11 +1,9 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using RhythmDestruction_Windows.Source.Map;
-using RhythmDestruction_Windows.Source.Events;
 using RhythmDestruction_Windows.Source.Helper;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Graphics;
-using RhythmDestruction_Windows.Source.Common;
 using RhythmDestruction_Windows.Source.Rhythm;
 using RhythmDestruction_Windows.Source.Baddy.BulletManagement;
 

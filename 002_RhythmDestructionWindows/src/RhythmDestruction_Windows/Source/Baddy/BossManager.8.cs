@@ -4,11 +4,8 @@ using System.Linq;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Helper;
 using RhythmDestruction_Windows.Source.Graphics;
-using RhythmDestruction_Windows.Source.Networking;
 using RhythmDestruction_Windows.Source.Audio;
-using RhythmDestruction_Windows.Source.SinglePlayer;
 using RhythmDestruction_Windows.Source.Map;
-using RhythmDestruction_Windows.Source.Mech;
 using RhythmDestruction_Windows.Source.Baddy.BulletManagement;
 using RhythmDestruction_Windows.Source.Rhythm;
 

@@ -70,6 +70,10 @@ namespace RhythmDestruction_Windows.Source.Engine
         EffectParameter projectionParameter;
         EffectParameter cameraPositionParameter;
 
+        // Device states of the 3D draws: depth test LessEqual, and One/One additive blending
+        DepthStencilState lessEqualDepth = new DepthStencilState { DepthBufferFunction = CompareFunction.LessEqual };
+        BlendState oneOneBlend = new BlendState { ColorSourceBlend = Blend.One, ColorDestinationBlend = Blend.One, AlphaSourceBlend = Blend.One, AlphaDestinationBlend = Blend.One };
+
         // Runtime Controlled Vars
         int materialRotation = 0;
         public Effect lightingEffect;
@@ -346,15 +350,9 @@ namespace RhythmDestruction_Windows.Source.Engine
             viewParameter.SetValue(this.camera.ViewMatrix);
             cameraPositionParameter.SetValue(camera.Position);
 
-            graphics.GraphicsDevice.RenderState.BlendFunction = BlendFunction.Add;
-            graphics.GraphicsDevice.RenderState.DestinationBlend = Blend.One;
-            graphics.GraphicsDevice.RenderState.SourceBlend = Blend.One;
-            graphics.GraphicsDevice.RenderState.DepthBufferFunction = CompareFunction.LessEqual;
-            graphics.GraphicsDevice.RenderState.DepthBufferEnable = true;
-
-            Program.game.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
-            Program.game.GraphicsDevice.RenderState.AlphaBlendEnable = false;
-            Program.game.GraphicsDevice.RenderState.AlphaTestEnable = false;
+            graphics.GraphicsDevice.BlendState = BlendState.Opaque;
+            graphics.GraphicsDevice.DepthStencilState = lessEqualDepth;
+            graphics.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
 
            
            RhythmDestruction_Windows.Source.Map.MapManager.Instance.Draw(spriteBatch, camera);
@@ -460,13 +458,11 @@ namespace RhythmDestruction_Windows.Source.Engine
         {
             GraphicsDeviceManager gdm = GameEngine.Instance.getMainGraphicsManager();
 
-            gdm.GraphicsDevice.RenderState.BlendFunction = BlendFunction.Add;
-            gdm.GraphicsDevice.RenderState.DestinationBlend = Blend.One;
-            gdm.GraphicsDevice.RenderState.SourceBlend = Blend.One;
-            gdm.GraphicsDevice.RenderState.DepthBufferFunction = CompareFunction.LessEqual;
-            gdm.GraphicsDevice.RenderState.DepthBufferEnable = true;
+            // One/One blending applies only where the caller left blending on.
+            gdm.GraphicsDevice.BlendState = gdm.GraphicsDevice.BlendState == BlendState.Opaque ? BlendState.Opaque : oneOneBlend;
+            gdm.GraphicsDevice.DepthStencilState = lessEqualDepth;
 
-            gdm.GraphicsDevice.RenderState.CullMode = CullMode.None;
+            gdm.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
 
             int midx = RhythmDestruction_Windows.Source.Graphics.MediaManager.Instance.ModelList[modelIndex].materialIndex;
 
@@ -624,18 +620,9 @@ namespace RhythmDestruction_Windows.Source.Engine
             ModelMeshPart meshPart = mesh.MeshParts[0];
 
             // Set the vertex source to the mesh's vertex buffer
-            graphics.GraphicsDevice.Vertices[0].SetSource(
-                 mesh.VertexBuffer,
-                 meshPart.StreamOffset,
-                 meshPart.VertexStride);
+            graphics.GraphicsDevice.SetVertexBuffer(meshPart.VertexBuffer);
 
-            // Set the current vertex declaration
-            graphics.GraphicsDevice.VertexDeclaration = meshPart.VertexDeclaration;
-            graphics.GraphicsDevice.Indices = mesh.IndexBuffer;
-
-            // Draw the model using the effect
-            pointLightMeshEffect.Begin(SaveStateMode.None);
-            pointLightMeshEffect.CurrentTechnique.Passes[0].Begin();
+            graphics.GraphicsDevice.Indices = meshPart.IndexBuffer;
 
             // Draw all the light meshes
             for (int i = 0; i < lights.Count; i++)
@@ -648,21 +635,18 @@ namespace RhythmDestruction_Windows.Source.Engine
 
                 pointLightMeshEffect.Parameters["world"].SetValue(lightMeshWorld);
                 pointLightMeshEffect.Parameters["lightColor"].SetValue(lights[i].Color);
-                // The parameter changes are committed inside the already-begun pass so that each
-                // light mesh is drawn with its own world matrix and colour.
-                pointLightMeshEffect.CommitChanges();
+                // The pass is applied after the parameter changes so that each light mesh is drawn
+                // with its own world matrix and colour.
+                pointLightMeshEffect.CurrentTechnique.Passes[0].Apply();
 
                 graphics.GraphicsDevice.DrawIndexedPrimitives(
                     PrimitiveType.TriangleList,
-                    meshPart.BaseVertex,
+                    meshPart.VertexOffset,
                     0,
                     meshPart.NumVertices,
                     meshPart.StartIndex,
                     meshPart.PrimitiveCount);
             }
-
-            pointLightMeshEffect.CurrentTechnique.Passes[0].End();
-            pointLightMeshEffect.End();
         }
         #endregion
         public Vector2 Point3DToScreen2D(Vector3 point3D)

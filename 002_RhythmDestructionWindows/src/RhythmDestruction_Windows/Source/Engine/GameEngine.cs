@@ -482,20 +482,20 @@ namespace RhythmDestruction_Windows.Source.Engine
             getMainGraphicsDevice(),
                 Program.game.Res.ScreenWidth,
                 Program.game.Res.ScreenHeight,
-            1,
+            false,
             format,
-            getMainGraphicsDevice().DepthStencilBuffer.MultiSampleType,
-            getMainGraphicsDevice().PresentationParameters.MultiSampleQuality,
+            getMainGraphicsDevice().PresentationParameters.DepthStencilFormat,
+            getMainGraphicsDevice().PresentationParameters.MultiSampleCount,
             RenderTargetUsage.PreserveContents);
 
             windowTarg = new RenderTarget2D(
             getMainGraphicsDevice(),
                 Program.game.Res.ScreenWidth,
                 Program.game.Res.ScreenHeight,
-            1,
+            false,
             format,
-            getMainGraphicsDevice().DepthStencilBuffer.MultiSampleType,
-            getMainGraphicsDevice().PresentationParameters.MultiSampleQuality,
+            getMainGraphicsDevice().PresentationParameters.DepthStencilFormat,
+            getMainGraphicsDevice().PresentationParameters.MultiSampleCount,
             RenderTargetUsage.PreserveContents);
         }
 
@@ -903,7 +903,7 @@ namespace RhythmDestruction_Windows.Source.Engine
                 case GameState.MENU:
                 case GameState.STAGE_RESULTS:
                 case GameState.LOADING_LEVEL:
-                    game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+                    game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
                     if (mouseCursor != -1)
                     {
                         MediaManager.Instance.ContentList[mouseCursor].spriteContainer.DrawWholeImage(game.SpriteBatch, Game1.mousePosition);
@@ -926,7 +926,7 @@ namespace RhythmDestruction_Windows.Source.Engine
                 case GameState.STAGE_RESULTS:
                 case GameState.LOADING_LEVEL:
                     DrawMenu2D();
-                    game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+                    game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
                     AchievementManager.Instance.Draw(game.SpriteBatch);
                     game.SpriteBatch.End();
                     break;
@@ -941,7 +941,7 @@ namespace RhythmDestruction_Windows.Source.Engine
         public void DrawDanceMode()
         {
             game.GraphicsDevice.Clear(Color.Black);
-            game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+            game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
             game.SpriteBatch.End();
         }
 
@@ -950,7 +950,7 @@ namespace RhythmDestruction_Windows.Source.Engine
             game.GraphicsDevice.Clear(Color.Black);
             worldBackground.Draw();
 
-            game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+            game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
             GameEngine.Instance.worldBackground.DrawGasLayeras();
             GameEngine.Instance.DrawInGamePlayers(game.SpriteBatch);
             Engine3D.Instance.Draw(gameTime);
@@ -985,7 +985,7 @@ namespace RhythmDestruction_Windows.Source.Engine
 
         public void DrawInGame2D()
         {
-            game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+            game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
             MapManager.Instance.DrawMapBG();
             BulletManager.Instance.Draw(game.SpriteBatch);
             RhythmEngine.Instance.DrawIndicators(game.SpriteBatch);
@@ -1003,16 +1003,16 @@ namespace RhythmDestruction_Windows.Source.Engine
 
         public void DrawInGameHighQuality()
         {
-            game.GraphicsDevice.SetRenderTarget(0, rTarg);
+            game.GraphicsDevice.SetRenderTarget(rTarg);
             game.GraphicsDevice.Clear(new Color(Color.Black, (byte)0));
 
             worldBackground.Draw();
 
-            game.SpriteBatch.Begin();
+            game.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             GameEngine.Instance.worldBackground.DrawGasLayeras();
             game.SpriteBatch.End();
 
-            game.SpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+            game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive, transformMatrix: Program.game.Res.Scale);
             GameEngine.Instance.DrawInGamePlayers(game.SpriteBatch);
             Engine3D.Instance.Draw(gameTime);
             PowerupManager.Instance.Draw2D();
@@ -1022,12 +1022,12 @@ namespace RhythmDestruction_Windows.Source.Engine
 
             ParticleEngine.Instance.Draw(gameTime);
 
-            game.GraphicsDevice.SetRenderTarget(0, null);
-            screenCap = rTarg.GetTexture();
+            game.GraphicsDevice.SetRenderTarget(game.bloom.FrameTarget);
+            screenCap = rTarg;
 
             Rectangle screenRect = new Rectangle(0, 0, Program.game.Res.ScreenWidth, Program.game.Res.ScreenHeight);
 
-            game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+            game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
             game.SpriteBatch.Draw(screenCap, screenRect, screenRect, Color.White);
             game.SpriteBatch.End();
 
@@ -1041,19 +1041,16 @@ namespace RhythmDestruction_Windows.Source.Engine
                 shockEffect.Parameters["width"].SetValue((float)alphaFrame * rippleWidth);
                 shockEffect.Parameters["mag"].SetValue(rippleSize - (float)alphaFrame);
 
-                shockEffect.Begin();
-                game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+                game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
                 foreach (EffectPass pass in shockEffect.CurrentTechnique.Passes)
                 {
-                    pass.Begin();
+                    pass.Apply();
                     game.SpriteBatch.Draw(screenCap, screenRect, screenRect, Color.White);
-                    pass.End();
                 }
                 game.SpriteBatch.End();
-                shockEffect.End();
             }
 
-            game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.FrontToBack, SaveStateMode.None, Program.game.Res.Scale);
+            game.SpriteBatch.Begin(SpriteSortMode.FrontToBack, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
             BulletManager.Instance.Draw(game.SpriteBatch);
             game.SpriteBatch.End();
         }
@@ -1066,7 +1063,7 @@ namespace RhythmDestruction_Windows.Source.Engine
         {
             try
             {
-                game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+                game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
                 game.GraphicsDevice.Clear(Color.Black);
                 MenuManager.Instance.Draw(game.SpriteBatch);
                 Program.game.Res.Draw();
@@ -1763,7 +1760,7 @@ namespace RhythmDestruction_Windows.Source.Engine
             int numDots = 0;
             while (true)
             {
-                getMainSpriteBatch().Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+                getMainSpriteBatch().Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
                 Rectangle rect = new Rectangle(600, 400, 200, 200);
                 string textToDraw = loadingText;
                 for (int i = 0; i < numDots; i++)

@@ -122,11 +122,10 @@ namespace RhythmDestruction_Windows.Source.Graphics
         /// <param name="primitiveIndex">An index that is used to determine which face to draw</param>
         public void Render(GraphicsDevice device, int primitiveIndex)
         {
-            shapeBuffer = new VertexBuffer(device, VertexPositionNormalTexture.SizeInBytes * this.shapeVertices.Length, BufferUsage.WriteOnly);
+            shapeBuffer = new VertexBuffer(device, VertexPositionNormalTexture.VertexDeclaration, this.shapeVertices.Length, BufferUsage.WriteOnly);
             shapeBuffer.SetData<VertexPositionNormalTexture>(shapeVertices);
 
-            device.Vertices[0].SetSource(shapeBuffer, VertexPositionNormalTexture.SizeInBytes * (primitiveIndex * 4), VertexPositionNormalTexture.SizeInBytes);
-            device.VertexDeclaration = new VertexDeclaration(device, VertexPositionNormalTexture.VertexElements);
+            device.SetVertexBuffer(shapeBuffer, primitiveIndex * 4);
             device.DrawPrimitives(PrimitiveType.TriangleList, primitiveIndex * 2, (primitiveIndex * 2) + 2);
         }
     }

@@ -14,6 +14,8 @@ namespace RhythmDestruction_Windows.Source.Graphics
         Effect warpEffect;
 
         RenderTarget2D displacementBuffer;
+        // A target can't be read while it is drawn into, so each bubble draws into the other one.
+        RenderTarget2D displacementBuffer2;
         Texture2D warpDisplacementTexture;
 
         float animSpeed = 0.2f;
@@ -57,7 +59,9 @@ namespace RhythmDestruction_Windows.Source.Graphics
             // buffer rather than the game resolution.
             displacementBuffer = new RenderTarget2D(GameEngine.Instance.getMainGraphicsDevice(),
                 GameEngine.Instance.getMainGraphicsDevice().PresentationParameters.BackBufferWidth,
-                GameEngine.Instance.getMainGraphicsDevice().PresentationParameters.BackBufferHeight, 1, SurfaceFormat.Vector2);
+                GameEngine.Instance.getMainGraphicsDevice().PresentationParameters.BackBufferHeight, false, SurfaceFormat.Vector2, DepthFormat.None);
+            displacementBuffer2 = new RenderTarget2D(GameEngine.Instance.getMainGraphicsDevice(),
+                displacementBuffer.Width, displacementBuffer.Height, false, SurfaceFormat.Vector2, DepthFormat.None);
         }
 
         public void UnloadContent()
@@ -119,31 +123,29 @@ namespace RhythmDestruction_Windows.Source.Graphics
             warpEffect.Parameters["warpMap"].SetValue(warpDisplacementTexture);
             EffectPass pass = warpEffect.CurrentTechnique.Passes[0];
 
-            warpEffect.Begin();
-            sBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None, Program.game.Res.Scale);
-            pass.Begin();
+            sBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque, transformMatrix: Program.game.Res.Scale);
+            pass.Apply();
             // Because the displacement map is generated at full-size, we need to scale it back down here.
             sBatch.Draw(renderTexture, new Rectangle(0, 0, Program.game.Res.ScreenWidth, Program.game.Res.ScreenHeight), Color.White);
-            pass.End();
             sBatch.End();
-            warpEffect.End();
         }
 
         private void RenderDisplacement(SpriteBatch sBatch)
         {
             // Clearing the buffer resets all displacement; with no bubbles the warp map stays
             // black.
-            GameEngine.Instance.getMainGraphicsDevice().SetRenderTarget(1, displacementBuffer);
+            GameEngine.Instance.getMainGraphicsDevice().SetRenderTarget(displacementBuffer);
             GameEngine.Instance.getMainGraphicsDevice().Clear(Color.Black);
-            GameEngine.Instance.getMainGraphicsDevice().SetRenderTarget(1, null);
+            GameEngine.Instance.getMainGraphicsDevice().SetRenderTarget(Program.game.bloom.FrameTarget);
 
-            warpDisplacementTexture = displacementBuffer.GetTexture();
+            warpDisplacementTexture = displacementBuffer;
 
-            // Each bubble reads the previous result as warpMap and redraws it into the same
+            // Each bubble reads the previous result as warpMap and redraws it into the other
             // buffer, so ripples accumulate in list order.
             foreach(WarpInstance instance in warpBubbles)
             {
-                GameEngine.Instance.getMainGraphicsDevice().SetRenderTarget(1, displacementBuffer);
+                RenderTarget2D target = warpDisplacementTexture == displacementBuffer ? displacementBuffer2 : displacementBuffer;
+                GameEngine.Instance.getMainGraphicsDevice().SetRenderTarget(target);
                 warpEffect.CurrentTechnique = warpEffect.Techniques["WarpBuffer"];
                 warpEffect.Parameters["growth"].SetValue(instance.WidthGrowth);
                 warpEffect.Parameters["mag"].SetValue(instance.Strength);
@@ -151,19 +153,15 @@ namespace RhythmDestruction_Windows.Source.Graphics
                 warpEffect.Parameters["warpMap"].SetValue(warpDisplacementTexture);
                 EffectPass pass = warpEffect.CurrentTechnique.Passes[0];
 
-                warpEffect.Begin();
-                sBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None, Program.game.Res.Scale);
-                pass.Begin();
+                sBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque, transformMatrix: Program.game.Res.Scale);
+                pass.Apply();
                 sBatch.Draw(warpDisplacementTexture, Vector2.Zero, Color.White);
-                pass.End();
                 sBatch.End();
-                warpEffect.End();
 
-                GameEngine.Instance.getMainGraphicsDevice().SetRenderTarget(1, null);
+                GameEngine.Instance.getMainGraphicsDevice().SetRenderTarget(Program.game.bloom.FrameTarget);
 
-                // The texture is re-fetched after unbinding the target so the next bubble sees
-                // this bubble's output.
-                warpDisplacementTexture = displacementBuffer.GetTexture();
+                // The target just drawn is read by the next bubble, so it sees this bubble's output.
+                warpDisplacementTexture = target;
             }
         }
     }

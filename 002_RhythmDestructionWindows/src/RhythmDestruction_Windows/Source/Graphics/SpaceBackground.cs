@@ -154,7 +154,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
         public void Update(GameTime gameTime, float cameraXPos)
         {
 
-            movement += gameTime.ElapsedRealTime.TotalSeconds;
+            movement += gameTime.ElapsedGameTime.TotalSeconds;
             // Circular drift with a period of 2π·100 seconds of real time and a radius of 2048.
             starFieldPosition = Vector2.Multiply(new Vector2((float)Math.Cos(movement / starsParallaxPeriod), (float)Math.Sin(movement / starsParallaxPeriod)), starsParallaxAmplitude);
 
@@ -177,7 +177,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
         public void Draw()
         {
 
-            GameEngine.Instance.getMainSpriteBatch().Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.AlphaBlend, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.SaveStateMode.None, Program.game.Res.Scale);
+            GameEngine.Instance.getMainSpriteBatch().Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
             // The level's bg value is a zero-based index into the five loaded space images, so it
             // must be between 0 and 4.
             Image image = MediaManager.Instance.ContentList[spaceImages[LevelManager.Instance.loadedLevel.bg]];
@@ -189,7 +189,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
             {
                 // Additive blending lets overlapping stars brighten the scene instead of covering
                 // it.
-                GameEngine.Instance.getMainSpriteBatch().Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.Additive, Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.SaveStateMode.None, Program.game.Res.Scale);
+                GameEngine.Instance.getMainSpriteBatch().Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate, Microsoft.Xna.Framework.Graphics.BlendState.Additive, transformMatrix: Program.game.Res.Scale);
                 image = MediaManager.Instance.ContentList[starImage];
                 for (int i = 0; i < stars.Count; i++)
                 {

@@ -89,14 +89,14 @@ namespace RhythmDestruction_Windows.Source.Graphics
             theSpriteBatch.End();
             // Additive blending brightens whatever is beneath, so a darker color gives a fainter
             // glow. Immediate mode draws at once.
-            theSpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+            theSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive, transformMatrix: Program.game.Res.Scale);
 
             theSpriteBatch.Draw(mSpriteTexture, Position, m_SourceRectangle, color, rotation, Vector2.Zero, Program.game.Res.Convert2DScale(scale), SpriteEffects.None, 0.0f);
 
             theSpriteBatch.End();
             // The batch is always left in AlphaBlend/BackToFront, whatever mode the caller had
             // before.
-            theSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None, Program.game.Res.Scale);
+            theSpriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
         }
 
         //Draws the whole picture to the screen
@@ -156,12 +156,12 @@ namespace RhythmDestruction_Windows.Source.Graphics
         public void DrawWithFadeEffects(SpriteBatch theSpriteBatch, Vector2 Position, Color color, float rotation, Vector2 origin, float scale)
         {
             theSpriteBatch.End();
-            theSpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+            theSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive, transformMatrix: Program.game.Res.Scale);
 
             theSpriteBatch.Draw(mSpriteTexture, Program.game.Res.Convert2DPosition(Position), null, color, rotation, origin, Program.game.Res.Convert2DScale(scale), SpriteEffects.None, 0.0f);
 
             theSpriteBatch.End();
-            theSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None, Program.game.Res.Scale);
+            theSpriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
         }
     }
 }

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework.Graphics;
-using RhythmDestruction_Windows.Source.Core.Debugging;
 using RhythmDestruction_Windows.Source.Engine;
 
 namespace RhythmDestruction_Windows.Source.Graphics

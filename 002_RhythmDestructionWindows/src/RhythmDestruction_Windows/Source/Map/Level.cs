@@ -2,14 +2,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using RhythmDestruction_Windows.Source.Base;
 using RhythmDestruction_Windows.Source.Baddy;
 using RhythmDestruction_Windows.Source.Engine;
-using RhythmDestruction_Windows.Source.GameObjects;
 using RhythmDestruction_Windows.Source.Graphics;
 using RhythmDestruction_Windows.Source.Helper;
-using RhythmDestruction_Windows.Source.Particle;
-using RhythmDestruction_Windows.Source.Survival;
 using RhythmDestruction_Windows.Source.UI;
 
 namespace RhythmDestruction_Windows.Source.Map

@@ -1049,7 +1049,7 @@ namespace RhythmDestruction_Windows.Source.Map
 
                     WallPointLight light = new WallPointLight();
                     light.Position = new Vector4(pX, pY, pZ, 1);
-                    light.Color = (new Microsoft.Xna.Framework.Graphics.Color(r, g, b)).ToVector4();
+                    light.Color = (new Microsoft.Xna.Framework.Color(r, g, b)).ToVector4();
                     light.Range = range;
                     light.Falloff = falloff;
                     light.WallID = id;

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using RhythmDestruction_Windows.Source.Rhythm;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Graphics;
-using RhythmDestruction_Windows.Source.GameMode;
 
 namespace RhythmDestruction_Windows.Source.Map
 {

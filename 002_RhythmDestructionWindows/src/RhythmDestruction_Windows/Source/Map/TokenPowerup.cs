@@ -6,7 +6,6 @@ using RhythmDestruction_Windows.Source.Rhythm;
 using RhythmDestruction_Windows.Source.Audio;
 using RhythmDestruction_Windows.Source.UI;
 using Microsoft.Xna.Framework.Graphics;
-using RhythmDestruction_Windows.Source.GameMode;
 
 namespace RhythmDestruction_Windows.Source.Map
 {

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using RhythmDestruction_Windows.Source.Net;
 using RhythmDestruction_Windows.Source.Helper;
 using RhythmDestruction_Windows.Source.Graphics;
-using RhythmDestruction_Windows.Source.Input;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.UI;
 using RhythmDestruction_Windows.Source.Audio;

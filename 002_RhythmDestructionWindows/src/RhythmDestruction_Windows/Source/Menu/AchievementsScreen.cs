@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using RhythmDestruction_Windows.Source.Graphics;
-using RhythmDestruction_Windows.Source.Input;
 using RhythmDestruction_Windows.Source.UI;
 using RhythmDestruction_Windows.Source.Engine;
 

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using RhythmDestruction_Windows.Source.Engine;
-using RhythmDestruction_Windows.Source.Input;
-using RhythmDestruction_Windows.Source.IO;
+using RhythmDestruction_Windows.Source.Graphics;
 
 namespace RhythmDestruction_Windows.Source.Menu
 {

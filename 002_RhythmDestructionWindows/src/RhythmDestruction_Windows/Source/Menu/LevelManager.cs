@@ -1,11 +1,9 @@
 using DPSF;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using RhythmDestruction_Windows.Source.Animation;
 using RhythmDestruction_Windows.Source.Audio;
 using RhythmDestruction_Windows.Source.Graphics;
 using RhythmDestruction_Windows.Source.Helper;
-using RhythmDestruction_Windows.Source.Input;
 using RhythmDestruction_Windows.Source.Net;
 using System;
 using System.Collections.Generic;

@@ -4,9 +4,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using RhythmDestruction_Windows.Source.Animation;
 using RhythmDestruction_Windows.Source.Graphics;
-using RhythmDestruction_Windows.Source.Input;
 
 namespace RhythmDestruction_Windows.Source.Menu
 {

@@ -5,9 +5,7 @@ using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows.Source.Audio;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Graphics;
-using RhythmDestruction_Windows.Source.Helper.Graphics;
 using RhythmDestruction_Windows.Source.Helper;
-using RhythmDestruction_Windows.Source.Helper.Input;
 using RhythmDestruction_Windows.Source.Rhythm;
 using RhythmDestruction_Windows.Source.UI;
 using System;
@@ -132,7 +130,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             SurfaceFormat format = pp.BackBufferFormat;
             // The render target is rebuilt at the current resolution with the back buffer's format
             // and multisampling. The same code runs in the constructor.
-            rTarg = new RenderTarget2D(device, Program.game.Res.ScreenWidth, Program.game.Res.ScreenHeight, 1, format, device.DepthStencilBuffer.MultiSampleType, device.PresentationParameters.MultiSampleQuality);
+            rTarg = new RenderTarget2D(device, Program.game.Res.ScreenWidth, Program.game.Res.ScreenHeight, false, format, DepthFormat.None, device.PresentationParameters.MultiSampleCount, RenderTargetUsage.DiscardContents);
         }
 
 		public override bool GetIsInputEnabled(MenuManager.INPUT_ACTION inputAction)
@@ -174,7 +172,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             GraphicsDevice device = Program.game.GraphicsDevice;
             PresentationParameters pp = device.PresentationParameters;
             SurfaceFormat format = pp.BackBufferFormat;
-            rTarg = new RenderTarget2D(device, Program.game.Res.ScreenWidth, Program.game.Res.ScreenHeight, 1, format, device.DepthStencilBuffer.MultiSampleType, device.PresentationParameters.MultiSampleQuality);
+            rTarg = new RenderTarget2D(device, Program.game.Res.ScreenWidth, Program.game.Res.ScreenHeight, false, format, DepthFormat.None, device.PresentationParameters.MultiSampleCount, RenderTargetUsage.DiscardContents);
 			
 			spriteIdx = bgIndex;
 
@@ -1011,7 +1009,7 @@ namespace RhythmDestruction_Windows.Source.Menu
 
 		public override void Draw(SpriteBatch sb)
 		{
-			Program.game.GraphicsDevice.SetRenderTarget(0, rTarg);
+			Program.game.GraphicsDevice.SetRenderTarget(rTarg);
 			Program.game.GraphicsDevice.Clear(new Color(Color.Black, 1));
 
 			if (!credits.isShowing)
@@ -1060,13 +1058,13 @@ namespace RhythmDestruction_Windows.Source.Menu
 			// menuItemsTextureTarget rather than drawn here.
 			Program.game.SpriteBatch.End();
 
-			Program.game.GraphicsDevice.SetRenderTarget(0, null);
+			Program.game.GraphicsDevice.SetRenderTarget(Program.game.bloom.FrameTarget);
 			if (rTarg != null)
 			{
-				menuItemsTextureTarget = rTarg.GetTexture();
+				menuItemsTextureTarget = rTarg;
 			}
 
-			Program.game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+			Program.game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
 			Sprite spr = MediaManager.Instance.ContentList[spriteIdx].spriteContainer;
 			spr.DrawMenuBackground(sb);
 			MenuManager.Instance.DrawClouds();

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using RhythmDestruction_Windows.Source.Input;
 using RhythmDestruction_Windows.Source.Graphics;
 using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows.Source.Engine;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using RhythmDestruction_Windows.Source.Graphics;
 using Microsoft.Xna.Framework.Graphics;
 using RhythmDestruction_Windows.Source.UI;
-using RhythmDestruction_Windows.Source.Data;
 using RhythmDestruction_Windows.Source.Engine;
 using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows.Source.Helper;

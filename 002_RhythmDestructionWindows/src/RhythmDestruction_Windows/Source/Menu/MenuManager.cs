@@ -296,7 +296,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             // Both resolution values take part in an integer division if they are ints, so the
             // aspect ratio is truncated; 1280/720 gives 1, not 1.78.
             Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f), Program.game.Res.ScreenWidth / Program.game.Res.ScreenHeight, 1.0f, 500.0f);
-            quadEffect = new BasicEffect(Program.game.GraphicsDevice, null);
+            quadEffect = new BasicEffect(Program.game.GraphicsDevice);
             // Starting placement of the quad: lifted by 0.2 and then swung about its hinge by
             // RotateQuadInPlace. Draw later rotates it back toward facing the camera.
             quadEffect.World = Matrix.CreateTranslation(0f, 0.2f, 0f);
@@ -306,7 +306,6 @@ namespace RhythmDestruction_Windows.Source.Menu
             quadEffect.View = View;
             quadEffect.Projection = Projection;
             quadEffect.TextureEnabled = true;
-            quadVertexDecl = new VertexDeclaration(Program.game.GraphicsDevice, VertexPositionNormalTexture.VertexElements);
 
             ticker = new Source.Menu.Ticker();
             ticker.LoadContent();
@@ -699,17 +698,14 @@ namespace RhythmDestruction_Windows.Source.Menu
             sb.End();
             quadEffect.Texture = texture;
             quadEffect.World = mat;
-            Program.game.GraphicsDevice.VertexDeclaration = quadVertexDecl;
-            quadEffect.Begin();
+            Program.game.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
             foreach (EffectPass pass in quadEffect.CurrentTechnique.Passes)
             {
-                pass.Begin();
+                pass.Apply();
                 // Four vertices and two triangles form the quad.
                 Program.game.GraphicsDevice.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, quad.Vertices, 0, 4, quad.Indexes, 0, 2);
-                pass.End();
             }
-            quadEffect.End();
-            sb.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None, Program.game.Res.Scale);
+            sb.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
         }
 
         public void PlayRibbon()

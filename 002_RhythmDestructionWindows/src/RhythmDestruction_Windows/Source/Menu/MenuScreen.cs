@@ -35,7 +35,7 @@ namespace RhythmDestruction_Windows.Source.Menu
         {
             // The menu items are rendered off-screen at a fixed 1280x720, independent of the back
             // buffer size.
-            rTarg = new RenderTarget2D(Program.game.GraphicsDevice, 1280, 720, 0, SurfaceFormat.Color);
+            rTarg = new RenderTarget2D(Program.game.GraphicsDevice, 1280, 720, true, SurfaceFormat.Color, DepthFormat.None);
             spriteIdx = bgIndex;
             menuItems = new List<MenuItem>();
             curSelection = 0;
@@ -165,7 +165,7 @@ namespace RhythmDestruction_Windows.Source.Menu
         {
             // The caller is expected to have begun the sprite batch, since this method ends it and
             // begins a new one.
-            Program.game.GraphicsDevice.SetRenderTarget(0, rTarg);
+            Program.game.GraphicsDevice.SetRenderTarget(rTarg);
             // Clearing to alpha 0 keeps the space around the items transparent when the captured
             // texture is composited later.
             Program.game.GraphicsDevice.Clear(new Color(Color.Black, 0));
@@ -182,17 +182,17 @@ namespace RhythmDestruction_Windows.Source.Menu
             Program.game.SpriteBatch.End();
             // Under XNA 3.x the target's texture can only be read once it is no longer the active
             // render target, so this reset must come before GetTexture.
-            Program.game.GraphicsDevice.SetRenderTarget(0, null);
+            Program.game.GraphicsDevice.SetRenderTarget(Program.game.bloom.FrameTarget);
 
             if (rTarg != null)
             {
-                menuItemsTextureTarget = rTarg.GetTexture();
+                menuItemsTextureTarget = rTarg;
             }
 
             // A new batch is begun here because the caller's batch was ended above. It uses the
             // resolution scale, so the background drawn after this lands on the back buffer, not
             // the off-screen target.
-            Program.game.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Program.game.Res.Scale);
+            Program.game.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
 
             //now draw the background
             Sprite s = MediaManager.Instance.ContentList[spriteIdx].spriteContainer;

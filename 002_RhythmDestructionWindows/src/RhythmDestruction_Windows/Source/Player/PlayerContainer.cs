@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
-using RhythmDestruction_Windows.Source.Engine.Graphics3D;
 using RhythmDestruction_Windows.Source.Engine;
-using RhythmDestruction_Windows.Source.Engine.Graphics;
-using RhythmDestruction_Windows.Source.Engine.Graphics3D.Meshes;
 
 using Microsoft.Xna.Framework;
 using RhythmDestruction_Windows.Source.Helper;
-using RhythmDestruction_Windows.Source.Helper.Input;
+using static RhythmDestruction_Windows.Source.Helper.Input;
 using DPSF.ParticleSystems;
 using RhythmDestruction_Windows.Source.Graphics;
 using DPSF;
@@ -535,7 +532,7 @@ namespace RhythmDestruction_Windows.Source.Player
             }
             if (speedBurstAlpha > 0)
             {
-                Program.game.SpriteBatch.Begin(SpriteBlendMode.Additive);
+                Program.game.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                 MediaManager.Instance.ContentList[speedBurstGlow].spriteContainer.Draw(Program.game.SpriteBatch, Engine3D.Instance.Point3DToScreen2D(shipWorldPos) + new Vector2(1,30), new Color(Color.White, speedBurstAlpha), 0, new Vector2(55,55), 1.5f);
                 Program.game.SpriteBatch.End();
             }

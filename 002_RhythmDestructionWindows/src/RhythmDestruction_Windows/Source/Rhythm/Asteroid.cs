@@ -1,8 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using RhythmDestruction_Windows.Source.Input;
-using RhythmDestruction_Windows.Source.Particles;
-using RhythmDestruction_Windows.Source.Player_Related;
 using RhythmDestruction_Windows.Source.Rhythm;
 
 namespace RhythmDestruction_Windows.Source.Rhythm

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using RhythmDestruction_Windows.Source.Map;
-using RhythmDestruction_Windows.Source.Graphics.Particles;
 using Microsoft.Xna.Framework.Graphics;
 using RhythmDestruction_Windows.Source.Graphics;
 using RhythmDestruction_Windows.Source.Helper;
@@ -457,7 +456,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
 
                 // draw on additive
                 Program.game.SpriteBatch.End();
-                Program.game.SpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None);
+                Program.game.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                 MediaManager.Instance.ContentList[BulletManager.chargeCircle].spriteContainer.Draw(Program.game.SpriteBatch,
                    labelPos,
                    new Color(Color.White, beamChargeAlpha),
@@ -466,7 +465,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
                    1.1f + ((float)Math.Sin(RhythmEngine.Instance.getMSecIn() * 0.01f) * 0.1f));
 
                 Program.game.SpriteBatch.End();
-                Program.game.SpriteBatch.Begin();
+                Program.game.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             }
         }
     }
@@ -581,7 +580,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
         {
             // set it to additive
             Program.game.SpriteBatch.End();
-            Program.game.SpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.BackToFront, SaveStateMode.SaveState);
+            Program.game.SpriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.Additive);
 
             for (int i = 0; i < numToDraw; i++)
             {
@@ -599,7 +598,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
             }
 
             Program.game.SpriteBatch.End();
-            Program.game.SpriteBatch.Begin();
+            Program.game.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
         }
     }
 }

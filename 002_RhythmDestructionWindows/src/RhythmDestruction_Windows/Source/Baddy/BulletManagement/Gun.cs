@@ -1,4 +1,3 @@
-using RhythmDestruction_Windows.Source.Baddy.BulletManagement.Enhancement;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Helper;
 using RhythmDestruction_Windows.Source.Rhythm;

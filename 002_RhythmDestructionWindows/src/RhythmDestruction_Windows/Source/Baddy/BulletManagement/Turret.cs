@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using RhythmDestruction_Windows.Source.Map;
 using RhythmDestruction_Windows.Source.Graphics;
 using RhythmDestruction_Windows.Source.Engine;
-using RhythmDestruction_Windows.Source.Campaign;
 
 namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
 {
@@ -133,7 +132,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
            
              
             // Color channels are floats from 0 to 1, and the default of 1, 1, 1 gives white.
-            Microsoft.Xna.Framework.Graphics.Color setColor = new Microsoft.Xna.Framework.Graphics.Color(colorR, colorG, colorB);
+            Microsoft.Xna.Framework.Color setColor = new Microsoft.Xna.Framework.Color(colorR, colorG, colorB);
 
             Gun newGun;
 
@@ -208,7 +207,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
                     // The marker is projected from ground level, not from the turret's height.
                     warningPosition.Y = 0;
                     sprite.Draw(Program.game.SpriteBatch,Engine.Engine3D.Instance.Point3DToScreen2D(warningPosition),new
-                            Microsoft.Xna.Framework.Graphics.Color(Microsoft.Xna.Framework.Graphics.Color.White,warningAlpha),warningRot,
+                            Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.White,warningAlpha),warningRot,
                             new Vector2(32,32), warningScale);
                 }
         
