@@ -3,8 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using RhythmDestruction_Windows.Source.Graphics;
 using RhythmDestruction_Windows.Source.Engine;
-using RhythmDestruction_Windows.Source.Input;
-using RhythmDestruction_Windows.Source.IO;
+using RhythmDestruction_Windows.Source.Graphics;
 
 namespace RhythmDestruction_Windows.Source.Menu
 {
