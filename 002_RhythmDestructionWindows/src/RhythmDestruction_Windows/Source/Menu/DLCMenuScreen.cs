@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using RhythmDestruction_Windows.Source.Graphics;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Graphics;
 
