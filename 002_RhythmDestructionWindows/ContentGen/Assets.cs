@@ -8,7 +8,7 @@ namespace ContentGen
     /// <summary>
     /// Writes a blank placeholder .xnb for every asset in SOURCE/assets.txt, at OUTPUT/name.xnb ('\' read as '/'; case kept).
     /// One asset a line, '#' starts a comment:
-    ///   texture NAME [WxH]                                  transparent Color texture (default 4x4)
+    ///   texture NAME [WxH [bands=r,g,b;r,g,b...]]           transparent Color texture (default 4x4), or opaque colour bands
     ///   model NAME [MESH[:x,y,z,r] ...]                      one mesh per MESH name (default one mesh col0_0, radius 1)
     ///   effect NAME [vertex] [technique=T ...] [pass=P ...] [sampler=P] [param=NAME:TYPE[[N]] ...]
     ///     TYPE: float, float2, float3, float4, float4x4, int, bool, texture, or a struct {member:TYPE,...}
@@ -35,13 +35,17 @@ namespace ContentGen
                 {
                     case "texture":
                         int width = 4, height = 4;
+                        var bands = new List<byte[]>();
                         if (words.Length > 2)
                         {
                             string[] size = words[2].Split('x');
                             width = int.Parse(size[0]);
                             height = int.Parse(size[1]);
                         }
-                        Xnb.WriteTexture(path, width, height);
+                        if (words.Length > 3 && words[3].StartsWith("bands="))
+                            foreach (string band in words[3].Substring(6).Split(';'))
+                                bands.Add(Array.ConvertAll(band.Split(','), byte.Parse));
+                        Xnb.WriteTexture(path, width, height, bands);
                         break;
                     case "model":
                         Xnb.WriteModel(path, ParseMeshes(words));

@@ -50,9 +50,18 @@ namespace ContentGen
             }
         }
 
-        /// <summary>A transparent Color texture of one mip level.</summary>
-        public static void WriteTexture(string path, int width, int height)
+        /// <summary>A Color texture of one mip level: transparent, or opaque horizontal bands of equal height, top first.</summary>
+        public static void WriteTexture(string path, int width, int height, IList<byte[]> bands)
         {
+            byte[] pixels = new byte[width * height * 4];
+            for (int i = 0; bands.Count > 0 && i < width * height; i++)
+            {
+                byte[] band = bands[Math.Min(i / width * bands.Count / height, bands.Count - 1)];
+                pixels[4 * i] = band[0];
+                pixels[4 * i + 1] = band[1];
+                pixels[4 * i + 2] = band[2];
+                pixels[4 * i + 3] = 255;
+            }
             Write(path, new[] { "Microsoft.Xna.Framework.Content.Texture2DReader" + Graphics }, 0, w =>
             {
                 w.Write7BitEncodedInt(1);
@@ -60,8 +69,8 @@ namespace ContentGen
                 w.Write(width);
                 w.Write(height);
                 w.Write(1);
-                w.Write(width * height * 4);
-                w.Write(new byte[width * height * 4]);
+                w.Write(pixels.Length);
+                w.Write(pixels);
             });
         }
 
