@@ -124,6 +124,7 @@ namespace RhythmDestruction_Windows.Source.Engine
         private const string QUALITY_STRING = "quality";
         private const string BRIGHTNESS_STRING = "brightness";
         private const string SKINS_STRING = "skins";
+        private const string WEB_SERVER = "webServer";
         public bool AUTOLOGIN = false;
         public string DEFAULTLOGIN = "";
         public string DEFAULTPW = "";
@@ -1988,6 +1989,7 @@ namespace RhythmDestruction_Windows.Source.Engine
             stream.WriteLine(PENDING_TUTORIAL + "=" + (ChallengeScreen.pendingTutorialViewed ? "0" : "1"));
             stream.WriteLine(CREATE_TUTORIAL + "=" + (ChallengeScreen.createTutorialViewed ? "0" : "1"));
             stream.WriteLine(COMPLETED_TUTORIAL + "=" + (ChallengeScreen.completedTutorialViewed ? "0" : "1"));
+            stream.WriteLine(WEB_SERVER + "=" + Game1.WEBSERVER);
 
             // Done
             stream.Close();
@@ -2066,6 +2068,7 @@ namespace RhythmDestruction_Windows.Source.Engine
                 stream.WriteLine(PENDING_TUTORIAL + "=1");
                 stream.WriteLine(CREATE_TUTORIAL + "=1");
                 stream.WriteLine(COMPLETED_TUTORIAL + "=1");
+                stream.WriteLine(WEB_SERVER + "=" + Game1.WEBSERVER);
 
                 // Done
                 stream.Close();
@@ -2090,6 +2093,7 @@ namespace RhythmDestruction_Windows.Source.Engine
 
             string temChallengeType = GetOptionFromConfigFile(configFileString, CHALLENGE_TYPE);
             string tempSearchRadius = GetOptionFromConfigFile(configFileString, SEARCH_RADIUS);
+            Game1.WEBSERVER = GetOptionFromConfigFile(configFileString, WEB_SERVER);
 
             string tempShowTutorial = GetOptionFromConfigFile(configFileString, SHOW_TUTORIAL);
             Game1.SHOW_TUTORIAL = int.Parse(tempShowTutorial);

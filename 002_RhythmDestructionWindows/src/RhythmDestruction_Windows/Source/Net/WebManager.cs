@@ -34,7 +34,7 @@ namespace RhythmDestruction_Windows.Source.Net
 
         public bool IsConnected()
         {
-            Uri uriWebServer = new Uri("http://www.game-site.example");
+            Uri uriWebServer = new Uri(new Uri(Game1.WEBSERVER), "/");
 
             WebRequest requestWebServer = WebRequest.Create(uriWebServer);
 
