@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using Microsoft.Xna.Framework;
+using RhythmDestruction_Windows;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One Game1 for the whole test run, made as Program.Main makes it and driven a frame at a time
+    /// (MonoGame allows one game per process). Runs under a display: xvfb-run where there is none.
+    /// </summary>
+    public class GameFixture : IDisposable
+    {
+        public Game1 Game { get; private set; }
+
+        public GameFixture()
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Program.game = Game = new Game1();
+            Game.RunOneFrame();
+        }
+
+        /// <summary>Runs n frames of the game loop.</summary>
+        public void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+                Game.RunOneFrame();
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
