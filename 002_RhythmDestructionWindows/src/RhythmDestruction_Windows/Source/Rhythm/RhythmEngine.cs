@@ -700,6 +700,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
             SoundEngine.Instance.StopSound(m_SongNotes.FileName);
             m_iMilliSecondsAtStart = -1; m_iMilliSecondsSinceStart = -1;
+            exitSequenceTimer = -1;
 
             //reset playing area
             Engine3D.Instance.GetCamera().Target = new Vector3(0, 0, 0);
