@@ -956,7 +956,9 @@ namespace RhythmDestruction_Windows.Source.Engine
             GameEngine.Instance.DrawInGamePlayers(game.SpriteBatch);
             Engine3D.Instance.Draw(gameTime);
             PowerupManager.Instance.Draw2D();
+            game.SpriteBatch.End();
             PowerupManager.Instance.Draw();
+            game.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
             RhythmEngine.Instance.Draw();
             BulletManager.Instance.Draw(game.SpriteBatch);
             game.SpriteBatch.End();
@@ -1017,7 +1019,9 @@ namespace RhythmDestruction_Windows.Source.Engine
             GameEngine.Instance.DrawInGamePlayers(game.SpriteBatch);
             Engine3D.Instance.Draw(gameTime);
             PowerupManager.Instance.Draw2D();
+            game.SpriteBatch.End();
             PowerupManager.Instance.Draw();
+            game.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive, transformMatrix: Program.game.Res.Scale);
             RhythmEngine.Instance.Draw();
             game.SpriteBatch.End();
 

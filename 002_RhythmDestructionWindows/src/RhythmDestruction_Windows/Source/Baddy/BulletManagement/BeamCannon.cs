@@ -401,7 +401,9 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
                         firePS.Emitter.PositionData.Position = Vector3.Transform(Vector3.Zero, Matrix.CreateTranslation(-0.8f, 0,0) * Matrix.CreateRotationY(-curAngleRad + angleOffset)) + matrix.Translation; // move back to edge of circle
                         firePS.Update((float)GameEngine.gameTime.ElapsedGameTime.TotalSeconds);
                         firePS.SetWorldViewProjectionMatrices(Matrix.Identity, Engine3D.Instance.GetCamera().ViewMatrix, Engine3D.Instance.Projection);
+                        Program.game.SpriteBatch.End();
                         firePS.Draw();
+                        Program.game.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                         break;
                     case BeamType.Beam:
                         beamPS.Update();

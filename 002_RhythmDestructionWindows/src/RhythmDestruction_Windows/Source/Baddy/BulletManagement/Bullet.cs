@@ -471,7 +471,9 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
 
                 //Draw world
                 bulletParticles.SetWorldViewProjectionMatrices(world, Engine3D.Instance.GetCamera().ViewMatrix, Engine3D.Instance.Projection);
+                sb.End();
                 bulletParticles.Draw();
+                sb.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, transformMatrix: Program.game.Res.Scale);
 
             }
             else
