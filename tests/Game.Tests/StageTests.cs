@@ -1,0 +1,290 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Xna.Framework.Input;
+using RhythmDestruction_Windows;
+using RhythmDestruction_Windows.Source.Audio;
+using RhythmDestruction_Windows.Source.Baddy;
+using RhythmDestruction_Windows.Source.Engine;
+using RhythmDestruction_Windows.Source.Graphics;
+using RhythmDestruction_Windows.Source.Menu;
+using RhythmDestruction_Windows.Source.Rhythm;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Offline play from level select to results, driven by the game's keys and menus. The song
+    /// clock is the song stream's position, so a stage is moved on by moving that position.
+    /// </summary>
+    [Collection("Game")]
+    public class StageTests
+    {
+        private readonly GameFixture fixture;
+
+        public StageTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        // The game's internal classes and MonoGame's frame loop are reached by reflection.
+        static object Instance(string type) { return typeof(Game1).Assembly.GetType("RhythmDestruction_Windows.Source." + type).GetProperty("Instance").GetValue(null); }
+        static object Static(string type, string field) { return typeof(Game1).Assembly.GetType("RhythmDestruction_Windows.Source." + type).GetField(field, All).GetValue(null); }
+        static object Field(object o, string field) { return o.GetType().GetField(field, All).GetValue(o); }
+        static object Call(object o, string method, params object[] args) { return o.GetType().GetMethod(method, All, Array.ConvertAll(args, a => a.GetType())).Invoke(o, args); }
+
+        // SdlGamePlatform's loop runs the graphics work queued by other threads (the stage loader)
+        // after each frame and keeps the held keys; RunOneFrame does neither.
+        static readonly MethodInfo runQueued = typeof(Keyboard).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", All);
+        static List<Keys> HeldKeys { get { return (List<Keys>)typeof(Keyboard).GetField("_keys", All).GetValue(null); } }
+
+        void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                fixture.Frames(1);
+                runQueued.Invoke(null, null);
+            }
+        }
+
+        void Press(Keys key)
+        {
+            HeldKeys.Add(key);
+            Frames(1);
+            HeldKeys.Remove(key);
+            Frames(1);
+        }
+
+        /// <summary>Holds a key for ms of real time.</summary>
+        void Hold(Keys key, int ms)
+        {
+            HeldKeys.Add(key);
+            for (int end = Environment.TickCount + ms; Environment.TickCount < end && InGame; )
+                Frames(1);
+            HeldKeys.Remove(key);
+            Frames(1);
+        }
+
+        static bool InGame { get { return GameEngine.Instance.currentGameState == GameEngine.GameState.IN_GAME; } }
+        static double SongMs { get { return RhythmEngine.Instance.getMSecIn(); } }
+
+        /// <summary>Moves the song, and with it the stage, on to ms.</summary>
+        void SkipTo(double ms)
+        {
+            string song = RhythmEngine.Instance.SongNotes.FileName;
+            foreach (object container in (IEnumerable)Field(SoundEngine.Instance, "mSoundList"))
+                foreach (SoundFile file in (List<SoundFile>)Field(container, "soundFiles"))
+                    if (file.FileName == song)
+                        SoundEngine.Instance.SetSoundOffset(song, (ms - SongMs) * file.WaveFormat.AverageBytesPerSecond / 1000);
+            Frames(2);
+        }
+
+        /// <summary>Play offline, then Play on the main menu.</summary>
+        void ToLevelSelect()
+        {
+            Frames(1);
+            Game1.SHOW_CALIBRATION = 0;
+            Game1.SHOW_TUTORIAL = 0;
+            Call(Instance("Menu.ProfileManager"), "SetOnlineMode", false);
+            MenuManager.Instance.GoToScreenId(0);
+            Frames(1);
+            MenuManager.Instance.GoToScreenId(MenuManager.LEVEL_SELECT_ID);
+            Frames(1);
+        }
+
+        static object LevelManager { get { return Instance("Menu.LevelManager"); } }
+        static int SelectedTier { get { return (int)Static("Menu.LevelSelectScreen", "currentLevelTier"); } }
+        static string SelectedLevel
+        {
+            get { return (string)Field(Call(LevelManager, "GetLevel", Static("Menu.LevelSelectScreen", "currentLevelSelected"), SelectedTier), "fileName"); }
+        }
+
+        // A scroll animates over the next frames, and level select refuses another until it ends.
+        void Scroll(Keys key)
+        {
+            Press(key);
+            Frames(16);
+        }
+
+        /// <summary>Level select, the stage picked, Enter: the loading screen loads it.</summary>
+        void LoadStage(string fileName)
+        {
+            ToLevelSelect();
+            while (SelectedTier != 1 || (int)Static("Menu.LevelSelectScreen", "currentLevelSelected") != 0)
+                Scroll(Keys.W);
+            while (SelectedLevel != fileName)
+                Scroll(Keys.S);
+            Press(Keys.Enter);
+            Assert.Equal(9, MenuManager.Instance.CurrentScreenIdx);
+            FieldInfo done = typeof(Game1).Assembly.GetType("RhythmDestruction_Windows.Source.Menu.LoadingScreen").GetField("LOADING_DONE");
+            for (int end = Environment.TickCount + 60000; !(bool)done.GetValue(null) && Environment.TickCount < end; )
+            {
+                runQueued.Invoke(null, null);
+                Thread.Sleep(1);
+            }
+            Frames(1);
+        }
+
+        void StartStage(string fileName)
+        {
+            LoadStage(fileName);
+            Press(Keys.Enter);
+            Assert.True(InGame);
+        }
+
+        [Fact]
+        public void LevelSelectListsTheLevelsByTier()
+        {
+            ToLevelSelect();
+            Assert.Equal(MenuManager.LEVEL_SELECT_ID, MenuManager.Instance.CurrentScreenIdx);
+            Assert.Equal("Tutorial", Field(Field(LevelManager, "tutorial"), "fileName"));
+            Assert.Equal(2, Call(LevelManager, "GetNumTiers"));
+
+            while (SelectedTier != 1 || (int)Static("Menu.LevelSelectScreen", "currentLevelSelected") != 0)
+                Scroll(Keys.W);
+            var listed = new List<string>();
+            string last = null;
+            while (SelectedLevel != last)
+            {
+                last = SelectedLevel;
+                listed.Add(SelectedTier + ":" + last);
+                Scroll(Keys.S);
+            }
+            Assert.Equal(new[] { "1:LandOfTheLost", "1:Who", "1:YouBringTheRain", "2:MachineRhythm" }, listed);
+
+            // Up from the first stage of tier 2 goes to the last of tier 1.
+            Scroll(Keys.W);
+            Assert.Equal("1:YouBringTheRain", SelectedTier + ":" + SelectedLevel);
+        }
+
+        [Fact]
+        public void LoadingAStageParsesItsMapAndNotes()
+        {
+            LoadStage("LandOfTheLost");
+            Assert.Equal(GameEngine.GameState.LOADING_LEVEL, GameEngine.Instance.currentGameState);
+            object level = Field(LevelManager, "loadedLevel");
+            Assert.Equal("LandOfTheLost", Field(level, "fileName"));
+            Assert.Equal(int.Parse((string)Field(level, "levelNumNotes")), RhythmEngine.Instance.SongNotes.GetNotesCount());
+            // The map's scroll speed drops to 0 where its boss section begins.
+            Assert.Contains(RhythmEngine.Instance.scrollSpeedChanges, s => s.speed == 0 && s.msIn > 0);
+            Assert.NotNull(((BossManager)Call(Instance("Map.MapManager"), "GetCurrentBoss")).bossRef);
+
+            Press(Keys.Enter);
+            Assert.True(InGame);
+            Hold(Keys.Escape, 2600);
+        }
+
+        [Fact]
+        public void AStageRunsToTheResultsScreenWithItsNotesGraded()
+        {
+            StartStage("LandOfTheLost");
+            SongNotes notes = RhythmEngine.Instance.SongNotes;
+            Note first = notes.getNotes(0);
+            Keys key = first.ButtonID == GameEngine.A_Button ? Keys.Down : first.ButtonID == GameEngine.B_Button ? Keys.Right :
+                first.ButtonID == GameEngine.X_Button ? Keys.Left : Keys.Up;
+            while (SongMs < first.MSIntoSong - 60)
+                Frames(1);
+            Press(key);
+
+            // The grade follows from how far off the note's time the press came.
+            double off = Math.Abs(first.MSecOff);
+            Assert.True(off <= 200, "pressed " + off + " ms off");
+            Assert.Equal(off <= 35 ? 1 : off <= 120 ? 2 : 3, first.getGrade());
+
+            int buttons = 0;
+            for (int i = 0; i < notes.GetNotesCount(); i++)
+                buttons += notes.getNotes(i).SecondButtonId != -1 ? 2 : 1;
+            SkipTo((int)Field(Field(LevelManager, "loadedLevel"), "length") * 1000 + 600);
+            for (int i = 0; i < 400 && InGame; i++)
+                Frames(1);
+            Assert.Equal(4, MenuManager.Instance.CurrentScreenIdx);
+
+            object results = MenuManager.Instance.GetResultsScreen();
+            Assert.Equal(1, (int)Field(results, "numFantastic") + (int)Field(results, "numExcellent") + (int)Field(results, "numDecent"));
+            Assert.Equal(buttons - 1, Field(results, "numMiss"));
+
+            // Play Again, Level Select, Main Menu: Level Select is chosen first.
+            Frames(5);
+            Press(Keys.Right);
+            Press(Keys.Enter);
+            Assert.Equal(0, MenuManager.Instance.CurrentScreenIdx);
+            Assert.Equal(GameEngine.GameState.MENU, GameEngine.Instance.currentGameState);
+        }
+
+        [Theory]
+        [InlineData("LandOfTheLost", "lotlBoss")]
+        [InlineData("Who", "whoBoss")]
+        [InlineData("YouBringTheRain", "ybtrBoss")]
+        [InlineData("MachineRhythm", "machineBoss")]
+        public void ABossSectionStartsTheLevelsBoss(string level, string bossModel)
+        {
+            StartStage(level);
+            BossManager boss = (BossManager)Call(Instance("Map.MapManager"), "GetCurrentBoss");
+            Assert.False(boss.active);
+            Assert.Equal("Meshes\\Models\\" + bossModel, MediaManager.Instance.ModelList[boss.bossRef.modelIndex].fileName);
+
+            double bossStart = RhythmEngine.Instance.scrollSpeedChanges.Find(s => s.speed == 0 && s.msIn > 0).msIn;
+            SkipTo(bossStart - 2500);
+            for (int i = 0; i < 100 && !boss.active; i++)
+                Frames(1);
+            Assert.True(boss.active);
+            Assert.True(RhythmEngine.Instance.bossActive);
+
+            SkipTo(bossStart + 1000);
+            Frames(30);
+            Assert.True(InGame);
+            Hold(Keys.Escape, 2600);
+        }
+
+        [Fact]
+        public void HoldingEscapeQuitsAStage()
+        {
+            StartStage("Who");
+            Hold(Keys.Escape, 1000);
+            Assert.True(InGame);
+
+            Hold(Keys.Escape, 4000);
+            Assert.False(InGame);
+            Assert.Equal(MenuManager.LEVEL_SELECT_ID, MenuManager.Instance.CurrentScreenIdx);
+        }
+
+        [Fact]
+        public void TheTutorialStageStartsTheTutorial()
+        {
+            ToLevelSelect();
+            // The first main menu visit offers the tutorial: Enter, then Keyboard.
+            Game1.SHOW_TUTORIAL = 1;
+            MenuManager.Instance.GoToScreenId(0);
+            Frames(1);
+            Press(Keys.Enter);
+            Assert.NotNull(MenuManager.Instance.GetPopup());
+            Press(Keys.Enter);
+
+            Assert.True(InGame);
+            Assert.Equal("Tutorial", RhythmEngine.Instance.SongNotes.FileName);
+            Tutorial tutorial = RhythmEngine.Instance.tutorial;
+            Assert.Equal(Tutorial.Step.MOVE, tutorial.currentStep);
+            Hold(Keys.A, 200);
+            Assert.Equal(Tutorial.Step.BOOST, tutorial.currentStep);
+
+            // Escape does not leave the tutorial; its end leads to the main menu.
+            Hold(Keys.Escape, 2600);
+            Assert.True(InGame);
+            SkipTo((int)Field(Field(LevelManager, "tutorial"), "length") * 1000 + 600);
+            for (int i = 0; i < 400 && InGame; i++)
+                Frames(1);
+            Assert.Null(RhythmEngine.Instance.tutorial);
+            Assert.Equal(0, MenuManager.Instance.CurrentScreenIdx);
+
+            // The stage played next runs.
+            StartStage("Who");
+            Frames(10);
+            Assert.True(InGame);
+            Hold(Keys.Escape, 2600);
+        }
+    }
+}
