@@ -120,6 +120,11 @@ namespace Game.Tests
                 Scroll(Keys.S);
             Press(Keys.Enter);
             Assert.Equal(9, MenuManager.Instance.CurrentScreenIdx);
+            WaitForLoading();
+        }
+
+        void WaitForLoading()
+        {
             FieldInfo done = typeof(Game1).Assembly.GetType("RhythmDestruction_Windows.Source.Menu.LoadingScreen").GetField("LOADING_DONE");
             for (int end = Environment.TickCount + 60000; !(bool)done.GetValue(null) && Environment.TickCount < end; )
             {
@@ -127,6 +132,14 @@ namespace Game.Tests
                 Thread.Sleep(1);
             }
             Frames(1);
+        }
+
+        static int CountButtons(SongNotes notes)
+        {
+            int buttons = 0;
+            for (int i = 0; i < notes.GetNotesCount(); i++)
+                buttons += notes.getNotes(i).SecondButtonId != -1 ? 2 : 1;
+            return buttons;
         }
 
         void StartStage(string fileName)
@@ -195,9 +208,7 @@ namespace Game.Tests
             Assert.True(off <= 200, "pressed " + off + " ms off");
             Assert.Equal(off <= 35 ? 1 : off <= 120 ? 2 : 3, first.getGrade());
 
-            int buttons = 0;
-            for (int i = 0; i < notes.GetNotesCount(); i++)
-                buttons += notes.getNotes(i).SecondButtonId != -1 ? 2 : 1;
+            int buttons = CountButtons(notes);
             SkipTo((int)Field(Field(LevelManager, "loadedLevel"), "length") * 1000 + 600);
             for (int i = 0; i < 400 && InGame; i++)
                 Frames(1);
@@ -207,12 +218,17 @@ namespace Game.Tests
             Assert.Equal(1, (int)Field(results, "numFantastic") + (int)Field(results, "numExcellent") + (int)Field(results, "numDecent"));
             Assert.Equal(buttons - 1, Field(results, "numMiss"));
 
-            // Play Again, Level Select, Main Menu: Level Select is chosen first.
+            // Play Again, Level Select, Main Menu: Level Select is chosen first. Play Again loads
+            // the stage anew.
             Frames(5);
-            Press(Keys.Right);
+            Press(Keys.Left);
             Press(Keys.Enter);
-            Assert.Equal(0, MenuManager.Instance.CurrentScreenIdx);
-            Assert.Equal(GameEngine.GameState.MENU, GameEngine.Instance.currentGameState);
+            Assert.Equal(9, MenuManager.Instance.CurrentScreenIdx);
+            WaitForLoading();
+            Press(Keys.Enter);
+            Assert.True(InGame);
+            Assert.Equal(buttons, CountButtons(notes));
+            Hold(Keys.Escape, 2600);
         }
 
         [Theory]
