@@ -17,9 +17,15 @@ namespace Game.Tests
             ProfileManager.Instance.SetOnlineMode(true);
         }
 
+        /// <summary>
+        /// Pings twice: a ping that finds a side job pending (level data, ticker news, ...) does only that, and all
+        /// of them in one go.
+        /// </summary>
         public static void Ping()
         {
-            typeof(Game1).GetMethod("PingServer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.game, null);
+            MethodInfo ping = typeof(Game1).GetMethod("PingServer", BindingFlags.NonPublic | BindingFlags.Instance);
+            ping.Invoke(Program.game, null);
+            ping.Invoke(Program.game, null);
         }
 
         /// <summary>Posts one misc.php call as the signed-in player, the way the game's callers compose it.</summary>
