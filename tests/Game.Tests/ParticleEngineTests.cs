@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Reflection;
+using DPSF;
 using Microsoft.Xna.Framework;
+using RhythmDestruction_Windows;
 using RhythmDestruction_Windows.Source.Engine;
 using Xunit;
 
@@ -90,6 +92,36 @@ namespace Game.Tests
             Run(9f);
             foreach (string list in lists)
                 Assert.Empty(Systems(list));
+        }
+    
+        /// <summary>
+        /// The systems that bullets, rocket walls, powerups and beam cannons own, set up as those callers set them up
+        /// (the internal classes are made by name): each emits continuously from its AutoInitialize on, at the rate
+        /// its caller gives or, where the caller gives none, at its own.
+        /// </summary>
+        [Theory]
+        [InlineData("BulletPS", 200f)]          // Bullet.AddParticles on ULTRA
+        [InlineData("RocketTrailPS", 350f)]     // Wall, rocket
+        [InlineData("PowerupCorePS", 0f)]       // TokenPowerup, PointsPowerup: no rate
+        [InlineData("PowerupSparklePS", 0f)]
+        [InlineData("ChargeParticleSystem", 0f)] // BeamCannon switches emission on, no rate
+        public void OwnedSystemsEmitAtARate(string name, float rate)
+        {
+            Type type = typeof(Program).Assembly.GetType("DPSF.ParticleSystems." + name);
+            DefaultPointSpriteParticleSystem system = (DefaultPointSpriteParticleSystem)Activator.CreateInstance(type, Program.game);
+            system.AutoInitialize(Program.game.GraphicsDevice, GameEngine.Instance.getContentManager(), Program.game.SpriteBatch);
+            if (rate > 0)
+                system.Emitter.ParticlesPerSecond = rate;
+            system.Emitter.EmitParticlesAutomatically |= name == "ChargeParticleSystem";
+            system.Emitter.PositionData.Position = Far;
+
+            system.Update(1 / 30f);
+            int first = system.NumberOfActiveParticles;
+            for (int i = 0; i < 90; i++)
+                system.Update(1 / 30f);
+            // Three seconds on: still emitting, and more than one frame's worth alive.
+            Assert.True(system.NumberOfActiveParticles > Math.Max(first, 1), name + ": " + first + " then " + system.NumberOfActiveParticles);
+            system.Destroy();
         }
     }
 }
