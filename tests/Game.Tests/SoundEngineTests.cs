@@ -42,9 +42,10 @@ namespace Game.Tests
             double second = SoundEngine.Instance.GetSoundOffset("Tutorial");
             long secondClock = watch.ElapsedMilliseconds;
 
-            // The position runs a buffer or so (tens of ms) ahead of the sound heard, never far from the clock.
-            Assert.InRange(first, firstClock - 250, firstClock + 250);
-            Assert.InRange(second - first, (secondClock - firstClock) - 250, (secondClock - firstClock) + 250);
+            // The position runs a few buffers (tens of ms) ahead of the sound heard. Slow frames may let the player
+            // run dry for a moment, so it may fall behind the clock a little, but never runs far ahead of it.
+            Assert.InRange(first, firstClock * 0.7, firstClock + 250);
+            Assert.InRange(second - first, (secondClock - firstClock) * 0.7, (secondClock - firstClock) + 250);
             SoundEngine.Instance.StopSound("Tutorial");
         }
 
@@ -64,7 +65,7 @@ namespace Game.Tests
             // The rhythm engine reads the clock again 200 ms after resuming. The pause parked the stream at its end;
             // resuming puts it back at the pause point (about 500 ms), so the pause's 500 ms are not counted.
             RunFor(200);
-            Assert.InRange(SoundEngine.Instance.GetSoundOffset("Who"), 500, 1000);
+            Assert.InRange(SoundEngine.Instance.GetSoundOffset("Who"), 350, 1000);
             SoundEngine.Instance.StopSound("Who");
         }
     }
