@@ -17,8 +17,11 @@ namespace Game.Tests
     [Collection("Game")]
     public class InputTests : IDisposable
     {
-        private static readonly List<Keys> heldKeys =
-            (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        // The key list belongs to the platform that the fixture's game made.
+        private static List<Keys> HeldKeys
+        {
+            get { return (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+        }
 
         public InputTests(GameFixture fixture)
         {
@@ -28,14 +31,14 @@ namespace Game.Tests
         public void Dispose()
         {
             Step();
-            Input.Update();
+            Step();
         }
 
         /// <summary>One frame with exactly these keys held.</summary>
         private static void Step(params Keys[] keys)
         {
-            heldKeys.Clear();
-            heldKeys.AddRange(keys);
+            HeldKeys.Clear();
+            HeldKeys.AddRange(keys);
             Input.Update();
         }
 
