@@ -1,0 +1,214 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using RhythmDestruction_Windows;
+using RhythmDestruction_Windows.Source.Engine;
+using RhythmDestruction_Windows.Source.Menu;
+using RhythmDestruction_Windows.Source.Net;
+using RhythmDestruction_Windows.Source.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Every online job through the game's own calls, against the server stand-in (accounts alice, bob, carol).
+    /// </summary>
+    [Collection("Game")]
+    public class OnlineTests : IClassFixture<ServerFixture>
+    {
+        private readonly GameFixture fixture;
+
+        public OnlineTests(GameFixture fixture, ServerFixture server)
+        {
+            this.fixture = fixture;
+            Game1.WEBSERVER = server.BaseUrl;
+        }
+
+        /// <summary>What the login thread does on "pass" (IntroScreen.LoginToAccount).</summary>
+        private static void SignIn(string name)
+        {
+            Assert.Equal("pass", WebManager.Instance.LogIn(name, name + "pass"));
+            ProfileManager.Instance.SetOnlineProfile(name, name + "pass", false);
+            ProfileManager.Instance.SetOnlineMode(true);
+        }
+
+        /// <summary>One run of the game's ping thread, started by the game's Update as FORCE_PING asks.</summary>
+        private void Ping()
+        {
+            FieldInfo thread = typeof(Game1).GetField("serverPingThread", BindingFlags.NonPublic | BindingFlags.Instance);
+            ((Thread)thread.GetValue(fixture.Game))?.Join();
+            Game1.FORCE_PING = true;
+            for (int i = 0; i < 100 && Game1.FORCE_PING; i++)
+                fixture.Frames(1);
+            ((Thread)thread.GetValue(fixture.Game))?.Join();
+        }
+
+        [Fact]
+        public void SignInPassesAndAWrongPasswordIsRefused()
+        {
+            Assert.Equal("pass", WebManager.Instance.LogIn("alice", "alicepass"));
+            Assert.Equal("badpass", WebManager.Instance.LogIn("alice", "bobpass"));
+            Assert.Equal("badpass", WebManager.Instance.LogIn("nobody", "alicepass"));
+        }
+
+        [Fact]
+        public void StatsAfterSignIn()
+        {
+            SignIn("alice");
+            for (int i = 0; i < LevelManager.Instance.GetNumLevels(); i++)
+                Assert.NotNull(ProfileManager.Instance.GetLevelInfo(LevelManager.Instance.GetLevelFromIndex(i).fileName));
+            Assert.Equal(89, AchievementManager.Instance.GetNumAchievements());
+            Assert.Equal(1, LevelManager.Instance.tiersUnlocked);
+        }
+
+        /// <summary>Creates a challenge on the Create tab, as its "Create Challenge" button does.</summary>
+        private static void Challenge(string opponent, string level)
+        {
+            CreateTab tab = new CreateTab();
+            tab.selectedPlayerText = opponent;
+            tab.curLevel = LevelManager.Instance.GetLevelIndexFromName(level);
+            tab.messageBox = new InputBox();
+            tab.messageBox.text = "beat this";
+            tab.FinishCreatingChallenge();
+        }
+
+        private static Challenge Find(int id)
+        {
+            return ProfileManager.Instance.challenges.Single(c => c.id == id);
+        }
+
+        [Fact]
+        public void PingFillsFriendsChallengesAndMail()
+        {
+            SignIn("bob");
+            Game1.mailUI.Initialize(true, "alice", false, "");
+            Game1.mailUI.SendMessage("ping test");
+            Challenge("alice", "who");
+            SignIn("alice");
+            Ping();
+            Assert.Contains(ProfileManager.Instance.friends, f => f.username == "bob" && f.confirmedFriend && f.online);
+            Assert.Contains(ProfileManager.Instance.challenges, c => c.challenger == "bob" && c.opponent == "alice" && c.songName == "who"
+                && c.currentStatus == RhythmDestruction_Windows.Source.Menu.Challenge.Status.CHALLENGE_ISSUED);
+            Assert.Contains(ProfileManager.Instance.mailMessages, m => m.from == "bob" && m.message == "ping test");
+        }
+
+        [Fact]
+        public void UploadedScoreIsInBothLeaderboards()
+        {
+            SignIn("alice");
+            LevelSelectScreen.currentlySelectedMode = LevelSelectScreen.GameMode.Normal;
+            LevelObj level = LevelManager.Instance.GetLevelFromSongShortName("who");
+            LevelManager.Instance.SetCurrentLevelIndex(LevelManager.Instance.GetLevelIndexFromName("who"), level.tier);
+            GameEngine.Instance.LoadLevel(level.fileName);
+            GameEngine.Instance.StageComplete(true, false); // the results screen's load asks the ping thread to upload
+            Ping();
+            Assert.Contains(GetRanking("overallRanking"), row => row[0] == "alice");
+            Assert.Contains(GetRanking("relativeRanking"), row => row[0] == "alice");
+            Assert.Equal(1, ProfileManager.Instance.GetLevelInfo("who").attempts);
+
+            LevelManager.Instance.LoadLeaderboardData();
+            Assert.Equal("alice", level.scoreOverallUser[0]);
+            Assert.Equal("alice", level.scoreRecentUser[0]);
+        }
+
+        private static System.Collections.Generic.List<string[]> GetRanking(string field)
+        {
+            return (System.Collections.Generic.List<string[]>)typeof(ResultsScreen).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MenuManager.Instance.GetResultsScreen());
+        }
+
+        [Fact]
+        public void ChallengeIsAcceptedAndScoredUntilItsResult()
+        {
+            SignIn("alice");
+            Challenge("carol", "landofthelost");
+            SignIn("carol");
+            Ping();
+            PendingTab pending = new PendingTab();
+            pending.OnScreenLoad();
+            Challenge received = pending.receivedChallenges.Last(c => c.challenger == "alice");
+            pending.AnswerChallenge(received, true);
+            Score("carol", received.id, 1000);
+            Score("alice", received.id, 2000);
+            Ping();
+            Challenge done = Find(received.id);
+            Assert.Equal(RhythmDestruction_Windows.Source.Menu.Challenge.Status.CHALLENGE_COMPLETE, done.currentStatus);
+            Assert.Equal("alice", done.winner);
+        }
+
+        /// <summary>What the results screen does after a challenge stage: the challenge is the current one.</summary>
+        private void Score(string name, int id, int points)
+        {
+            SignIn(name);
+            Ping();
+            ProfileManager.Instance.CurrentChallenge = Array.IndexOf(ProfileManager.Instance.challenges, Find(id));
+            ProfileManager.Instance.SetChallengeScore(80, points, points, 0, 0, 0);
+        }
+
+        [Fact]
+        public void FriendIsAddedAcceptedAndRemoved()
+        {
+            SignIn("alice");
+            Game1.ADD_FRIEND = "carol"; // the friends HUD's Add Friend
+            Ping();
+            SignIn("carol");
+            Ping();
+            Assert.Contains(ProfileManager.Instance.friends, f => f.username == "alice" && f.isPending);
+            Game1.ADD_FRIEND = "alice"; // the accept tick
+            Ping();
+            SignIn("alice");
+            Ping();
+            Assert.Contains(ProfileManager.Instance.friends, f => f.username == "carol" && f.confirmedFriend);
+            Game1.ADD_FRIEND = "!carol"; // Remove Friend
+            Ping();
+            Ping();
+            Assert.DoesNotContain(ProfileManager.Instance.friends, f => f.username == "carol");
+        }
+
+        [Fact]
+        public void MedalIsEquippedAndTitleSet()
+        {
+            SignIn("alice");
+            AchievementManager.Instance.UnlockAchievement(ACHIEVEMENTS.SEND_A_CHALLENGE);
+            ProfileManager.Instance.SetEquippedMedal((int)ACHIEVEMENTS.SEND_A_CHALLENGE);
+            ProfileManager.Instance.SetTitle(AchievementManager.Instance.GetAchievement((int)ACHIEVEMENTS.SEND_A_CHALLENGE).unlockedTitle);
+            SignIn("alice");
+            Assert.True(AchievementManager.Instance.GetAchievement((int)ACHIEVEMENTS.SEND_A_CHALLENGE).unlocked);
+            Assert.Equal(new[] { (int)ACHIEVEMENTS.SEND_A_CHALLENGE }, ProfileManager.Instance.equippedMedals);
+            Assert.Equal("Challenger", ProfileManager.Instance.currentTitle);
+        }
+
+        [Fact]
+        public void MailIsSentAndReadOnTheOtherAccount()
+        {
+            SignIn("alice");
+            Game1.mailUI.Initialize(true, "bob", false, "");
+            Game1.mailUI.SendMessage("hello bob");
+            SignIn("bob");
+            Ping();
+            MailMessage mail = ProfileManager.Instance.mailMessages.Single(m => m.from == "alice");
+            Assert.Equal("hello bob", mail.message);
+            Assert.False(mail.read);
+            mail.read = true; // the friends HUD marks a message read when it is opened
+            Ping();
+            Ping();
+            Assert.True(ProfileManager.Instance.mailMessages.Single(m => m.id == mail.id).read);
+        }
+
+        [Fact]
+        public void RegistrationIsRefusedForItsKey()
+        {
+            RegisterScreen screen = new RegisterScreen();
+            screen.Initialize();
+            screen.OnScreenLoad();
+            string[] boxes = { "fullNameInputBox", "userNameInputBox", "passwordInputBox", "confirmPasswordInputBox", "emailInputBox", "productKeyInputBox" };
+            string[] values = { "Dave", "dave", "davepass", "davepass", "dave@example.com", new string('A', 32) };
+            for (int i = 0; i < boxes.Length; i++)
+                ((InputBox)typeof(RegisterScreen).GetField(boxes[i], BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)).text = values[i];
+            typeof(RegisterScreen).GetMethod("CreateAccount", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
+            System.Collections.Generic.List<string> warnings = (System.Collections.Generic.List<string>)typeof(RegisterScreen).GetField("warnings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+            Assert.Equal(new[] { "", "", "", "", "", "Invalid product key. Check that you typed it correctly." }, warnings);
+            Assert.Equal("badpass", WebManager.Instance.LogIn("dave", "davepass"));
+        }
+    }
+}
