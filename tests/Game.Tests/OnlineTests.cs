@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -15,7 +16,7 @@ namespace Game.Tests
     /// Every online job through the game's own calls, against the server stand-in (accounts alice, bob, carol).
     /// </summary>
     [Collection("Game")]
-    public class OnlineTests : IClassFixture<ServerFixture>
+    public class OnlineTests : IClassFixture<ServerFixture>, IDisposable
     {
         private readonly GameFixture fixture;
 
@@ -98,23 +99,29 @@ namespace Game.Tests
         {
             SignIn("alice");
             LevelSelectScreen.currentlySelectedMode = LevelSelectScreen.GameMode.Normal;
-            LevelObj level = LevelManager.Instance.GetLevelFromSongShortName("who");
-            LevelManager.Instance.SetCurrentLevelIndex(LevelManager.Instance.GetLevelIndexFromName("who"), level.tier);
-            GameEngine.Instance.LoadLevel(level.fileName);
+            LevelSelectScreen.LoadLevel(); // the loading screen's thread, for the level selected first
+            LevelObj level = LevelManager.Instance.loadedLevel;
             GameEngine.Instance.StageComplete(true, false); // the results screen's load asks the ping thread to upload
             Ping();
-            Assert.Contains(GetRanking("overallRanking"), row => row[0] == "alice");
-            Assert.Contains(GetRanking("relativeRanking"), row => row[0] == "alice");
-            Assert.Equal(1, ProfileManager.Instance.GetLevelInfo("who").attempts);
+            Assert.Contains((List<string[]>)Field(MenuManager.Instance.GetResultsScreen(), "overallRanking"), row => row[0] == "alice");
+            Assert.Contains((List<string[]>)Field(MenuManager.Instance.GetResultsScreen(), "relativeRanking"), row => row[0] == "alice");
+            Assert.Equal(1, ProfileManager.Instance.GetLevelInfo(level.fileName).attempts);
 
             LevelManager.Instance.LoadLeaderboardData();
             Assert.Equal("alice", level.scoreOverallUser[0]);
             Assert.Equal("alice", level.scoreRecentUser[0]);
         }
 
-        private static System.Collections.Generic.List<string[]> GetRanking(string field)
+        private static object Field(object owner, string name)
         {
-            return (System.Collections.Generic.List<string[]>)typeof(ResultsScreen).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MenuManager.Instance.GetResultsScreen());
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>Leaves the game offline with no popup, as the other tests expect it.</summary>
+        public void Dispose()
+        {
+            MenuManager.Instance.ClosePopup();
+            ProfileManager.Instance.SetOnlineMode(false);
         }
 
         [Fact]
@@ -134,6 +141,17 @@ namespace Game.Tests
             Challenge done = Find(received.id);
             Assert.Equal(RhythmDestruction_Windows.Source.Menu.Challenge.Status.CHALLENGE_COMPLETE, done.currentStatus);
             Assert.Equal("alice", done.winner);
+
+            // The ping queued the result popup: it opens once no other popup is up and tells the server it was seen.
+            MenuManager.Instance.ClosePopup();
+            fixture.Frames(2);
+            Ping();
+            Ping();
+            Assert.Equal(1, Find(received.id).user1ViewedResults);
+            object popup = Field(MenuManager.Instance, "challengeResults");
+            popup.GetType().GetField("exiting", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(popup, true); // Escape
+            fixture.Frames(20);
+            Assert.False(((ChallengeResults)popup).IsInitialized);
         }
 
         /// <summary>What the results screen does after a challenge stage: the challenge is the current one.</summary>
@@ -206,7 +224,7 @@ namespace Game.Tests
             for (int i = 0; i < boxes.Length; i++)
                 ((InputBox)typeof(RegisterScreen).GetField(boxes[i], BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)).text = values[i];
             typeof(RegisterScreen).GetMethod("CreateAccount", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
-            System.Collections.Generic.List<string> warnings = (System.Collections.Generic.List<string>)typeof(RegisterScreen).GetField("warnings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+            List<string> warnings = (List<string>)typeof(RegisterScreen).GetField("warnings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
             Assert.Equal(new[] { "", "", "", "", "", "Invalid product key. Check that you typed it correctly." }, warnings);
             Assert.Equal("badpass", WebManager.Instance.LogIn("dave", "davepass"));
         }
