@@ -38,7 +38,9 @@ namespace GameServer
                     string page = Path.GetFileName(context.Request.Url.AbsolutePath);
                     try
                     {
-                        reply = crypto.Encrypt3DES(state.Handle(page, ReadForm(context.Request, crypto)));
+                        Dictionary<string, string> form = ReadForm(context.Request, crypto);
+                        Console.WriteLine(page + " " + form.GetValueOrDefault("functionToCall", "") + " " + form.GetValueOrDefault("loginName", form.GetValueOrDefault("username", "")));
+                        reply = crypto.Encrypt3DES(state.Handle(page, form));
                     }
                     catch (Exception e)
                     {
