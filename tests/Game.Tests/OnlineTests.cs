@@ -26,6 +26,18 @@ namespace Game.Tests
             Game1.WEBSERVER = server.BaseUrl;
         }
 
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>Leaves the game offline with no popup, as the other tests expect it.</summary>
+        public void Dispose()
+        {
+            MenuManager.Instance.ClosePopup();
+            ProfileManager.Instance.SetOnlineMode(false);
+        }
+
         /// <summary>What the login thread does on "pass" (IntroScreen.LoginToAccount).</summary>
         private static void SignIn(string name)
         {
@@ -110,18 +122,6 @@ namespace Game.Tests
             LevelManager.Instance.LoadLeaderboardData();
             Assert.Equal("alice", level.scoreOverallUser[0]);
             Assert.Equal("alice", level.scoreRecentUser[0]);
-        }
-
-        private static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        /// <summary>Leaves the game offline with no popup, as the other tests expect it.</summary>
-        public void Dispose()
-        {
-            MenuManager.Instance.ClosePopup();
-            ProfileManager.Instance.SetOnlineMode(false);
         }
 
         [Fact]
@@ -222,10 +222,9 @@ namespace Game.Tests
             string[] boxes = { "fullNameInputBox", "userNameInputBox", "passwordInputBox", "confirmPasswordInputBox", "emailInputBox", "productKeyInputBox" };
             string[] values = { "Dave", "dave", "davepass", "davepass", "dave@example.com", new string('A', 32) };
             for (int i = 0; i < boxes.Length; i++)
-                ((InputBox)typeof(RegisterScreen).GetField(boxes[i], BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen)).text = values[i];
+                ((InputBox)Field(screen, boxes[i])).text = values[i];
             typeof(RegisterScreen).GetMethod("CreateAccount", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
-            List<string> warnings = (List<string>)typeof(RegisterScreen).GetField("warnings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
-            Assert.Equal(new[] { "", "", "", "", "", "Invalid product key. Check that you typed it correctly." }, warnings);
+            Assert.Equal(new[] { "", "", "", "", "", "Invalid product key. Check that you typed it correctly." }, (List<string>)Field(screen, "warnings"));
             Assert.Equal("badpass", WebManager.Instance.LogIn("dave", "davepass"));
         }
     }
