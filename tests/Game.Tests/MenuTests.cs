@@ -1,0 +1,111 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
+using RhythmDestruction_Windows;
+using RhythmDestruction_Windows.Source.Engine;
+using RhythmDestruction_Windows.Source.Menu;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Boot, the intro screen, Play offline and the options panel, driven as a player would: a key is
+    /// held in MonoGame's keyboard state for a frame, which the game reads each frame.
+    /// </summary>
+    [Collection("Game")]
+    [TestCaseOrderer("Game.Tests.MenuTests+InDeclarationOrder", "Game.Tests")]
+    public class MenuTests
+    {
+        private const string Config = "Config/gameConfig.ini";
+
+        /// <summary>MonoGame's list of keys held down, which SDL's key events fill while the game runs its own loop.</summary>
+        private static readonly List<Keys> heldKeys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        /// <summary>The tests run in the order a player goes: boot, intro, main menu, options.</summary>
+        public class InDeclarationOrder : ITestCaseOrderer
+        {
+            public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
+            {
+                return testCases.OrderBy(t => t.TestMethod.Method.ToRuntimeMethod().MetadataToken);
+            }
+        }
+
+        private readonly GameFixture fixture;
+
+        public MenuTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private void Press(Keys key)
+        {
+            heldKeys.Add(key);
+            fixture.Frames(1);
+            heldKeys.Remove(key);
+            fixture.Frames(2);
+        }
+
+        private static MenuManager Menu
+        {
+            get { return MenuManager.Instance; }
+        }
+
+        [Fact]
+        public void GameBootsToTheIntroScreenWithItsConfig()
+        {
+            fixture.Frames(2);
+            Assert.True(File.Exists(Config));
+            Assert.Equal((int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID, Menu.CurrentScreenIdx);
+        }
+
+        [Fact]
+        public void PlayOfflineReachesTheMainMenu()
+        {
+            Game1.SHOW_CALIBRATION = Game1.SHOW_TUTORIAL = 0;
+            if (Menu.CurrentScreenIdx != (int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID)
+                Menu.GoToScreenId((int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID);
+            Press(Keys.Enter);
+
+            // The "Play offline" button's click handler (a mouse click can't be sent through SDL).
+            object intro = ((IList)typeof(MenuManager).GetField("menuScreens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Menu))[(int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID];
+            intro.GetType().GetMethod("ContinueOffline", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(intro, null);
+            fixture.Frames(3);
+
+            Assert.Equal((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID, Menu.CurrentScreenIdx);
+        }
+
+        [Fact]
+        public void AnOptionChangeIsWrittenToTheConfigAndReadBack()
+        {
+            Game1.SHOW_CALIBRATION = Game1.SHOW_TUTORIAL = 0;
+            if (Menu.CurrentScreenIdx != (int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID)
+                Menu.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
+            fixture.Frames(2);
+            for (int i = 0; i < 4; i++)
+                Press(Keys.Up);
+            for (int i = 0; i < 3; i++)
+                Press(Keys.Down);
+            Press(Keys.Enter); // Options opens its panel
+            fixture.Frames(40);
+            for (int i = 0; i < 3; i++)
+                Press(Keys.Right); // the misc tab
+            Press(Keys.Down); // Button Icons
+
+            bool before = GameEngine.USE_GAMEPAD_ICONS;
+            Press(Keys.Enter);
+            string written = GameEngine.Instance.GetOptionFromConfigFile(File.ReadAllText(Config), "buttonType");
+
+            Assert.Equal(!before, GameEngine.USE_GAMEPAD_ICONS);
+            Assert.Equal(before ? "0" : "1", written);
+
+            Press(Keys.Enter);
+            Press(Keys.Escape);
+            Assert.Equal(before, GameEngine.USE_GAMEPAD_ICONS);
+        }
+    }
+}
