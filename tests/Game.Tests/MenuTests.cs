@@ -66,12 +66,13 @@ namespace Game.Tests
         [Fact]
         public void PlayOfflineReachesTheMainMenu()
         {
-            Game1.SHOW_CALIBRATION = Game1.SHOW_TUTORIAL = 0;
-            if (Menu.CurrentScreenIdx != (int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID)
-                Menu.GoToScreenId((int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID);
-            Press(Keys.Enter);
+            Game1.SHOW_CALIBRATION = Game1.SHOW_TUTORIAL = 0; // as a returning player's config says: no first-run prompts
+            if (Menu.CurrentScreenIdx == (int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID)
+                Press(Keys.Enter); // "press enter" gives way to the login panel
+            else
+                Menu.GoToScreenId((int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID); // opens on the login panel
 
-            // The "Play offline" button's click handler (a mouse click can't be sent through SDL).
+            // The "Play offline" button's click handler: MonoGame reads mouse buttons from the display, not from the game.
             object intro = ((IList)typeof(MenuManager).GetField("menuScreens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Menu))[(int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID];
             intro.GetType().GetMethod("ContinueOffline", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(intro, null);
             fixture.Frames(3);
