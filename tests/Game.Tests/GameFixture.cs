@@ -16,11 +16,16 @@ namespace Game.Tests
     {
         public Game1 Game { get; private set; }
 
+        /// <summary>The menu screen the game shows once it has booted.</summary>
+        public int BootScreen { get; private set; }
+
         public GameFixture()
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Program.game = Game = new Game1();
             Game.RunOneFrame();
+            Game.RunOneFrame();
+            BootScreen = RhythmDestruction_Windows.Source.Menu.MenuManager.Instance.CurrentScreenIdx;
         }
 
         /// <summary>Runs n frames of the game loop.</summary>
