@@ -9,6 +9,7 @@ using RhythmDestruction_Windows.Source.Audio;
 using RhythmDestruction_Windows.Source.Baddy;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Graphics;
+using RhythmDestruction_Windows.Source.Helper;
 using RhythmDestruction_Windows.Source.Menu;
 using RhythmDestruction_Windows.Source.Rhythm;
 using Xunit;
@@ -92,6 +93,19 @@ namespace Game.Tests
             Call(Instance("Menu.ProfileManager"), "SetOnlineMode", false);
             MenuManager.Instance.GoToScreenId(0);
             Frames(1);
+
+            // What other tests leave open on the main menu is closed as a player closes it: the
+            // tutorial prompt with Escape, the audio calibration with pad B, a popup by its button.
+            if ((bool)Static("Menu.MainMenuScreen", "showingTutorialPop"))
+                Press(Keys.Escape);
+            if ((bool)Call(Field(MenuManager.Instance, "autoAudioOffset"), "IsActive"))
+            {
+                typeof(Input).GetField("gamePadState", All).SetValue(null, new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(Buttons.B), new GamePadDPad()));
+                MenuManager.Instance.Update();
+                typeof(Input).GetField("gamePadState", All).SetValue(null, new GamePadState());
+            }
+            if (MenuManager.Instance.GetPopup() != null)
+                MenuManager.Instance.ClosePopup();
             MenuManager.Instance.GoToScreenId(MenuManager.LEVEL_SELECT_ID);
             Frames(1);
         }
