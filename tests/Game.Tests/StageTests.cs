@@ -213,8 +213,14 @@ namespace Game.Tests
             Note first = notes.getNotes(0);
             Keys key = first.ButtonID == GameEngine.A_Button ? Keys.Down : first.ButtonID == GameEngine.B_Button ? Keys.Right :
                 first.ButtonID == GameEngine.X_Button ? Keys.Left : Keys.Up;
-            while (SongMs < first.MSIntoSong - 60)
+            // The key is read in the next frame: the one whose song time is the nearest to the note's.
+            double step = 0;
+            while (SongMs + step * 1.5 < first.MSIntoSong)
+            {
+                double before = SongMs;
                 Frames(1);
+                step = SongMs - before;
+            }
             Press(key);
 
             // The grade follows from how far off the note's time the press came.
