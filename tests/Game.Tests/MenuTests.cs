@@ -80,7 +80,7 @@ namespace Game.Tests
             Assert.Equal((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID, Menu.CurrentScreenIdx);
         }
 
-        [Fact(Skip = "Order-dependent: passes when the menu tests run on their own (--filter MenuTests); other classes leave the main menu in another state")]
+        [Fact]
         public void AnOptionChangeIsWrittenToTheConfigAndReadBack()
         {
             Game1.SHOW_CALIBRATION = Game1.SHOW_TUTORIAL = 0;

@@ -122,6 +122,7 @@ namespace Game.Tests
             LevelManager.Instance.LoadLeaderboardData();
             Assert.Equal("alice", level.scoreOverallUser[0]);
             Assert.Equal("alice", level.scoreRecentUser[0]);
+            MenuManager.Instance.GetResultsScreen().ExitToMainMenu(); // the results screen's Main Menu button
         }
 
         [Fact]
@@ -141,6 +142,17 @@ namespace Game.Tests
             Challenge done = Find(received.id);
             Assert.Equal(RhythmDestruction_Windows.Source.Menu.Challenge.Status.CHALLENGE_COMPLETE, done.currentStatus);
             Assert.Equal("alice", done.winner);
+
+            // The ping queued the result popup: it opens once no other popup is up and tells the server it was seen.
+            MenuManager.Instance.ClosePopup();
+            fixture.Frames(2);
+            Ping();
+            Ping();
+            Assert.Equal(1, Find(received.id).user1ViewedResults);
+            object popup = Field(MenuManager.Instance, "challengeResults");
+            popup.GetType().GetField("exiting", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(popup, true); // Escape
+            fixture.Frames(20);
+            Assert.False(((ChallengeResults)popup).IsInitialized);
         }
 
         /// <summary>What the results screen does after a challenge stage: the challenge is the current one.</summary>
