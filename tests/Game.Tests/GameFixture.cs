@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using RhythmDestruction_Windows;
 using Xunit;
@@ -28,11 +29,24 @@ namespace Game.Tests
             BootScreen = RhythmDestruction_Windows.Source.Menu.MenuManager.Instance.CurrentScreenIdx;
         }
 
+        /// <summary>MonoGame's graphics work queued by other threads (the stage loader's), which its own loop runs after each frame.</summary>
+        private static readonly MethodInfo runQueued = typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+            .GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+
         /// <summary>Runs n frames of the game loop.</summary>
         public void Frames(int n)
         {
             for (int i = 0; i < n; i++)
+            {
                 Game.RunOneFrame();
+                RunQueued();
+            }
+        }
+
+        /// <summary>Runs the graphics work other threads have queued, as MonoGame's loop does between frames.</summary>
+        public static void RunQueued()
+        {
+            runQueued.Invoke(null, null);
         }
 
         public void Dispose()

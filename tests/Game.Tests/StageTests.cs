@@ -38,18 +38,12 @@ namespace Game.Tests
         static object Field(object o, string field) { return o.GetType().GetField(field, All).GetValue(o); }
         static object Call(object o, string method, params object[] args) { return o.GetType().GetMethod(method, All, Array.ConvertAll(args, a => a.GetType())).Invoke(o, args); }
 
-        // SdlGamePlatform's loop runs the graphics work queued by other threads (the stage loader)
-        // after each frame and keeps the held keys; RunOneFrame does neither.
-        static readonly MethodInfo runQueued = typeof(Keyboard).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", All);
+        // MonoGame's list of held keys, which SDL's key events fill in its own loop; RunOneFrame reads no events.
         static List<Keys> HeldKeys { get { return (List<Keys>)typeof(Keyboard).GetField("_keys", All).GetValue(null); } }
 
         void Frames(int n)
         {
-            for (int i = 0; i < n; i++)
-            {
-                fixture.Frames(1);
-                runQueued.Invoke(null, null);
-            }
+            fixture.Frames(n);
         }
 
         void Press(Keys key)
@@ -142,7 +136,7 @@ namespace Game.Tests
             FieldInfo done = typeof(Game1).Assembly.GetType("RhythmDestruction_Windows.Source.Menu.LoadingScreen").GetField("LOADING_DONE");
             for (int end = Environment.TickCount + 60000; !(bool)done.GetValue(null) && Environment.TickCount < end; )
             {
-                runQueued.Invoke(null, null);
+                GameFixture.RunQueued();
                 Thread.Sleep(1);
             }
             Frames(1);
