@@ -161,17 +161,6 @@ namespace DPSF
 			Orientation = Quaternion.Identity;
 			RotationalVelocity = RotationalAcceleration = Vector3.Zero;
 		}
-
-		public override void CopyFrom(DPSFParticle ParticleToCopy)
-		{
-			base.CopyFrom(ParticleToCopy);
-			DefaultTexturedQuadParticle cOther = (DefaultTexturedQuadParticle)ParticleToCopy;
-			Orientation = cOther.Orientation;
-			RotationalVelocity = cOther.RotationalVelocity;
-			RotationalAcceleration = cOther.RotationalAcceleration;
-			Width = cOther.Width;
-			Height = cOther.Height;
-		}
 	}
 
 	/// <summary>
@@ -202,14 +191,6 @@ namespace DPSF
 			base.Reset();
 			NormalizedTextureCoordinateLeftTop = Vector2.Zero;
 			NormalizedTextureCoordinateRightBottom = Vector2.One;
-		}
-
-		public override void CopyFrom(DPSFParticle ParticleToCopy)
-		{
-			base.CopyFrom(ParticleToCopy);
-			DefaultTextureQuadTextureCoordinatesParticle cOther = (DefaultTextureQuadTextureCoordinatesParticle)ParticleToCopy;
-			NormalizedTextureCoordinateLeftTop = cOther.NormalizedTextureCoordinateLeftTop;
-			NormalizedTextureCoordinateRightBottom = cOther.NormalizedTextureCoordinateRightBottom;
 		}
 	}
 }
