@@ -27,7 +27,6 @@ namespace DPSF
 		[NonSerialized] private RasterizerState mcRasterizerState;
 		private RenderState mcRenderState = new RenderState();
 		private GraphicsDevice mcGraphicsDevice;
-		private ContentManager mcContentManager;
 
 		protected DPSFParticleSystem(Game cGame)
 		{
@@ -55,10 +54,8 @@ namespace DPSF
 		protected ParticleEventList<TParticle> ParticleEvents { get; private set; }
 		protected ParticleSystemEventList ParticleSystemEvents { get; private set; }
 
-		/// <summary>The states Draw sets, built from SetRenderState.</summary>
+		/// <summary>The blend state Draw sets, built from SetRenderState.</summary>
 		protected BlendState ParticleBlendState { get { return mcBlendState; } }
-		protected DepthStencilState ParticleDepthStencilState { get { return mcDepthStencilState; } }
-		protected RasterizerState ParticleRasterizerState { get { return mcRasterizerState; } }
 
 		/// <summary>
 		/// Readies the system for use; systems override it to run their own setup.
@@ -69,13 +66,12 @@ namespace DPSF
 		}
 
 		/// <summary>
-		/// Keeps the device and content, sets how many particles may live at once, loads the
+		/// Keeps the device, sets how many particles may live at once, loads the
 		/// texture when a name is given and builds the render states. Needs no device itself.
 		/// </summary>
 		protected void InitializeParticleSystem(GraphicsDevice cGraphicsDevice, ContentManager cContentManager, int iMaxParticles, string sTextureAssetName)
 		{
 			mcGraphicsDevice = cGraphicsDevice;
-			mcContentManager = cContentManager;
 			miMaxParticles = iMaxParticles;
 			if (cContentManager != null && sTextureAssetName != null)
 				Texture = cContentManager.Load<Texture2D>(sTextureAssetName);
