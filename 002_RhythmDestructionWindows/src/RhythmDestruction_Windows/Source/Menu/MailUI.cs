@@ -25,13 +25,6 @@ namespace RhythmDestruction_Windows.Source.Menu
         private PopupButton sendButton, cancelButton, closeButton;
 
         /// <summary>
-        /// Created by a static field initialiser of Game1, so nothing here may touch Program.game.
-        /// </summary>
-        public MailUI()
-        {
-        }
-
-        /// <summary>
         /// The buttons take MenuManager's popup images, so this must run after MenuManager has
         /// loaded them.
         /// </summary>
