@@ -37,7 +37,7 @@ namespace DPSF.ParticleSystems
         public LazerBeamSpherePS(Game cGame) : base(cGame) { ID = UNIQUE_ID++; }
 
         /// <summary>
-        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// Loads the texture and runs this system's preset.
         /// </summary>
         public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
         {

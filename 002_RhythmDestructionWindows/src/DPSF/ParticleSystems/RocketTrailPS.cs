@@ -16,7 +16,7 @@ namespace DPSF.ParticleSystems
 		}
 
         /// <summary>
-        /// Loads the texture, runs this system's preset and sets the emitter defaults its callers rely on.
+        /// Loads the texture and runs this system's preset.
         /// </summary>
         public override void AutoInitialize(GraphicsDevice cGraphicsDevice, Microsoft.Xna.Framework.Content.ContentManager cContentManager, SpriteBatch cSpriteBatch)
         {
