@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Menu;
 using RhythmDestruction_Windows.Source.Player;
@@ -21,25 +20,20 @@ namespace Game.Tests
             Online.Logout();
         }
 
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-        }
-
         /// <summary>Runs the results screen's goal check on a passed run of the level with the given results.</summary>
         private static List<int> CheckForGoals(string level, bool upperArea, bool noShooting, bool allPowerups, bool fullCombo, float percent, int points)
         {
             ResultsScreen results = new ResultsScreen();
-            Set(results, "songNameShort", level);
-            Set(results, "didWePass", true);
-            Set(results, "noShooting", noShooting);
-            Set(results, "collectedAllPowerups", allPowerups);
-            Set(results, "gotFullCombo", fullCombo);
-            Set(results, "percentScore", percent);
-            Set(results, "points", points);
+            Private.Set(results, "songNameShort", level);
+            Private.Set(results, "didWePass", true);
+            Private.Set(results, "noShooting", noShooting);
+            Private.Set(results, "collectedAllPowerups", allPowerups);
+            Private.Set(results, "gotFullCombo", fullCombo);
+            Private.Set(results, "percentScore", percent);
+            Private.Set(results, "points", points);
             GameEngine.Instance.GetPlayer().stayedInUpperAreaOfScreen = upperArea;
-            typeof(ResultsScreen).GetMethod("CheckForGoals", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(results, null);
-            return (List<int>)typeof(ResultsScreen).GetField("goalsCompleted", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(results);
+            Private.Call(results, "CheckForGoals");
+            return (List<int>)Private.Get(results, "goalsCompleted");
         }
 
         [Fact]
@@ -49,14 +43,14 @@ namespace Game.Tests
             // The goal checks read the player's run; outside a level there is none yet.
             PlayerContainer player = GameEngine.Instance.GetPlayer();
             if (player == null)
-                Set(GameEngine.Instance, "player", new PlayerContainer());
+                Private.Set(GameEngine.Instance, "player", new PlayerContainer());
             try
             {
                 CheckGoals();
             }
             finally
             {
-                Set(GameEngine.Instance, "player", player);
+                Private.Set(GameEngine.Instance, "player", player);
             }
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using RhythmDestruction_Windows;
 using RhythmDestruction_Windows.Source.Menu;
 using Xunit;
@@ -22,7 +21,7 @@ namespace Game.Tests
         private static void Compose(string to, string text)
         {
             Game1.mailUI.Initialize(true, to, false, "");
-            Popup popup = (Popup)typeof(MailUI).GetField("popup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game1.mailUI);
+            Popup popup = (Popup)Private.Get(Game1.mailUI, "popup");
             popup.inputBox.text = text;
             popup.buttons[0].callback();
         }

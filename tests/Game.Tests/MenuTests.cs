@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -73,8 +72,7 @@ namespace Game.Tests
                 Menu.GoToScreenId((int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID); // opens on the login panel
 
             // The "Play offline" button's click handler: MonoGame reads mouse buttons from the display, not from the game.
-            object intro = ((IList)typeof(MenuManager).GetField("menuScreens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Menu))[(int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID];
-            intro.GetType().GetMethod("ContinueOffline", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(intro, null);
+            Private.Call(((List<MenuScreen>)Private.Get(Menu, "menuScreens"))[(int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID], "ContinueOffline");
             fixture.Frames(3);
 
             Assert.Equal((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID, Menu.CurrentScreenIdx);

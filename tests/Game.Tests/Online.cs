@@ -1,4 +1,3 @@
-using System.Reflection;
 using RhythmDestruction_Windows;
 using RhythmDestruction_Windows.Source.Menu;
 using RhythmDestruction_Windows.Source.Net;
@@ -23,9 +22,8 @@ namespace Game.Tests
         /// </summary>
         public static void Ping()
         {
-            MethodInfo ping = typeof(Game1).GetMethod("PingServer", BindingFlags.NonPublic | BindingFlags.Instance);
-            ping.Invoke(Program.game, null);
-            ping.Invoke(Program.game, null);
+            Private.Call(Program.game, "PingServer");
+            Private.Call(Program.game, "PingServer");
         }
 
         /// <summary>Posts one misc.php call as the signed-in player, the way the game's callers compose it.</summary>

@@ -26,11 +26,6 @@ namespace Game.Tests
             Game1.WEBSERVER = server.BaseUrl;
         }
 
-        private static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
         /// <summary>Leaves the game offline with no popup, as the other tests expect it.</summary>
         public void Dispose()
         {
@@ -115,8 +110,8 @@ namespace Game.Tests
             LevelObj level = LevelManager.Instance.loadedLevel;
             GameEngine.Instance.StageComplete(true, false); // the results screen's load asks the ping thread to upload
             Ping();
-            Assert.Contains((List<string[]>)Field(MenuManager.Instance.GetResultsScreen(), "overallRanking"), row => row[0] == "alice");
-            Assert.Contains((List<string[]>)Field(MenuManager.Instance.GetResultsScreen(), "relativeRanking"), row => row[0] == "alice");
+            Assert.Contains((List<string[]>)Private.Get(MenuManager.Instance.GetResultsScreen(), "overallRanking"), row => row[0] == "alice");
+            Assert.Contains((List<string[]>)Private.Get(MenuManager.Instance.GetResultsScreen(), "relativeRanking"), row => row[0] == "alice");
             Assert.Equal(1, ProfileManager.Instance.GetLevelInfo(level.fileName).attempts);
 
             LevelManager.Instance.LoadLeaderboardData();
@@ -149,8 +144,8 @@ namespace Game.Tests
             Ping();
             Ping();
             Assert.Equal(1, Find(received.id).user1ViewedResults);
-            object popup = Field(MenuManager.Instance, "challengeResults");
-            popup.GetType().GetField("exiting", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(popup, true); // Escape
+            object popup = Private.Get(MenuManager.Instance, "challengeResults");
+            Private.Set(popup, "exiting", true); // Escape
             fixture.Frames(20);
             Assert.False(((ChallengeResults)popup).IsInitialized);
         }
@@ -223,9 +218,9 @@ namespace Game.Tests
             string[] boxes = { "fullNameInputBox", "userNameInputBox", "passwordInputBox", "confirmPasswordInputBox", "emailInputBox", "productKeyInputBox" };
             string[] values = { "Dave", "dave", "davepass", "davepass", "dave@example.com", new string('A', 32) };
             for (int i = 0; i < boxes.Length; i++)
-                ((InputBox)Field(screen, boxes[i])).text = values[i];
-            typeof(RegisterScreen).GetMethod("CreateAccount", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
-            Assert.Equal(new[] { "", "", "", "", "", "Invalid product key. Check that you typed it correctly." }, (List<string>)Field(screen, "warnings"));
+                ((InputBox)Private.Get(screen, boxes[i])).text = values[i];
+            Private.Call(screen, "CreateAccount");
+            Assert.Equal(new[] { "", "", "", "", "", "Invalid product key. Check that you typed it correctly." }, (List<string>)Private.Get(screen, "warnings"));
             Assert.Equal("badpass", WebManager.Instance.LogIn("dave", "davepass"));
         }
     }

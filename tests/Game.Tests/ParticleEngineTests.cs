@@ -32,7 +32,7 @@ namespace Game.Tests
 
         private static IList Systems(string list)
         {
-            return (IList)typeof(ParticleEngine).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ParticleEngine.Instance);
+            return (IList)Private.Get(ParticleEngine.Instance, list);
         }
 
         private static int Particles(string list)

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Helper;
@@ -21,7 +20,7 @@ namespace Game.Tests
         /// <summary>Holds the keys down in the state Input.Update takes from the keyboard each frame.</summary>
         private static void HoldKeys(params Keys[] keys)
         {
-            typeof(Input).GetField("keyboardState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new KeyboardState(keys));
+            Private.SetStatic(typeof(Input), "keyboardState", new KeyboardState(keys));
         }
 
         /// <summary>Marks the first note of the button hit, as RhythmEngine does when the note is shot in time.</summary>
