@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows;
 using Xunit;
 
@@ -41,6 +43,21 @@ namespace Game.Tests
                 Game.RunOneFrame();
                 RunQueued();
             }
+        }
+
+        /// <summary>MonoGame's list of keys held down, which SDL's key events fill in its own loop; RunOneFrame reads no events.</summary>
+        public static List<Keys> HeldKeys
+        {
+            get { return (List<Keys>)Private.GetStatic(typeof(Keyboard), "_keys"); }
+        }
+
+        /// <summary>A key pressed as a player presses it: held for one frame, then let go.</summary>
+        public void Press(Keys key)
+        {
+            HeldKeys.Add(key);
+            Frames(1);
+            HeldKeys.Remove(key);
+            Frames(2);
         }
 
         /// <summary>Runs the graphics work other threads have queued, as MonoGame's loop does between frames.</summary>

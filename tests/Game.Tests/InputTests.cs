@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework.Input;
@@ -17,12 +16,6 @@ namespace Game.Tests
     [Collection("Game")]
     public class InputTests : IDisposable
     {
-        // The key list belongs to the platform that the fixture's game made.
-        private static List<Keys> HeldKeys
-        {
-            get { return (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
-        }
-
         public InputTests(GameFixture fixture)
         {
             Step();
@@ -37,8 +30,8 @@ namespace Game.Tests
         /// <summary>One frame with exactly these keys held.</summary>
         private static void Step(params Keys[] keys)
         {
-            HeldKeys.Clear();
-            HeldKeys.AddRange(keys);
+            GameFixture.HeldKeys.Clear();
+            GameFixture.HeldKeys.AddRange(keys);
             Input.Update();
         }
 

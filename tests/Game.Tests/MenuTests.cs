@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows;
 using RhythmDestruction_Windows.Source.Engine;
@@ -22,9 +21,6 @@ namespace Game.Tests
     {
         private const string Config = "Config/gameConfig.ini";
 
-        /// <summary>MonoGame's list of keys held down, which SDL's key events fill while the game runs its own loop.</summary>
-        private static readonly List<Keys> heldKeys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
         /// <summary>The tests run in the order a player goes: boot, intro, main menu, options.</summary>
         public class InDeclarationOrder : ITestCaseOrderer
         {
@@ -39,14 +35,6 @@ namespace Game.Tests
         public MenuTests(GameFixture fixture)
         {
             this.fixture = fixture;
-        }
-
-        private void Press(Keys key)
-        {
-            heldKeys.Add(key);
-            fixture.Frames(1);
-            heldKeys.Remove(key);
-            fixture.Frames(2);
         }
 
         private static MenuManager Menu
@@ -67,7 +55,7 @@ namespace Game.Tests
         {
             Game1.SHOW_CALIBRATION = Game1.SHOW_TUTORIAL = 0; // as a returning player's config says: no first-run prompts
             if (Menu.CurrentScreenIdx == (int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID)
-                Press(Keys.Enter); // "press enter" gives way to the login panel
+                fixture.Press(Keys.Enter); // "press enter" gives way to the login panel
             else
                 Menu.GoToScreenId((int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID); // opens on the login panel
 
@@ -86,24 +74,24 @@ namespace Game.Tests
                 Menu.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
             fixture.Frames(2);
             for (int i = 0; i < 4; i++)
-                Press(Keys.Up);
+                fixture.Press(Keys.Up);
             for (int i = 0; i < 3; i++)
-                Press(Keys.Down);
-            Press(Keys.Enter); // Options opens its panel
+                fixture.Press(Keys.Down);
+            fixture.Press(Keys.Enter); // Options opens its panel
             fixture.Frames(40);
             for (int i = 0; i < 3; i++)
-                Press(Keys.Right); // the misc tab
-            Press(Keys.Down); // Button Icons
+                fixture.Press(Keys.Right); // the misc tab
+            fixture.Press(Keys.Down); // Button Icons
 
             bool before = GameEngine.USE_GAMEPAD_ICONS;
-            Press(Keys.Enter);
+            fixture.Press(Keys.Enter);
             string written = GameEngine.Instance.GetOptionFromConfigFile(File.ReadAllText(Config), "buttonType");
 
             Assert.Equal(!before, GameEngine.USE_GAMEPAD_ICONS);
             Assert.Equal(before ? "0" : "1", written);
 
-            Press(Keys.Enter);
-            Press(Keys.Escape);
+            fixture.Press(Keys.Enter);
+            fixture.Press(Keys.Escape);
             Assert.Equal(before, GameEngine.USE_GAMEPAD_ICONS);
         }
     }

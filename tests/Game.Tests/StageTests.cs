@@ -38,9 +38,6 @@ namespace Game.Tests
         static object Field(object o, string field) { return o.GetType().GetField(field, All).GetValue(o); }
         static object Call(object o, string method, params object[] args) { return o.GetType().GetMethod(method, All, Array.ConvertAll(args, a => a.GetType())).Invoke(o, args); }
 
-        // MonoGame's list of held keys, which SDL's key events fill in its own loop; RunOneFrame reads no events.
-        static List<Keys> HeldKeys { get { return (List<Keys>)typeof(Keyboard).GetField("_keys", All).GetValue(null); } }
-
         void Frames(int n)
         {
             fixture.Frames(n);
@@ -48,19 +45,16 @@ namespace Game.Tests
 
         void Press(Keys key)
         {
-            HeldKeys.Add(key);
-            Frames(1);
-            HeldKeys.Remove(key);
-            Frames(1);
+            fixture.Press(key);
         }
 
         /// <summary>Holds a key for ms of real time.</summary>
         void Hold(Keys key, int ms)
         {
-            HeldKeys.Add(key);
+            GameFixture.HeldKeys.Add(key);
             for (int end = Environment.TickCount + ms; Environment.TickCount < end && InGame; )
                 Frames(1);
-            HeldKeys.Remove(key);
+            GameFixture.HeldKeys.Remove(key);
             Frames(1);
         }
 
