@@ -39,7 +39,7 @@ namespace Game.Tests
         [Fact]
         public void EachGoalOfALevelDescribesWhatTheResultsScreenChecksAndUnlockingMarksIt()
         {
-            Online.Login("alice", "alicepass");
+            Online.Login("alice");
             // The goal checks read the player's run; outside a level there is none yet.
             PlayerContainer player = GameEngine.Instance.GetPlayer();
             if (player == null)

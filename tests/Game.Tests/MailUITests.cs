@@ -31,7 +31,7 @@ namespace Game.Tests
         {
             // Characters that would break the form fields unescaped, and ones the escaping itself uses.
             const string message = "Rematch? 100% & a+b=c";
-            Online.Login("alice", "alicepass");
+            Online.Login("alice");
             Compose("bob", message);
             Assert.False(Game1.mailUI.GetVisibility());
 
@@ -39,14 +39,14 @@ namespace Game.Tests
             Assert.True(Game1.mailUI.GetVisibility());
             Game1.mailUI.Initialize(false, "", false, "");
 
-            Online.Login("bob", "bobpass");
+            Online.Login("bob");
             ProfileManager.Instance.mailMessages = null;
             Online.Ping();
             MailMessage received = Assert.Single(ProfileManager.Instance.mailMessages);
             Assert.Equal("alice", received.from);
             Assert.Equal(message, received.message);
 
-            Online.Login("carol", "carolpass");
+            Online.Login("carol");
             ProfileManager.Instance.mailMessages = null;
             Online.Ping();
             Assert.Null(ProfileManager.Instance.mailMessages);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using RhythmDestruction_Windows;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Menu;
@@ -33,25 +31,6 @@ namespace Game.Tests
             ProfileManager.Instance.SetOnlineMode(false);
         }
 
-        /// <summary>What the login thread does on "pass" (IntroScreen.LoginToAccount).</summary>
-        private static void SignIn(string name)
-        {
-            Assert.Equal("pass", WebManager.Instance.LogIn(name, name + "pass"));
-            ProfileManager.Instance.SetOnlineProfile(name, name + "pass", false);
-            ProfileManager.Instance.SetOnlineMode(true);
-        }
-
-        /// <summary>One run of the game's ping thread, started by the game's Update as FORCE_PING asks.</summary>
-        private void Ping()
-        {
-            FieldInfo thread = typeof(Game1).GetField("serverPingThread", BindingFlags.NonPublic | BindingFlags.Instance);
-            ((Thread)thread.GetValue(fixture.Game))?.Join();
-            Game1.FORCE_PING = true;
-            for (int i = 0; i < 100 && Game1.FORCE_PING; i++)
-                fixture.Frames(1);
-            ((Thread)thread.GetValue(fixture.Game))?.Join();
-        }
-
         [Fact]
         public void SignInPassesAndAWrongPasswordIsRefused()
         {
@@ -63,7 +42,7 @@ namespace Game.Tests
         [Fact]
         public void StatsAfterSignIn()
         {
-            SignIn("alice");
+            Online.Login("alice");
             for (int i = 0; i < LevelManager.Instance.GetNumLevels(); i++)
                 Assert.NotNull(ProfileManager.Instance.GetLevelInfo(LevelManager.Instance.GetLevelFromIndex(i).fileName));
             Assert.Equal(89, AchievementManager.Instance.GetNumAchievements());
@@ -89,12 +68,12 @@ namespace Game.Tests
         [Fact]
         public void PingFillsFriendsChallengesAndMail()
         {
-            SignIn("bob");
+            Online.Login("bob");
             Game1.mailUI.Initialize(true, "alice", false, "");
             Game1.mailUI.SendMessage("ping test");
             Challenge("alice", "who");
-            SignIn("alice");
-            Ping();
+            Online.Login("alice");
+            Online.Ping();
             Assert.Contains(ProfileManager.Instance.friends, f => f.username == "bob" && f.confirmedFriend && f.online);
             Assert.Contains(ProfileManager.Instance.challenges, c => c.challenger == "bob" && c.opponent == "alice" && c.songName == "who"
                 && c.currentStatus == RhythmDestruction_Windows.Source.Menu.Challenge.Status.CHALLENGE_ISSUED);
@@ -104,12 +83,12 @@ namespace Game.Tests
         [Fact]
         public void UploadedScoreIsInBothLeaderboards()
         {
-            SignIn("alice");
+            Online.Login("alice");
             LevelSelectScreen.currentlySelectedMode = LevelSelectScreen.GameMode.Normal;
             LevelSelectScreen.LoadLevel(); // the loading screen's thread, for the level selected first
             LevelObj level = LevelManager.Instance.loadedLevel;
             GameEngine.Instance.StageComplete(true, false); // the results screen's load asks the ping thread to upload
-            Ping();
+            Online.Ping();
             Assert.Contains((List<string[]>)Private.Get(MenuManager.Instance.GetResultsScreen(), "overallRanking"), row => row[0] == "alice");
             Assert.Contains((List<string[]>)Private.Get(MenuManager.Instance.GetResultsScreen(), "relativeRanking"), row => row[0] == "alice");
             Assert.Equal(1, ProfileManager.Instance.GetLevelInfo(level.fileName).attempts);
@@ -123,17 +102,17 @@ namespace Game.Tests
         [Fact]
         public void ChallengeIsAcceptedAndScoredUntilItsResult()
         {
-            SignIn("alice");
+            Online.Login("alice");
             Challenge("carol", "landofthelost");
-            SignIn("carol");
-            Ping();
+            Online.Login("carol");
+            Online.Ping();
             PendingTab pending = new PendingTab();
             pending.OnScreenLoad();
             Challenge received = pending.receivedChallenges.Last(c => c.challenger == "alice");
             pending.AnswerChallenge(received, true);
             Score("carol", received.id, 1000);
             Score("alice", received.id, 2000);
-            Ping();
+            Online.Ping();
             Challenge done = Find(received.id);
             Assert.Equal(RhythmDestruction_Windows.Source.Menu.Challenge.Status.CHALLENGE_COMPLETE, done.currentStatus);
             Assert.Equal("alice", done.winner);
@@ -141,8 +120,7 @@ namespace Game.Tests
             // The ping queued the result popup: it opens once no other popup is up and tells the server it was seen.
             MenuManager.Instance.ClosePopup();
             fixture.Frames(2);
-            Ping();
-            Ping();
+            Online.Ping();
             Assert.Equal(1, Find(received.id).user1ViewedResults);
             object popup = Private.Get(MenuManager.Instance, "challengeResults");
             Private.Set(popup, "exiting", true); // Escape
@@ -153,8 +131,8 @@ namespace Game.Tests
         /// <summary>What the results screen does after a challenge stage: the challenge is the current one.</summary>
         private void Score(string name, int id, int points)
         {
-            SignIn(name);
-            Ping();
+            Online.Login(name);
+            Online.Ping();
             ProfileManager.Instance.CurrentChallenge = Array.IndexOf(ProfileManager.Instance.challenges, Find(id));
             ProfileManager.Instance.SetChallengeScore(80, points, points, 0, 0, 0);
         }
@@ -162,31 +140,30 @@ namespace Game.Tests
         [Fact]
         public void FriendIsAddedAcceptedAndRemoved()
         {
-            SignIn("alice");
+            Online.Login("alice");
             Game1.ADD_FRIEND = "carol"; // the friends HUD's Add Friend
-            Ping();
-            SignIn("carol");
-            Ping();
+            Online.Ping();
+            Online.Login("carol");
+            Online.Ping();
             Assert.Contains(ProfileManager.Instance.friends, f => f.username == "alice" && f.isPending);
             Game1.ADD_FRIEND = "alice"; // the accept tick
-            Ping();
-            SignIn("alice");
-            Ping();
+            Online.Ping();
+            Online.Login("alice");
+            Online.Ping();
             Assert.Contains(ProfileManager.Instance.friends, f => f.username == "carol" && f.confirmedFriend);
             Game1.ADD_FRIEND = "!carol"; // Remove Friend
-            Ping();
-            Ping();
+            Online.Ping();
             Assert.DoesNotContain(ProfileManager.Instance.friends, f => f.username == "carol");
         }
 
         [Fact]
         public void MedalIsEquippedAndTitleSet()
         {
-            SignIn("alice");
+            Online.Login("alice");
             AchievementManager.Instance.UnlockAchievement(ACHIEVEMENTS.SEND_A_CHALLENGE);
             ProfileManager.Instance.SetEquippedMedal((int)ACHIEVEMENTS.SEND_A_CHALLENGE);
             ProfileManager.Instance.SetTitle(AchievementManager.Instance.GetAchievement((int)ACHIEVEMENTS.SEND_A_CHALLENGE).unlockedTitle);
-            SignIn("alice");
+            Online.Login("alice");
             Assert.True(AchievementManager.Instance.GetAchievement((int)ACHIEVEMENTS.SEND_A_CHALLENGE).unlocked);
             Assert.Equal(new[] { (int)ACHIEVEMENTS.SEND_A_CHALLENGE }, ProfileManager.Instance.equippedMedals);
             Assert.Equal("Challenger", ProfileManager.Instance.currentTitle);
@@ -195,17 +172,16 @@ namespace Game.Tests
         [Fact]
         public void MailIsSentAndReadOnTheOtherAccount()
         {
-            SignIn("alice");
+            Online.Login("alice");
             Game1.mailUI.Initialize(true, "bob", false, "");
             Game1.mailUI.SendMessage("hello bob");
-            SignIn("bob");
-            Ping();
+            Online.Login("bob");
+            Online.Ping();
             MailMessage mail = ProfileManager.Instance.mailMessages.Single(m => m.from == "alice");
             Assert.Equal("hello bob", mail.message);
             Assert.False(mail.read);
             mail.read = true; // the friends HUD marks a message read when it is opened
-            Ping();
-            Ping();
+            Online.Ping();
             Assert.True(ProfileManager.Instance.mailMessages.Single(m => m.id == mail.id).read);
         }
 

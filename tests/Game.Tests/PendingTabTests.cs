@@ -25,7 +25,7 @@ namespace Game.Tests
         [Fact]
         public void OnScreenLoadListsOpenChallengesIssuedByThePlayerAndThoseSentToThePlayer()
         {
-            Online.Login("alice", "alicepass");
+            Online.Login("alice");
             ProfileManager.Instance.challenges = new[] {
                 Make(1, "alice", "bob", Challenge.Status.CHALLENGE_ISSUED),
                 Make(2, "bob", "alice", Challenge.Status.CHALLENGE_ISSUED),
@@ -45,11 +45,11 @@ namespace Game.Tests
         [Fact]
         public void AcceptingAndDecliningAReceivedChallengeReachTheServer()
         {
-            Online.Login("alice", "alicepass");
+            Online.Login("alice");
             Assert.Equal("", Online.Call("issueChallenge", "&param1=bob&param2=who&param3=" + Uri.EscapeDataString("first") + "&param4=0"));
             Assert.Equal("", Online.Call("issueChallenge", "&param1=bob&param2=who&param3=" + Uri.EscapeDataString("second") + "&param4=0"));
 
-            Online.Login("bob", "bobpass");
+            Online.Login("bob");
             Online.Ping();
             PendingTab tab = new PendingTab();
             tab.OnScreenLoad();
