@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows;
@@ -10,6 +9,7 @@ using RhythmDestruction_Windows.Source.Baddy;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Graphics;
 using RhythmDestruction_Windows.Source.Helper;
+using RhythmDestruction_Windows.Source.Map;
 using RhythmDestruction_Windows.Source.Menu;
 using RhythmDestruction_Windows.Source.Rhythm;
 using Xunit;
@@ -29,14 +29,6 @@ namespace Game.Tests
         {
             this.fixture = fixture;
         }
-
-        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-        // The game's internal classes and MonoGame's frame loop are reached by reflection.
-        static object Instance(string type) { return typeof(Game1).Assembly.GetType("RhythmDestruction_Windows.Source." + type).GetProperty("Instance").GetValue(null); }
-        static object Static(string type, string field) { return typeof(Game1).Assembly.GetType("RhythmDestruction_Windows.Source." + type).GetField(field, All).GetValue(null); }
-        static object Field(object o, string field) { return o.GetType().GetField(field, All).GetValue(o); }
-        static object Call(object o, string method, params object[] args) { return o.GetType().GetMethod(method, All, Array.ConvertAll(args, a => a.GetType())).Invoke(o, args); }
 
         void Frames(int n)
         {
@@ -65,8 +57,8 @@ namespace Game.Tests
         void SkipTo(double ms)
         {
             string song = RhythmEngine.Instance.SongNotes.FileName;
-            foreach (object container in (IEnumerable)Field(SoundEngine.Instance, "mSoundList"))
-                foreach (SoundFile file in (List<SoundFile>)Field(container, "soundFiles"))
+            foreach (object container in (IEnumerable)Private.Get(SoundEngine.Instance, "mSoundList"))
+                foreach (SoundFile file in (List<SoundFile>)Private.Get(container, "soundFiles"))
                     if (file.FileName == song)
                         SoundEngine.Instance.SetSoundOffset(song, (ms - SongMs) * file.WaveFormat.AverageBytesPerSecond / 1000);
             Frames(2);
@@ -78,19 +70,19 @@ namespace Game.Tests
             Frames(1);
             Game1.SHOW_CALIBRATION = 0;
             Game1.SHOW_TUTORIAL = 0;
-            Call(Instance("Menu.ProfileManager"), "SetOnlineMode", false);
+            ProfileManager.Instance.SetOnlineMode(false);
             MenuManager.Instance.GoToScreenId(0);
             Frames(1);
 
             // What other tests leave open on the main menu is closed as a player closes it: the
             // tutorial prompt with Escape, the audio calibration with pad B, a popup by its button.
-            if ((bool)Static("Menu.MainMenuScreen", "showingTutorialPop"))
+            if (MainMenuScreen.showingTutorialPop)
                 Press(Keys.Escape);
-            if ((bool)Call(Field(MenuManager.Instance, "autoAudioOffset"), "IsActive"))
+            if (((AutoAudioOffset)Private.Get(MenuManager.Instance, "autoAudioOffset")).IsActive())
             {
-                typeof(Input).GetField("gamePadState", All).SetValue(null, new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(Buttons.B), new GamePadDPad()));
+                Private.SetStatic(typeof(Input), "gamePadState", new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(Buttons.B), new GamePadDPad()));
                 MenuManager.Instance.Update();
-                typeof(Input).GetField("gamePadState", All).SetValue(null, new GamePadState());
+                Private.SetStatic(typeof(Input), "gamePadState", new GamePadState());
             }
             if (MenuManager.Instance.GetPopup() != null)
                 MenuManager.Instance.ClosePopup();
@@ -98,11 +90,12 @@ namespace Game.Tests
             Frames(1);
         }
 
-        static object LevelManager { get { return Instance("Menu.LevelManager"); } }
-        static int SelectedTier { get { return (int)Static("Menu.LevelSelectScreen", "currentLevelTier"); } }
+        static LevelManager Levels { get { return LevelManager.Instance; } }
+        static int SelectedTier { get { return (int)Private.GetStatic(typeof(LevelSelectScreen), "currentLevelTier"); } }
+        static int SelectedIndex { get { return (int)Private.GetStatic(typeof(LevelSelectScreen), "currentLevelSelected"); } }
         static string SelectedLevel
         {
-            get { return (string)Field(Call(LevelManager, "GetLevel", Static("Menu.LevelSelectScreen", "currentLevelSelected"), SelectedTier), "fileName"); }
+            get { return Levels.GetLevel(SelectedIndex, SelectedTier).fileName; }
         }
 
         // A scroll animates over the next frames, and level select refuses another until it ends.
@@ -116,7 +109,7 @@ namespace Game.Tests
         void LoadStage(string fileName)
         {
             ToLevelSelect();
-            while (SelectedTier != 1 || (int)Static("Menu.LevelSelectScreen", "currentLevelSelected") != 0)
+            while (SelectedTier != 1 || SelectedIndex != 0)
                 Scroll(Keys.W);
             while (SelectedLevel != fileName)
                 Scroll(Keys.S);
@@ -127,8 +120,7 @@ namespace Game.Tests
 
         void WaitForLoading()
         {
-            FieldInfo done = typeof(Game1).Assembly.GetType("RhythmDestruction_Windows.Source.Menu.LoadingScreen").GetField("LOADING_DONE");
-            for (int end = Environment.TickCount + 60000; !(bool)done.GetValue(null) && Environment.TickCount < end; )
+            for (int end = Environment.TickCount + 60000; !LoadingScreen.LOADING_DONE && Environment.TickCount < end; )
             {
                 GameFixture.RunQueued();
                 Thread.Sleep(1);
@@ -156,10 +148,10 @@ namespace Game.Tests
         {
             ToLevelSelect();
             Assert.Equal(MenuManager.LEVEL_SELECT_ID, MenuManager.Instance.CurrentScreenIdx);
-            Assert.Equal("Tutorial", Field(Field(LevelManager, "tutorial"), "fileName"));
-            Assert.Equal(2, Call(LevelManager, "GetNumTiers"));
+            Assert.Equal("Tutorial", Levels.tutorial.fileName);
+            Assert.Equal(2, Levels.GetNumTiers());
 
-            while (SelectedTier != 1 || (int)Static("Menu.LevelSelectScreen", "currentLevelSelected") != 0)
+            while (SelectedTier != 1 || SelectedIndex != 0)
                 Scroll(Keys.W);
             var listed = new List<string>();
             string last = null;
@@ -181,12 +173,12 @@ namespace Game.Tests
         {
             LoadStage("LandOfTheLost");
             Assert.Equal(GameEngine.GameState.LOADING_LEVEL, GameEngine.Instance.currentGameState);
-            object level = Field(LevelManager, "loadedLevel");
-            Assert.Equal("LandOfTheLost", Field(level, "fileName"));
-            Assert.Equal(int.Parse((string)Field(level, "levelNumNotes")), RhythmEngine.Instance.SongNotes.GetNotesCount());
+            LevelObj level = Levels.loadedLevel;
+            Assert.Equal("LandOfTheLost", level.fileName);
+            Assert.Equal(int.Parse(level.levelNumNotes), RhythmEngine.Instance.SongNotes.GetNotesCount());
             // The map's scroll speed drops to 0 where its boss section begins.
             Assert.Contains(RhythmEngine.Instance.scrollSpeedChanges, s => s.speed == 0 && s.msIn > 0);
-            Assert.NotNull(((BossManager)Call(Instance("Map.MapManager"), "GetCurrentBoss")).bossRef);
+            Assert.NotNull(MapManager.Instance.GetCurrentBoss().bossRef);
 
             Press(Keys.Enter);
             Assert.True(InGame);
@@ -217,14 +209,14 @@ namespace Game.Tests
             Assert.Equal(off <= 35 ? 1 : off <= 120 ? 2 : 3, first.getGrade());
 
             int buttons = CountButtons(notes);
-            SkipTo((int)Field(Field(LevelManager, "loadedLevel"), "length") * 1000 + 600);
+            SkipTo(Levels.loadedLevel.length * 1000 + 600);
             for (int i = 0; i < 400 && InGame; i++)
                 Frames(1);
             Assert.Equal(4, MenuManager.Instance.CurrentScreenIdx);
 
             object results = MenuManager.Instance.GetResultsScreen();
-            Assert.Equal(1, (int)Field(results, "numFantastic") + (int)Field(results, "numExcellent") + (int)Field(results, "numDecent"));
-            Assert.Equal(buttons - 1, Field(results, "numMiss"));
+            Assert.Equal(1, (int)Private.Get(results, "numFantastic") + (int)Private.Get(results, "numExcellent") + (int)Private.Get(results, "numDecent"));
+            Assert.Equal(buttons - 1, Private.Get(results, "numMiss"));
 
             // Play Again, Level Select, Main Menu: Level Select is chosen first. Play Again loads
             // the stage anew.
@@ -247,7 +239,7 @@ namespace Game.Tests
         public void ABossSectionStartsTheLevelsBoss(string level, string bossModel)
         {
             StartStage(level);
-            BossManager boss = (BossManager)Call(Instance("Map.MapManager"), "GetCurrentBoss");
+            BossManager boss = MapManager.Instance.GetCurrentBoss();
             Assert.False(boss.active);
             Assert.Equal("Meshes\\Models\\" + bossModel, MediaManager.Instance.ModelList[boss.bossRef.modelIndex].fileName);
 
@@ -298,7 +290,7 @@ namespace Game.Tests
             // Escape does not leave the tutorial; its end leads to the main menu.
             Hold(Keys.Escape, 2600);
             Assert.True(InGame);
-            SkipTo((int)Field(Field(LevelManager, "tutorial"), "length") * 1000 + 600);
+            SkipTo(Levels.tutorial.length * 1000 + 600);
             for (int i = 0; i < 400 && InGame; i++)
                 Frames(1);
             Assert.Null(RhythmEngine.Instance.tutorial);
