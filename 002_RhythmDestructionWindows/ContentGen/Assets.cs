@@ -10,8 +10,8 @@ namespace ContentGen
     /// One asset a line, '#' starts a comment:
     ///   texture NAME [WxH [bands=r,g,b;r,g,b...]]           transparent Color texture (default 4x4), or opaque colour bands
     ///   model NAME [MESH[:x,y,z,r] ...]                      one mesh per MESH name (default one mesh col0_0, radius 1)
-    ///   effect NAME [vertex] [technique=T ...] [pass=P ...] [sampler=P] [param=NAME:TYPE[[N]] ...]
-    ///     TYPE: float, float2, float3, float4, float4x4, int, bool, texture, or a struct {member:TYPE,...}
+    ///   effect NAME [vertex] technique=T ... [pass=P ...] [sampler=P] [param=NAME:TYPE[[N]] ...]
+    ///     TYPE: float, float2, float4, float4x4, int, texture, or a struct {member:TYPE,...}
     /// </summary>
     static class Assets
     {

@@ -15,7 +15,7 @@ namespace ContentGen
         public class Param
         {
             public string Name;
-            public string Type;          // float, float2, float3, float4, float4x4, int, bool, texture, struct
+            public string Type;          // float, float2, float4, float4x4, int, texture, struct
             public int ArrayCount;       // 0 = not an array
             public List<Param> Members = new List<Param>();
         }
@@ -81,10 +81,9 @@ namespace ContentGen
 
             WriteParams(w, parameters);
 
-            List<string> techniques = spec.Techniques.Count > 0 ? spec.Techniques : new List<string> { "Technique1" };
             List<string> passes = spec.Passes.Count > 0 ? spec.Passes : new List<string> { "P0" };
-            w.Write(techniques.Count);
-            foreach (string technique in techniques)
+            w.Write(spec.Techniques.Count);
+            foreach (string technique in spec.Techniques)
             {
                 w.Write(technique);
                 w.Write(0);
@@ -147,11 +146,9 @@ namespace ContentGen
             {
                 case "float": cls = 0; ptype = 3; rows = 1; columns = 1; break;
                 case "float2": cls = 1; ptype = 3; rows = 1; columns = 2; break;
-                case "float3": cls = 1; ptype = 3; rows = 1; columns = 3; break;
                 case "float4": cls = 1; ptype = 3; rows = 1; columns = 4; break;
                 case "float4x4": cls = 2; ptype = 3; rows = 4; columns = 4; break;
                 case "int": cls = 0; ptype = 2; rows = 1; columns = 1; break;
-                case "bool": cls = 0; ptype = 1; rows = 1; columns = 1; break;
                 case "texture": cls = 3; ptype = 7; rows = 0; columns = 0; break;
                 case "struct": cls = 4; ptype = 0; rows = 0; columns = 0; break;
                 default: throw new InvalidDataException("unknown effect parameter type " + type);
