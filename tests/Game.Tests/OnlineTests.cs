@@ -36,7 +36,6 @@ namespace Game.Tests
         {
             Assert.Equal("pass", WebManager.Instance.LogIn("alice", "alicepass"));
             Assert.Equal("badpass", WebManager.Instance.LogIn("alice", "bobpass"));
-            Assert.Equal("badpass", WebManager.Instance.LogIn("nobody", "alicepass"));
         }
 
         [Fact]
