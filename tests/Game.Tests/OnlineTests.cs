@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows;
 using RhythmDestruction_Windows.Source.Engine;
 using RhythmDestruction_Windows.Source.Menu;
 using RhythmDestruction_Windows.Source.Net;
+using RhythmDestruction_Windows.Source.Rhythm;
 using RhythmDestruction_Windows.Source.UI;
 using Xunit;
 
@@ -99,17 +101,49 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChallengeIsAcceptedAndScoredUntilItsResult()
+        public void ChallengeIsAcceptedPlayedAndScoredUntilItsResult()
         {
             Online.Login("alice");
             Challenge("carol", "landofthelost");
             Online.Login("carol");
             Online.Ping();
-            PendingTab pending = new PendingTab();
-            pending.OnScreenLoad();
+
+            // Ok on the "New Challenge received" popup; the Challenges screen opens on its Pending tab: Enter closes
+            // its help the first time, then accepts the selected challenge, then plays it.
+            MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID);
+            fixture.Press(Keys.Enter);
+            if (!ChallengeScreen.pendingTutorialViewed)
+                fixture.Press(Keys.Enter);
+            PendingTab pending = (PendingTab)Private.Get(((IList<MenuScreen>)Private.Get(MenuManager.Instance, "menuScreens"))[(int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID], "pendingTab");
             Challenge received = pending.receivedChallenges.Last(c => c.challenger == "alice");
-            pending.AnswerChallenge(received, true);
-            Score("carol", received.id, 1000);
+            pending.curChallengeIndex = pending.activeChallenges.Count + pending.receivedChallenges.IndexOf(received);
+            fixture.Press(Keys.Enter);
+            Online.Ping();
+            fixture.Frames(1);
+            Assert.Equal(RhythmDestruction_Windows.Source.Menu.Challenge.Status.CHALLENGE_ACCEPTED, Find(received.id).currentStatus);
+            fixture.Press(Keys.Enter);
+
+            // The versus screen loads the challenge's stage and starts it on confirm.
+            Assert.Equal((int)MenuManager.SCREEN_IDS.CHALLENGE_VS_SCREEN_ID, MenuManager.Instance.CurrentScreenIdx);
+            for (int end = Environment.TickCount + 60000; !LoadingScreen.LOADING_DONE && Environment.TickCount < end; )
+                GameFixture.RunQueued();
+            fixture.Frames(2);
+            Assert.Equal("LandOfTheLost", RhythmEngine.Instance.SongNotes.FileName);
+            fixture.Press(Keys.Enter);
+            Assert.Equal(GameEngine.GameState.IN_GAME, GameEngine.Instance.currentGameState);
+
+            // The stage's results send carol's score for the challenge.
+            Game1.SKIP_TO_RESULTS = true;
+            for (int i = 0; i < 400 && GameEngine.Instance.currentGameState == GameEngine.GameState.IN_GAME; i++)
+                fixture.Frames(1);
+            Game1.SKIP_TO_RESULTS = false;
+            Assert.Equal((int)MenuManager.SCREEN_IDS.RESULTS_SCREEN_ID, MenuManager.Instance.CurrentScreenIdx);
+            Online.Ping();
+            Online.Ping();
+            Assert.True(Find(received.id).opponentScorePoints >= 0);
+            Assert.Equal(-1, ProfileManager.Instance.CurrentChallenge);
+            MenuManager.Instance.GetResultsScreen().ExitToMainMenu();
+
             Score("alice", received.id, 2000);
             Online.Ping();
             Challenge done = Find(received.id);

@@ -1,10 +1,59 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using RhythmDestruction_Windows.Source.Engine;
+using RhythmDestruction_Windows.Source.UI;
+
 namespace RhythmDestruction_Windows.Source.Menu
 {
     /// <summary>
-    /// The challenge versus screen. It holds the CHALLENGE_VS_SCREEN_ID (7) slot of
-    /// MenuManager's screen list, so the screens after it keep their ids.
+    /// The challenge versus screen (CHALLENGE_VS_SCREEN_ID, 7): shows the two players and the song of the current
+    /// challenge while its stage loads, as the loading screen does for a stage picked in level select, then starts
+    /// the stage on a confirm press.
     /// </summary>
     class ChallengeVsScreen : MenuScreen
     {
+        public ChallengeVsScreen()
+        {
+            menuItems = new List<MenuItem>();
+            curSelection = 0;
+            previousMenuID = (int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID;
+
+            allowFog = false;
+        }
+
+        public override void OnScreenLoad()
+        {
+            // Cleared before the loader thread starts, as the loading screen does.
+            LoadingScreen.LOADING_DONE = false;
+            MenuManager.Instance.PlayCurrentChallenge();
+        }
+
+        public override void Update()
+        {
+            if (LoadingScreen.LOADING_DONE &&
+                (GameEngine.Instance.IsAPressed(true) || Helper.Input.KeyboardKeyJustPressed(Keys.Enter)))
+            {
+                GameEngine.Instance.StartLevel();
+            }
+        }
+
+        public override void Draw(SpriteBatch sb)
+        {
+            Challenge challenge = GameEngine.Instance.GetCurrentChallenge();
+            if (challenge == null)
+            {
+                return;
+            }
+
+            TextDrawer.DrawText(sb, Font.ArialBlack14, challenge.challenger, new Rectangle(190, 240, 300, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Color.White);
+            TextDrawer.DrawText(sb, Font.LargeFont, "VS", new Rectangle(490, 230, 300, 60), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Game1.RHYTHM_GREEN);
+            TextDrawer.DrawText(sb, Font.ArialBlack14, challenge.opponent, new Rectangle(790, 240, 300, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Color.White);
+            TextDrawer.DrawText(sb, Font.Arial14, LevelManager.Instance.GetFullLevelNameFromShort(challenge.songName), new Rectangle(340, 330, 600, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Game1.RHYTHM_BLUE_LIGHT);
+
+            string prompt = !LoadingScreen.LOADING_DONE ? "LOADING" : GameEngine.USE_GAMEPAD_ICONS ? "PRESS A" : "PRESS ENTER";
+            TextDrawer.DrawText(sb, Font.Arial12, prompt, new Rectangle(340, 450, 600, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Game1.RHYTHM_BLUE_LIGHT);
+        }
     }
 }

@@ -241,8 +241,8 @@ namespace RhythmDestruction_Windows.Source.Menu
         }
 
         /// <summary>
-        /// Makes the challenge the current one and starts its level; the results screen then sends
-        /// the score for it.
+        /// Makes the challenge the current one and goes to the versus screen, which loads and starts
+        /// its level; the results screen then sends the score for it.
         /// </summary>
         private void PlayChallenge(Challenge c)
         {
@@ -251,7 +251,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             {
                 return;
             }
-            MenuManager.Instance.PlayCurrentChallenge();
+            MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.CHALLENGE_VS_SCREEN_ID);
         }
 
         private string GetStatusText(Challenge c)
