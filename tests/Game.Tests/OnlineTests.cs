@@ -138,6 +138,7 @@ namespace Game.Tests
                 fixture.Frames(1);
             Game1.SKIP_TO_RESULTS = false;
             Assert.Equal((int)MenuManager.SCREEN_IDS.RESULTS_SCREEN_ID, MenuManager.Instance.CurrentScreenIdx);
+            Assert.Equal("landofthelost", Private.Get(MenuManager.Instance.GetResultsScreen(), "songNameShort"));
             Online.Ping();
             Online.Ping();
             Assert.True(Find(received.id).opponentScorePoints >= 0);

@@ -50,7 +50,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             TextDrawer.DrawText(sb, Font.ArialBlack14, challenge.challenger, new Rectangle(190, 240, 300, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Color.White);
             TextDrawer.DrawText(sb, Font.LargeFont, "VS", new Rectangle(490, 230, 300, 60), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Game1.RHYTHM_GREEN);
             TextDrawer.DrawText(sb, Font.ArialBlack14, challenge.opponent, new Rectangle(790, 240, 300, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Color.White);
-            TextDrawer.DrawText(sb, Font.Arial14, LevelManager.Instance.GetFullLevelNameFromShort(challenge.songName), new Rectangle(340, 330, 600, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Game1.RHYTHM_BLUE_LIGHT);
+            TextDrawer.DrawText(sb, Font.Arial14, LevelManager.Instance.GetFullLevelNameFromShort(challenge.songName), new Rectangle(340, 300, 600, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Game1.RHYTHM_BLUE_LIGHT);
 
             string prompt = !LoadingScreen.LOADING_DONE ? "LOADING" : GameEngine.USE_GAMEPAD_ICONS ? "PRESS A" : "PRESS ENTER";
             TextDrawer.DrawText(sb, Font.Arial12, prompt, new Rectangle(340, 450, 600, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Game1.RHYTHM_BLUE_LIGHT);

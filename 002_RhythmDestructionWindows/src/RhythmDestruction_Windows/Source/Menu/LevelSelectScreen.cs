@@ -813,9 +813,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             RhythmEngine.Instance.Initialize();
             LevelObj level = LevelManager.Instance.GetLevelFromIndex(loadedLevel);
             LevelManager.Instance.loadedLevel = level;
-            // The challenge path passes the level's tier to both setters, while LoadLevel passes
-            // the selected level and tier indices.
-            LevelManager.Instance.SetCurrentLevelIndex(level.tier);
+            LevelManager.Instance.SetCurrentLevelIndex(level.levelIndex);
             LevelManager.Instance.SetCurrentTierIndex(level.tier);
 
             RhythmEngine.Instance.setBPM(float.Parse(level.levelBPM));
