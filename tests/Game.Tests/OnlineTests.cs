@@ -26,10 +26,11 @@ namespace Game.Tests
             Game1.WEBSERVER = server.BaseUrl;
         }
 
-        /// <summary>Leaves the game offline with no popup, as the other tests expect it.</summary>
+        /// <summary>Leaves the game offline with no popup and no challenge result waiting, as the other tests expect it.</summary>
         public void Dispose()
         {
             MenuManager.Instance.ClosePopup();
+            ((List<Challenge>)Private.Get(MenuManager.Instance, "challengeResultsPopupQueue")).Clear();
             ProfileManager.Instance.SetOnlineMode(false);
         }
 
@@ -108,10 +109,10 @@ namespace Game.Tests
             Online.Login("carol");
             Online.Ping();
 
-            // Ok on the "New Challenge received" popup; the Challenges screen opens on its Pending tab: Enter closes
-            // its help the first time, then accepts the selected challenge, then plays it.
+            // The popups of the sent and the received challenge closed, the Challenges screen opens on its Pending tab:
+            // Enter closes its help the first time, then accepts the selected challenge, then plays it.
+            MenuManager.Instance.ClosePopup();
             MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID);
-            fixture.Press(Keys.Enter);
             if (!ChallengeScreen.pendingTutorialViewed)
                 fixture.Press(Keys.Enter);
             PendingTab pending = (PendingTab)Private.Get(((IList<MenuScreen>)Private.Get(MenuManager.Instance, "menuScreens"))[(int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID], "pendingTab");
@@ -123,11 +124,13 @@ namespace Game.Tests
             Assert.Equal(RhythmDestruction_Windows.Source.Menu.Challenge.Status.CHALLENGE_ACCEPTED, Find(received.id).currentStatus);
             fixture.Press(Keys.Enter);
 
-            // The versus screen loads the challenge's stage and starts it on confirm.
-            Assert.Equal((int)MenuManager.SCREEN_IDS.CHALLENGE_VS_SCREEN_ID, MenuManager.Instance.CurrentScreenIdx);
-            for (int end = Environment.TickCount + 60000; !LoadingScreen.LOADING_DONE && Environment.TickCount < end; )
-                GameFixture.RunQueued();
-            fixture.Frames(2);
+            // The versus screen loads the challenge's stage; Escape then leaves it for the Pending tab, whose Play
+            // comes back to it, and confirm starts the stage.
+            LoadVersusScreen();
+            fixture.Press(Keys.Escape);
+            Assert.Equal((int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID, MenuManager.Instance.CurrentScreenIdx);
+            fixture.Press(Keys.Enter);
+            LoadVersusScreen();
             Assert.Equal("LandOfTheLost", RhythmEngine.Instance.SongNotes.FileName);
             fixture.Press(Keys.Enter);
             Assert.Equal(GameEngine.GameState.IN_GAME, GameEngine.Instance.currentGameState);
@@ -160,6 +163,14 @@ namespace Game.Tests
             Private.Set(popup, "exiting", true); // Escape
             fixture.Frames(20);
             Assert.False(((ChallengeResults)popup).IsInitialized);
+        }
+
+        private void LoadVersusScreen()
+        {
+            Assert.Equal((int)MenuManager.SCREEN_IDS.CHALLENGE_VS_SCREEN_ID, MenuManager.Instance.CurrentScreenIdx);
+            for (int end = Environment.TickCount + 60000; !LoadingScreen.LOADING_DONE && Environment.TickCount < end; )
+                GameFixture.RunQueued();
+            fixture.Frames(2);
         }
 
         /// <summary>What the results screen does after a challenge stage: the challenge is the current one.</summary>

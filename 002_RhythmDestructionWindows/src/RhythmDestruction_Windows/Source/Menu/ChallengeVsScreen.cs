@@ -18,24 +18,37 @@ namespace RhythmDestruction_Windows.Source.Menu
         {
             menuItems = new List<MenuItem>();
             curSelection = 0;
-            previousMenuID = (int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID;
 
             allowFog = false;
         }
 
         public override void OnScreenLoad()
         {
-            // Cleared before the loader thread starts, as the loading screen does.
+            // Cleared before the loader thread starts, as the loading screen does; Escape goes back only once the
+            // stage has loaded.
             LoadingScreen.LOADING_DONE = false;
+            previousMenuID = MenuManager.INVALID_MENU_ID;
             MenuManager.Instance.PlayCurrentChallenge();
+        }
+
+        public override void OnScreenExit()
+        {
+            // Left with Escape before the stage started: the menus take their input again, as after a stage.
+            if (GameEngine.Instance.currentGameState == GameEngine.GameState.LOADING_LEVEL)
+            {
+                GameEngine.Instance.ExitResultsScreen();
+            }
         }
 
         public override void Update()
         {
-            if (LoadingScreen.LOADING_DONE &&
-                (GameEngine.Instance.IsAPressed(true) || Helper.Input.KeyboardKeyJustPressed(Keys.Enter)))
+            if (LoadingScreen.LOADING_DONE)
             {
-                GameEngine.Instance.StartLevel();
+                previousMenuID = (int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID;
+                if (GameEngine.Instance.IsAPressed(true) || Helper.Input.KeyboardKeyJustPressed(Keys.Enter))
+                {
+                    GameEngine.Instance.StartLevel();
+                }
             }
         }
 
