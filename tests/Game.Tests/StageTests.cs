@@ -6,12 +6,13 @@ using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows;
 using RhythmDestruction_Windows.Source.Audio;
 using RhythmDestruction_Windows.Source.Baddy;
+using RhythmDestruction_Windows.Source.Baddy.BulletManagement;
 using RhythmDestruction_Windows.Source.Engine;
-using RhythmDestruction_Windows.Source.Graphics;
 using RhythmDestruction_Windows.Source.Helper;
 using RhythmDestruction_Windows.Source.Map;
 using RhythmDestruction_Windows.Source.Menu;
 using RhythmDestruction_Windows.Source.Rhythm;
+using RhythmDestruction_Windows.Source.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -40,6 +41,13 @@ namespace Game.Tests
             fixture.Press(key);
         }
 
+        /// <summary>The key that plays a note's button.</summary>
+        static Keys KeyOf(int button)
+        {
+            return button == GameEngine.A_Button ? Keys.Down : button == GameEngine.B_Button ? Keys.Right :
+                button == GameEngine.X_Button ? Keys.Left : Keys.Up;
+        }
+
         /// <summary>Holds a key for ms of real time.</summary>
         void Hold(Keys key, int ms)
         {
@@ -56,12 +64,19 @@ namespace Game.Tests
         /// <summary>Moves the song, and with it the stage, on to ms.</summary>
         void SkipTo(double ms)
         {
+            Step(ms);
+            Frames(1);
+        }
+
+        /// <summary>Moves the song on to ms and runs the one frame that reads it.</summary>
+        void Step(double ms)
+        {
             string song = RhythmEngine.Instance.SongNotes.FileName;
             foreach (object container in (IEnumerable)Private.Get(SoundEngine.Instance, "mSoundList"))
                 foreach (SoundFile file in (List<SoundFile>)Private.Get(container, "soundFiles"))
                     if (file.FileName == song)
                         SoundEngine.Instance.SetSoundOffset(song, (ms - SongMs) * file.WaveFormat.AverageBytesPerSecond / 1000);
-            Frames(2);
+            Frames(1);
         }
 
         /// <summary>Play offline, then Play on the main menu.</summary>
@@ -191,8 +206,6 @@ namespace Game.Tests
             StartStage("LandOfTheLost");
             SongNotes notes = RhythmEngine.Instance.SongNotes;
             Note first = notes.getNotes(0);
-            Keys key = first.ButtonID == GameEngine.A_Button ? Keys.Down : first.ButtonID == GameEngine.B_Button ? Keys.Right :
-                first.ButtonID == GameEngine.X_Button ? Keys.Left : Keys.Up;
             // The key is read in the next frame: the one whose song time is the nearest to the note's.
             double step = 0;
             while (SongMs + step * 1.5 < first.MSIntoSong)
@@ -201,7 +214,7 @@ namespace Game.Tests
                 Frames(1);
                 step = SongMs - before;
             }
-            Press(key);
+            Press(KeyOf(first.ButtonID));
 
             // The grade follows from how far off the note's time the press came.
             double off = Math.Abs(first.MSecOff);
@@ -231,28 +244,138 @@ namespace Game.Tests
             Hold(Keys.Escape, 2600);
         }
 
-        [Theory]
-        [InlineData("LandOfTheLost", "lotlBoss")]
-        [InlineData("Who", "whoBoss")]
-        [InlineData("YouBringTheRain", "ybtrBoss")]
-        [InlineData("MachineRhythm", "machineBoss")]
-        public void ABossSectionStartsTheLevelsBoss(string level, string bossModel)
+        static BossManager Boss { get { return MapManager.Instance.GetCurrentBoss(); } }
+
+        /// <summary>The step the boss code is at: its state (state2 for MachineRhythm's chase).</summary>
+        static int BossStep(string field = "state")
         {
-            StartStage(level);
-            BossManager boss = MapManager.Instance.GetCurrentBoss();
-            Assert.False(boss.active);
-            Assert.Equal("Meshes\\Models\\" + bossModel, MediaManager.Instance.ModelList[boss.bossRef.modelIndex].fileName);
+            return (int)Private.Get(Boss, field);
+        }
 
-            double bossStart = RhythmEngine.Instance.scrollSpeedChanges.Find(s => s.speed == 0 && s.msIn > 0).msIn;
-            SkipTo(bossStart - 2500);
-            for (int i = 0; i < 100 && !boss.active; i++)
-                Frames(1);
+        /// <summary>
+        /// Moves the song on to ms half a second at a time, as it plays on: a boss step waits for a song time or for
+        /// an ease to end, and the eases run on song time too. With hitBossNotes each boss note on the way is played:
+        /// its key (both keys of a pair) pressed in the frame that the song reaches its time.
+        /// </summary>
+        void PlayTo(double ms, bool hitBossNotes)
+        {
+            SongNotes notes = RhythmEngine.Instance.SongNotes;
+            for (int i = 0; i < notes.GetNotesCount(); i++)
+            {
+                Note note = notes.getNotes(i);
+                if (!hitBossNotes || !note.isAPartOfBoss || note.MSIntoSong <= SongMs || note.MSIntoSong > ms)
+                    continue;
+                while (SongMs < note.MSIntoSong - 500)
+                    Step(SongMs + 500);
+                Keys[] keys = note.SecondButtonId == -1 ? new[] { KeyOf(note.ButtonID) } : new[] { KeyOf(note.ButtonID), KeyOf(note.SecondButtonId) };
+                GameFixture.HeldKeys.AddRange(keys);
+                Step(note.MSIntoSong);
+                foreach (Keys key in keys)
+                    GameFixture.HeldKeys.Remove(key);
+            }
+            while (SongMs < ms)
+                Step(Math.Min(ms, SongMs + 500));
+        }
+
+        /// <summary>Plays the boss section's notes up to ms, then checks that they beat the boss.</summary>
+        void DefeatBossTo(double ms)
+        {
+            PlayTo(ms, true);
+            Assert.True(RhythmEngine.Instance.bossDefeated, RhythmEngine.Instance.bossPartsDestroyed + " of " +
+                RhythmEngine.Instance.SongNotes.totalBossNotes + " boss notes hit");
+        }
+
+        /// <summary>Plays on to ms and checks that the boss paid its bonus on the way: 10,000 points, shown on the HUD.</summary>
+        void PlayToBonus(double ms)
+        {
+            int score = RhythmEngine.Instance.CurrentScore;
+            object shown = Private.Get(Hud.Instance, "bonusPointsTimer");
+            PlayTo(ms, true);
+            Assert.NotEqual(shown, Private.Get(Hud.Instance, "bonusPointsTimer"));
+            Assert.Equal(10000, Private.Get(Hud.Instance, "bonusPointsAmount"));
+            Assert.True(RhythmEngine.Instance.CurrentScore - score >= 10000);
+        }
+
+        [Fact]
+        public void LandOfTheLostsBossSinksAndFiresItsBeamsWhenItStands()
+        {
+            StartStage("LandOfTheLost");
+            BossManager boss = Boss;
+            SongNotes notes = RhythmEngine.Instance.SongNotes;
+            SkipTo(notes.bossSections[0].msIntoSong - 2500);
+            PlayTo(notes.bossSections[0].msIntoSong, false);
             Assert.True(boss.active);
-            Assert.True(RhythmEngine.Instance.bossActive);
+            SkipTo(notes.lastBossNoteMS - 500);
 
-            SkipTo(bossStart + 1000);
-            Frames(30);
-            Assert.True(InGame);
+            // No boss note is played: half a second after the last one the boss sinks, then it gets three fire
+            // beams that fire from 189.7 s, and leaves.
+            PlayTo(notes.lastBossNoteMS + 200, false);
+            Assert.Equal(0, BossStep());
+            PlayTo(192500, false);
+            Assert.Equal(3, BossStep());
+            var beams = (List<BeamCannon>)Private.Get(boss, "beamCannons");
+            Assert.Equal(3, beams.Count);
+            Assert.All(beams, beam => Assert.True((bool)Private.Get(beam, "firing")));
+            Hold(Keys.Escape, 2600);
+        }
+
+        [Fact]
+        public void WhosBossSwingsItsArmsAndExplodesWhenBeaten()
+        {
+            StartStage("Who");
+            SongNotes notes = RhythmEngine.Instance.SongNotes;
+            SkipTo(notes.bossSections[0].msIntoSong - 2500);
+
+            // The ship flies up under the boss, and the goal's flag, set once the arms are out, holds.
+            GameFixture.HeldKeys.Add(Keys.W);
+            for (int end = Environment.TickCount + 5000; Environment.TickCount < end && GameEngine.Instance.GetPlayer().GetPosition().Z > -7; )
+                Frames(1);
+            GameFixture.HeldKeys.Remove(Keys.W);
+            PlayTo(135000, true);
+            Assert.True(BossStep() >= 2);
+            Assert.True(Boss.stayedCloseToBoss);
+
+            // The last step waits for note 115, the last boss note; the boss, beaten, explodes.
+            Assert.Equal(notes.lastBossNoteMS, (int)notes.getNotes(115).MSIntoSong);
+            DefeatBossTo(165000);
+            Assert.Equal(15, BossStep());
+            PlayToBonus(notes.lastBossNoteMS + 500);
+            Assert.Equal(17, BossStep());
+            Assert.False(Boss.bossRef.draw);
+            Hold(Keys.Escape, 2600);
+        }
+
+        [Fact]
+        public void YouBringTheRainsBossExplodesWhenBeaten()
+        {
+            StartStage("YouBringTheRain");
+            SongNotes notes = RhythmEngine.Instance.SongNotes;
+            SkipTo(notes.bossSections[0].msIntoSong - 2500);
+            DefeatBossTo(notes.lastBossNoteMS);
+            PlayTo(189000, false);
+            Assert.Equal(8, BossStep());
+            PlayToBonus(190500);
+            Assert.Equal(9, BossStep());
+            Assert.False(Boss.bossRef.draw);
+            Hold(Keys.Escape, 2600);
+        }
+
+        [Fact]
+        public void MachineRhythmsBossChasesThenExplodesWhenBeaten()
+        {
+            StartStage("MachineRhythm");
+            SongNotes notes = RhythmEngine.Instance.SongNotes;
+
+            // The chase: the eye runs ahead of the camera carrying notes 205-211, then dives to the boss.
+            SkipTo(153000);
+            PlayTo(181000, false);
+            Assert.Equal(18, BossStep("state2"));
+
+            DefeatBossTo(notes.lastBossNoteMS);
+            PlayTo(221500, false);
+            Assert.Equal(9, BossStep());
+            PlayToBonus(222500);
+            Assert.Equal(10, BossStep());
             Hold(Keys.Escape, 2600);
         }
 
