@@ -45,6 +45,17 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Waits for the stage loader thread (the loading or versus screen's) to finish, running the graphics work it queues.</summary>
+        public void WaitForLoading()
+        {
+            for (int end = Environment.TickCount + 60000; !RhythmDestruction_Windows.Source.Menu.LoadingScreen.LOADING_DONE && Environment.TickCount < end; )
+            {
+                RunQueued();
+                System.Threading.Thread.Sleep(1);
+            }
+            Frames(1);
+        }
+
         /// <summary>MonoGame's list of keys held down, which SDL's key events fill in its own loop; RunOneFrame reads no events.</summary>
         public static List<Keys> HeldKeys
         {

@@ -126,11 +126,13 @@ namespace Game.Tests
 
             // The versus screen loads the challenge's stage; Escape then leaves it for the Pending tab, whose Play
             // comes back to it, and confirm starts the stage.
-            LoadVersusScreen();
+            Assert.Equal((int)MenuManager.SCREEN_IDS.CHALLENGE_VS_SCREEN_ID, MenuManager.Instance.CurrentScreenIdx);
+            fixture.WaitForLoading();
             fixture.Press(Keys.Escape);
             Assert.Equal((int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID, MenuManager.Instance.CurrentScreenIdx);
             fixture.Press(Keys.Enter);
-            LoadVersusScreen();
+            Assert.Equal((int)MenuManager.SCREEN_IDS.CHALLENGE_VS_SCREEN_ID, MenuManager.Instance.CurrentScreenIdx);
+            fixture.WaitForLoading();
             Assert.Equal("LandOfTheLost", RhythmEngine.Instance.SongNotes.FileName);
             fixture.Press(Keys.Enter);
             Assert.Equal(GameEngine.GameState.IN_GAME, GameEngine.Instance.currentGameState);
@@ -163,14 +165,6 @@ namespace Game.Tests
             Private.Set(popup, "exiting", true); // Escape
             fixture.Frames(20);
             Assert.False(((ChallengeResults)popup).IsInitialized);
-        }
-
-        private void LoadVersusScreen()
-        {
-            Assert.Equal((int)MenuManager.SCREEN_IDS.CHALLENGE_VS_SCREEN_ID, MenuManager.Instance.CurrentScreenIdx);
-            for (int end = Environment.TickCount + 60000; !LoadingScreen.LOADING_DONE && Environment.TickCount < end; )
-                GameFixture.RunQueued();
-            fixture.Frames(2);
         }
 
         /// <summary>What the results screen does after a challenge stage: the challenge is the current one.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Threading;
 using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows;
 using RhythmDestruction_Windows.Source.Audio;
@@ -130,17 +129,7 @@ namespace Game.Tests
                 Scroll(Keys.S);
             Press(Keys.Enter);
             Assert.Equal(9, MenuManager.Instance.CurrentScreenIdx);
-            WaitForLoading();
-        }
-
-        void WaitForLoading()
-        {
-            for (int end = Environment.TickCount + 60000; !LoadingScreen.LOADING_DONE && Environment.TickCount < end; )
-            {
-                GameFixture.RunQueued();
-                Thread.Sleep(1);
-            }
-            Frames(1);
+            fixture.WaitForLoading();
         }
 
         static int CountButtons(SongNotes notes)
@@ -237,7 +226,7 @@ namespace Game.Tests
             Press(Keys.Left);
             Press(Keys.Enter);
             Assert.Equal(9, MenuManager.Instance.CurrentScreenIdx);
-            WaitForLoading();
+            fixture.WaitForLoading();
             Press(Keys.Enter);
             Assert.True(InGame);
             Assert.Equal(buttons, CountButtons(notes));
