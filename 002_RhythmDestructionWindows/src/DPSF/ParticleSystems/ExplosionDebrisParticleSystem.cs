@@ -162,7 +162,7 @@ namespace DPSF.ParticleSystems
         {
             // Setup the Particle System to explode at the specified interval.
             ParticleSystemEvents.RemoveAllEventsInGroup(1);
-            ParticleSystemEvents.LifetimeData.EndOfLifeOption = ParticleSystemLifetimeData.EndOfLifeOptions.GoIntoHoldingModeWhenFinished;
+            ParticleSystemEvents.LifetimeData.EndOfLifeOption = ParticleSystemLifetimeData.EndOfLifeOptions.Repeat;
             ParticleSystemEvents.LifetimeData.Lifetime = intervalInSeconds;
             // The timed event goes in group 1, the group cleared above, so calling this again
             // replaces the old timer instead of adding a second one.
