@@ -234,7 +234,7 @@ namespace RhythmDestruction_Windows
                 parameters["BloomIntensity"].SetValue(Math.Min(Settings.BloomIntensity + blurOffset, 3f));
                 parameters["BaseIntensity"].SetValue(Settings.BaseIntensity);
                 parameters["BloomSaturation"].SetValue(Math.Min(Settings.BloomSaturation + blurOffset, 2f));
-                parameters["BaseSaturation"].SetValue(Settings.BloomIntensity);
+                parameters["BaseSaturation"].SetValue(Settings.BaseSaturation);
 
                 // The combine shader reads the original scene from sampler 1, while SpriteBatch
                 // feeds the blurred bloom through sampler 0.

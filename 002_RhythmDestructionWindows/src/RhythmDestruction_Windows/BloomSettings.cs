@@ -23,31 +23,32 @@ namespace RhythmDestruction_Windows
         public readonly float BaseIntensity;
 
         /// <summary>
-        /// Colour saturation of the bloom: 0 is greyscale, 1 unchanged, above 1 stronger colour.
+        /// Colour saturation of the bloom and of the original scene: 0 is greyscale, 1 unchanged, above 1 stronger colour.
         /// </summary>
         public readonly float BloomSaturation;
+        public readonly float BaseSaturation;
 
-        public BloomSettings(float bloomThreshold, float blurAmount, float bloomIntensity, float baseIntensity, float bloomSaturation)
+        public BloomSettings(float bloomThreshold, float blurAmount, float bloomIntensity, float baseIntensity, float bloomSaturation, float baseSaturation)
         {
             BloomThreshold = bloomThreshold;
             BlurAmount = blurAmount;
             BloomIntensity = bloomIntensity;
             BaseIntensity = baseIntensity;
             BloomSaturation = bloomSaturation;
+            BaseSaturation = baseSaturation;
         }
 
         public static BloomSettings[] PresetSettings =
         {
-            //                Threshold  Blur  Bloom  Base  BloomSat
-            new BloomSettings(0.25f,     4,    1.25f, 1,    1),   // 0 default
-            new BloomSettings(0,         3,    1,     1,    1),   // 1 soft
-            new BloomSettings(0.5f,      8,    2,     1,    0),   // 2 desaturated
-            new BloomSettings(0.25f,     4,    2,     1,    2),   // 3 saturated
-            new BloomSettings(0,         2,    1,     0.1f, 1),   // 4 blurry
-            new BloomSettings(0.5f,      2,    1,     1,    1),   // 5 subtle
-            // 6, the game's: a blur of 4 (as BloomComponent's flash comment counts from) and a
-            // bloom intensity of 1, which the combine pass also takes as the base saturation.
-            new BloomSettings(0.3f,      4,    1,     1,    1),   // 6 game
+            //                Threshold  Blur  Bloom  Base  BloomSat  BaseSat
+            new BloomSettings(0.25f,     4,    1.25f, 1,    1,        1),   // 0 default
+            new BloomSettings(0,         3,    1,     1,    1,        1),   // 1 soft
+            new BloomSettings(0.5f,      8,    2,     1,    0,        1),   // 2 desaturated
+            new BloomSettings(0.25f,     4,    2,     1,    2,        0),   // 3 saturated
+            new BloomSettings(0,         2,    1,     0.1f, 1,        1),   // 4 blurry
+            new BloomSettings(0.5f,      2,    1,     1,    1,        1),   // 5 subtle
+            // 6, the game's: a blur of 4, as BloomComponent's flash comment counts from.
+            new BloomSettings(0.3f,      4,    1,     1,    1,        1),   // 6 game
         };
     }
 }
