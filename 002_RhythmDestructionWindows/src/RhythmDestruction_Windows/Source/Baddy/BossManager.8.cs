@@ -88,7 +88,7 @@ namespace RhythmDestruction_Windows.Source.Baddy
             {
                 for (int i = 0; i < extraBeamCannons.Count; i++)
                 {
-                    extraBeamCannons[i].matrix = extraModelsMat[MACHINE_EYE_INDEX] + Matrix.CreateTranslation(new Vector3(0, 0, 2));
+                    extraBeamCannons[i].matrix = extraModelsMat[MACHINE_EYE_INDEX] * Matrix.CreateTranslation(new Vector3(0, 0, 2));
                 }
             }
 
@@ -96,7 +96,7 @@ namespace RhythmDestruction_Windows.Source.Baddy
             {
                 for (int i = 0; i < extraTurrets.Count; i++)
                 {
-                    extraTurrets[i].matrix = extraModelsMat[MACHINE_EYE_INDEX] + Matrix.CreateTranslation(new Vector3(0, 0, 2));
+                    extraTurrets[i].matrix = extraModelsMat[MACHINE_EYE_INDEX] * Matrix.CreateTranslation(new Vector3(0, 0, 2));
                 }
             }
             
