@@ -117,8 +117,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
             startingAngleRad = curAngleRad = MathHelper.ToRadians(-angle + 90) + angleOffset;
             angleChangeRad = MathHelper.ToRadians(angleChangeSpeed); // even though it's getting rad, all the angles are still degs
 
-            // angle is reset so the sweep range check compares against the degrees turned since
-            // start rather than the authored heading.
+            // angle is reset to 0 before the sweep begins.
             angle = 0;
             // Starts a zero-length ease holding the starting heading, so CurrentValue is valid
             // before any sweep begins.
@@ -263,7 +262,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
                             // heading, then a new ease is started from there; -1 disables the
                             // limit.
                             if (angleChangeTotalAmount != -1 &&
-                                angle + angleChangeSpeed > angleChangeTotalAmount)
+                                Math.Sign(angleChangeRad) * MathHelper.ToDegrees(curAngleRad - startingAngleRad) + Math.Abs(angleChangeSpeed) > angleChangeTotalAmount)
                             {
                                 if (oscillate)
                                     angleChangeRad *= -1;
