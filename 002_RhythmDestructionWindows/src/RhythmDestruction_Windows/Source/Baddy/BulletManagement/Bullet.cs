@@ -220,6 +220,10 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
         public void Shutdown()
         {
             ParticleEngine.Instance.DisableSmoke(smokeID);
+            if (bulletParticles != null)
+            {
+                bulletParticles.Destroy();
+            }
         }
 
         /// <summary>
@@ -234,6 +238,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
             // destroyed by something else.
             if (lifeCounter > life && life != -1 || (target!= null && target.Destroyed))
             {
+                Shutdown();
                 return true;
             }
 
