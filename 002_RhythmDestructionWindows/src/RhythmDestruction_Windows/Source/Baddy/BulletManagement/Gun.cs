@@ -166,6 +166,8 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
             fireSpanDeg = gun.fireSpanDeg;
             initialFireStep = gun.initialFireStep;
             curfireAngle = gun.curfireAngle;
+            fireAngleDeg = gun.fireAngleDeg;
+            allowedToFire = true;
             AutoRotateBullet = false;
         }
 
@@ -253,6 +255,13 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
             fireSpanDeg = INF;
             fireStepDeg = INF;
             initialFireStep = INF;
+            allowedToFire = (msIntoToFire.Count == 0);
+            if (msIntoToFire.Count == 1 && msIntoToFire[0] == -1)
+            {
+                allowedToFire = true;
+            }
+            curIntoIndex = 0;
+            curStopIndex = 0;
             if (TurretType == Turret.TurretType.GREEN_ORB || TurretType == Turret.TurretType.FIRE_WHIRL)
             {
                 AutoRotateBullet = true;
@@ -279,6 +288,14 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
             msIntoToFire = p_msIntoToFire;
             msToStopFiring = p_msToStopFiring;
             life = p_life;
+            startingAngle = (int)degShotAngle;
+            allowedToFire = (msIntoToFire.Count == 0);
+            if (msIntoToFire.Count == 1 && msIntoToFire[0] == -1)
+            {
+                allowedToFire = true;
+            }
+            curIntoIndex = 0;
+            curStopIndex = 0;
 
             numCannonShotsFired = INF;
             numShotsPerCannonBlast = INF;
