@@ -407,10 +407,9 @@ namespace RhythmDestruction_Windows.Source.Engine
 
                 bool breakParent = false;
                 // Number of passes is the light count divided by lights per pass, rounded up. With
-                // 5 lights and 2 per pass this gives (4 / 2) + 1 = 3 passes. With no lights it
-                // gives (-1 / n) + 1 = 1, because integer division truncates toward zero, so the
-                // model is still drawn once.
-                for (int mem = 0; mem < ((lights.Count - 1) / numLightsPerPass + 1); ++mem)
+                // 5 lights and 2 per pass this gives (4 / 2) + 1 = 3 passes. With no lights at
+                // least one pass still runs, so the model is still drawn once.
+                for (int mem = 0; mem < Math.Max(1, (lights.Count - 1) / numLightsPerPass + 1); ++mem)
                 {
                     for (int l = 0; l < numLightsPerPass; ++l)
                     {
@@ -478,7 +477,7 @@ namespace RhythmDestruction_Windows.Source.Engine
             bool breakParent = false;
             // Same rounding-up pass count as the instanced path. This overload draws a single
             // world matrix, so the passes multiply only by the light count.
-            for(int mem = 0; mem < ((lights.Count - 1) / numLightsPerPass + 1); ++mem)
+            for(int mem = 0; mem < Math.Max(1, (lights.Count - 1) / numLightsPerPass + 1); ++mem)
             {
                 for (int l = 0; l < numLightsPerPass; ++l)
                 {
