@@ -1872,6 +1872,10 @@ namespace RhythmDestruction_Windows.Source.Engine
         {
             int optionPos = configFile.IndexOf(optionName);
             String returnValue = "";
+            if (optionPos == -1)
+            {
+                return returnValue;
+            }
             int count = optionPos + optionName.Length + 1;
             while ((configFile[count] != '\r') && (configFile[count] != '\n'))
             {
