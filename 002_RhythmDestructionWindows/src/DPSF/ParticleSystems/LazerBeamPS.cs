@@ -26,10 +26,7 @@ namespace DPSF.ParticleSystems
         public Vector3 lastPos = new Vector3(0);
 
         public int ID = 0;
-        /// <summary>
-        /// An instance field that starts at 0 for every object, so ID is always 0.
-        /// </summary>
-        private int UNIQUE_ID = 0;
+        private static int UNIQUE_ID = 0;
 
         List<Vector2> positions = new List<Vector2>();
         List<float> rots = new List<float>();

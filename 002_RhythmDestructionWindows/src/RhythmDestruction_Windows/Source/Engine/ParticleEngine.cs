@@ -381,9 +381,10 @@ namespace RhythmDestruction_Windows.Source.Engine
 
         public void UpdateLazerDestination(Vector3 position, int lazerID)
         {
-            if (lazerID < lazerBeams.Count)
+            int index = lazerBeams.FindIndex(b => b.ID == lazerID);
+            if (index >= 0)
             {
-                lazerBeams[lazerID].destinationPos = position;
+                lazerBeams[index].destinationPos = position;
             }
         }
 
