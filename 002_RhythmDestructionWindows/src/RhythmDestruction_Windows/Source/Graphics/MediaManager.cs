@@ -84,6 +84,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
             }
 
             RDTexture rdTexture = new RDTexture();
+            rdTexture.fileName = fileName;
             rdTexture.material = new Material(GameEngine.Instance.getContentManager(), Program.game.GraphicsDevice, Engine3D.Instance.lightingEffect);
             rdTexture.material.SetTexturedMaterial(Color.White, specularPower, specularIntensity, fileName, specularMapName, 1.0f, 1.0f);
             m_RDTextures.Add(rdTexture);
