@@ -91,7 +91,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
             // glow. Immediate mode draws at once.
             theSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive, transformMatrix: Program.game.Res.Scale);
 
-            theSpriteBatch.Draw(mSpriteTexture, Position, m_SourceRectangle, color, rotation, Vector2.Zero, Program.game.Res.Convert2DScale(scale), SpriteEffects.None, 0.0f);
+            theSpriteBatch.Draw(mSpriteTexture, Program.game.Res.Convert2DPosition(Position), m_SourceRectangle, color, rotation, Vector2.Zero, Program.game.Res.Convert2DScale(scale), SpriteEffects.None, 0.0f);
 
             theSpriteBatch.End();
             // The batch is always left in AlphaBlend/BackToFront, whatever mode the caller had
