@@ -97,7 +97,7 @@ namespace RhythmDestruction_Windows.Source.Helper
             //create the return
             var sRetVal = Encoding.UTF8.GetString(transform.TransformFinalBlock(data, 0, data.Length));
 
-            return sRetVal;
+            return sRetVal.TrimEnd('\0');
         }
     }
 }
