@@ -61,20 +61,24 @@ namespace RhythmDestruction_Windows.Source.Helper {
 
         public bool LineToLineCollision(Vector2 lineStart, Vector2 lineEnd, Vector2 line2Start, Vector2 line2End) {
             float x1 = lineStart.X, y1 = lineStart.Y, x2 = lineEnd.X, y2 = lineEnd.Y, x3 = line2Start.X, y3 = line2Start.Y, x4 = line2End.X, y4 = line2End.Y;
-            // A vertical segment divides by zero here and yields an infinite or NaN slope.
+            // A vertical segment divides by zero here and yields an infinite or NaN slope; it is
+            // handled by taking its own x as the intercept below.
             float m1 = (y2 - y1) / (x2 - x1);
+            bool v1 = x1 == x2, v2 = x3 == x4;
             float m2 = (y4 - y3) / (x4 - x3);
             float b1 = y1 - (m1 * x1); // Note: x1 * m
             float b2 = y3 - (m2 * x3); // Note: x3 * m
-            if (m1 == m2) {
+            if (m1 == m2 || (v1 && v2)) {
                 // They're parallel...
             } else {
                 // Find intersection point.
-                float interceptx = (b2 - b1) / (m1 - m2);
-                // Only the x range is checked, and it assumes each segment starts at its smaller
-                // x; a segment drawn right to left never passes.
-                if ((x1 <= interceptx && interceptx <= x2) &&
-                (x3 <= interceptx && interceptx <= x4)) return true;
+                float interceptx = v1 ? x1 : v2 ? x3 : (b2 - b1) / (m1 - m2);
+                float intercepty = v1 ? (m2 * interceptx) + b2 : (m1 * interceptx) + b1;
+                // The point must lie within both segments' x and y ranges, in either direction.
+                if ((Math.Min(x1, x2) <= interceptx && interceptx <= Math.Max(x1, x2)) &&
+                (Math.Min(x3, x4) <= interceptx && interceptx <= Math.Max(x3, x4)) &&
+                (Math.Min(y1, y2) <= intercepty && intercepty <= Math.Max(y1, y2)) &&
+                (Math.Min(y3, y4) <= intercepty && intercepty <= Math.Max(y3, y4))) return true;
             }
             return false;
         }
