@@ -2210,7 +2210,7 @@ namespace RhythmDestruction_Windows.Source.Map
             }
 
             
-            int currentGroup = 0;
+            int currentGroup = songNotes.Count > 0 ? songNotes[0].groupIndex : 0;
             for (int con = 0; con < songNotes.Count; con++)
             {
                 if (con == songNotes.Count - 1 || currentGroup != songNotes[con + 1].groupIndex)
