@@ -80,9 +80,15 @@ namespace RhythmDestruction_Windows.Source.Menu
                 || selectedPlayerText == "")
             {
                 int thisUserLevel = ProfileManager.Instance.challengeLevel;
-                // int.Parse throws if searchRadius.text is empty. The box is numbers-only with two
+                // An empty radius stops the send with a popup. The box is numbers-only with two
                 // characters at most, so a filled radius runs from 0 to 99.
-                int searchRadNum = int.Parse(searchRadius.text);
+                int searchRadNum;
+                if (!int.TryParse(searchRadius.text, out searchRadNum))
+                {
+                    MenuManager.Instance.CreatePopup("Please Wait", "Please enter a search radius.",
+                                                    2500);
+                    return;
+                }
                 // The lower bound is clamped to 1. Example: level 3 with radius 5 gives a range of
                 // 1-8, not -2-8.
                 minLevel = Math.Max(1, thisUserLevel - searchRadNum);
@@ -177,6 +183,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                                                     2500);
             // Clears the selection so that pressing A again cannot resend the same challenge.
             selectedPlayerText = "";
+            selectingPlayerState = true;
         }
 
         /// <summary>
