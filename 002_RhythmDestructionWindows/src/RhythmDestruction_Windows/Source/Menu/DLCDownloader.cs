@@ -73,7 +73,7 @@ namespace RhythmDestruction_Windows.Source.Menu
 
         public override bool ScrollDown()
         {
-            if (curSelection < GetMaxSelections() - 1)
+            if (curSelection < 1)
             {
                 curSelection++;
                 return true;
@@ -86,6 +86,10 @@ namespace RhythmDestruction_Windows.Source.Menu
             if (curSelection == 0)
             {
                 downloadingDLC = true;
+            }
+            else if (curSelection == 1)
+            {
+                MenuManager.Instance.GoToScreenId(0);
             }
         }
 
@@ -154,6 +158,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                     catch (Exception ex)
                     {
                         string m = ex.Message;
+                        manifest.RemoveAt(0);
                     }
                 }
                 else
