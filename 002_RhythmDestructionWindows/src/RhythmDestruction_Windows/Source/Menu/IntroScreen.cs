@@ -415,6 +415,10 @@ namespace RhythmDestruction_Windows.Source.Menu
                         // A general failure goes straight back to Idle without a popup. A bad
                         // password shows the popup, and its Ok button returns to Idle.
                         GameEngine.Instance.AUTOLOGIN = false;
+                        if (MenuManager.Instance.GetPopup() != null && MenuManager.Instance.GetPopup().title != "WARNING")
+                        {
+                            MenuManager.Instance.ClosePopup();
+                        }
                         loginState = LOGINSTATES.Idle;
                         break;
                     case LOGINSTATES.FailedLoginBadPass:
