@@ -109,8 +109,8 @@ namespace RhythmDestruction_Windows.Source.Menu
             }
             else if(input == MenuManager.INPUT_ACTION.DOWN)
             {
-                // Rows run 0 to numRows inclusive, because numRows is the count divided by four,
-                // rounded down.
+                // Rows run 0 to numRows inclusive, because numRows is one less than the count,
+                // divided by four and rounded down.
                 if(curRow == numRows)
                 {
                     return true;
@@ -186,7 +186,7 @@ namespace RhythmDestruction_Windows.Source.Menu
 
             // Integer division, so 10 achievements give numRows 2, which is the highest row index,
             // not the row count.
-            numRows = numAchievements / NUM_ACHIEVEMENTS_PER_ROW;
+            numRows = (numAchievements - 1) / NUM_ACHIEVEMENTS_PER_ROW;
 
             numCols = NUM_ACHIEVEMENTS_PER_ROW;
         }
@@ -452,7 +452,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                 // Scroll position is the row as a fraction of numRows, scaled to the 86 pixel
                 // track. With 10 achievements numRows is 2, so curRow 1 puts the bar 43 pixels
                 // down.
-                float normVal = (float)curRow / numRows;
+                float normVal = numRows == 0 ? 0f : (float)curRow / numRows;
 
                 float curHeight = normVal * scrollBarHeight;
 
