@@ -77,14 +77,17 @@ namespace RhythmDestruction_Windows.Source.Menu
             numTitlesUnlocked = 0;
             numAchievements = 0;
 
-            // Each achievement counts once in numAchievements and in visibleAchievements when it
-            // is visible or unlocked. Only the "game" and "challenge" categories feed the totals.
+            // Each visible or unlocked achievement in the "game" or "challenge" category counts
+            // once in numAchievements and in visibleAchievements. Only those categories feed the totals.
             // Scrolling, hit-testing and drawing iterate up to the game + challenge count, so they
             // index visibleAchievements by that count.
             for (int i = 0; i < AchievementManager.Instance.GetNumAchievements(); i++)
             {
                 // If the achievement is invisible and hasn't been unlocked, skip it
                 if (!AchievementManager.Instance.GetAchievement(i).isVisible && !AchievementManager.Instance.GetAchievement(i).unlocked)
+                    continue;
+
+                if (AchievementManager.Instance.GetAchievement(i).category != "game" && AchievementManager.Instance.GetAchievement(i).category != "challenge")
                     continue;
 
                 numAchievements++;
