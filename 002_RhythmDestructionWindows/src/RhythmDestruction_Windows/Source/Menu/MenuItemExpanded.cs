@@ -344,6 +344,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                             }
                             if (SimpleCollision.Instance.PointInRect(Game1.mousePosition + delta, btnRect))
                             {
+                                if (curTab != i) curSelection = 0;
                                 curTab = i;
                                 break;
                             }
