@@ -151,7 +151,15 @@ namespace RhythmDestruction_Windows.Source.Net
         {
             Crypto3DES crypto = new Crypto3DES();
 
-            string[] posts = parameters.Split('&');
+            List<string> pieces = new List<string>();
+            foreach (string piece in parameters.Split('&'))
+            {
+                if (piece.Contains("=") || pieces.Count == 0)
+                    pieces.Add(piece);
+                else
+                    pieces[pieces.Count - 1] += "&" + piece;
+            }
+            string[] posts = pieces.ToArray();
             List<string> keys = new List<string>();
             List<string> values = new List<string>();
 
@@ -238,9 +246,18 @@ namespace RhythmDestruction_Windows.Source.Net
                     else
                     {
 
-                        StreamReader sr = new StreamReader(webResponse.GetResponseStream());
-                        string decrypt = crypto.Decrypt3DES(sr.ReadToEnd().Trim());
-                        strResponse = decrypt.Trim('\0');
+                        try
+                        {
+                            using (StreamReader sr = new StreamReader(webResponse.GetResponseStream()))
+                            {
+                                string decrypt = crypto.Decrypt3DES(sr.ReadToEnd().Trim());
+                                strResponse = decrypt.Trim('\0');
+                            }
+                        }
+                        finally
+                        {
+                            webResponse.Close();
+                        }
                     }
                 }
                 catch (WebException e)
