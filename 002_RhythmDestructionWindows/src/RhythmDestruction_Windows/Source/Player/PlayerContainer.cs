@@ -767,6 +767,8 @@ namespace RhythmDestruction_Windows.Source.Player
             }
             #endregion
 
+            m_fDX = forceToApply.X;
+            m_fDY = forceToApply.Z;
             forceToApply = Vector3.Zero;
 
             m_movingX = false;
