@@ -275,6 +275,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
         public void StartAsteroidField(double startTime)
         {
             transitioningIn = true;
+            transitioningOut = false;
             transitionInEase = new SimpleEase();
             // The transition image slides in from x = 1280 to x = -249 over 500 ms. When Draw sees
             // this ease stop, it ends the incoming phase and starts the grid fade-in.
