@@ -242,6 +242,8 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     {
                         // Takes the note just before the first one past the end time; that note
                         // may lie before the stretch if the stretch holds no notes.
+                        if (i == 0)
+                            break;
                         lastHyperSpeedMs = (int)m_AllNotes[i-1].MSIntoSong;
                     }
                 }
