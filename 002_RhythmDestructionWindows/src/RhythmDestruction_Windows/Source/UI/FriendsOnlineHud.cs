@@ -589,7 +589,7 @@ namespace RhythmDestruction_Windows.Source.UI
             }
             else
             {
-                if (ProfileManager.Instance.friends == null)
+                if (ProfileManager.Instance.friends == null || curFriendHighlighted < 0 || curFriendHighlighted >= ProfileManager.Instance.friends.Count)
                     return;
 
                 player = ProfileManager.Instance.friends[curFriendHighlighted].username;
@@ -624,7 +624,7 @@ namespace RhythmDestruction_Windows.Source.UI
 
         private void MessageAction()
         {
-            if (ProfileManager.Instance.mailMessages == null)
+            if (ProfileManager.Instance.mailMessages == null || curFriendHighlighted < 0 || curFriendHighlighted >= ProfileManager.Instance.mailMessages.Count)
                 return;
 
             // Decrements only for a message not yet read, so selecting it twice cannot push the
@@ -792,7 +792,7 @@ namespace RhythmDestruction_Windows.Source.UI
                     // In mail mode, the bound is the message count when arrived from the friends
                     // view, and the challenge count otherwise.
                     if (mailIsHighlighted)
-                        maxNum = ProfileManager.Instance.mailMessages.Count;
+                        maxNum = ProfileManager.Instance.mailMessages != null ? ProfileManager.Instance.mailMessages.Count : 0;
                     else
                         maxNum = ProfileManager.Instance.challenges.Length;
                 }
