@@ -74,6 +74,12 @@ namespace Game.Tests
             Game1.mailUI.Initialize(true, "alice", false, "");
             Game1.mailUI.SendMessage("ping test");
             Challenge("alice", "who");
+            // A random pick whose radius box was emptied is not sent: a popup asks for the radius.
+            CreateTab random = new CreateTab();
+            random.curLevel = LevelManager.Instance.GetLevelIndexFromName("who");
+            random.searchRadius = new InputBox();
+            random.FinishCreatingChallenge();
+            Assert.Equal("Please enter a search radius.", MenuManager.Instance.GetPopup().msg);
             Online.Login("alice");
             Online.Ping();
             Assert.Contains(ProfileManager.Instance.friends, f => f.username == "bob" && f.confirmedFriend && f.online);
@@ -190,9 +196,20 @@ namespace Game.Tests
             Online.Login("alice");
             Online.Ping();
             Assert.Contains(ProfileManager.Instance.friends, f => f.username == "carol" && f.confirmedFriend);
+
+            // The friends list open with its last row highlighted when carol is removed: that row is gone, and confirm
+            // opens nothing.
+            FriendsOnlineHud hud = MenuManager.Instance.friendsOnlineDisplay;
+            hud.ToggleFriendsListWindow();
+            fixture.Frames(1);
+            for (int i = 1; i < ProfileManager.Instance.friends.Count; i++)
+                hud.DownPressed();
             Game1.ADD_FRIEND = "!carol"; // Remove Friend
             Online.Ping();
             Assert.DoesNotContain(ProfileManager.Instance.friends, f => f.username == "carol");
+            hud.ConfirmPressed();
+            Assert.False(Game1.mailUI.GetVisibility());
+            hud.ToggleFriendsListWindow();
         }
 
         [Fact]

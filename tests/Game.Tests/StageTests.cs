@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework.Input;
 using RhythmDestruction_Windows;
 using RhythmDestruction_Windows.Source.Audio;
@@ -180,6 +181,9 @@ namespace Game.Tests
             LevelObj level = Levels.loadedLevel;
             Assert.Equal("LandOfTheLost", level.fileName);
             Assert.Equal(int.Parse(level.levelNumNotes), RhythmEngine.Instance.SongNotes.GetNotesCount());
+            // Each group of notes has the one note that closes it, where the group's powerup drops.
+            var notes = Enumerable.Range(0, RhythmEngine.Instance.SongNotes.GetNotesCount()).Select(RhythmEngine.Instance.SongNotes.getNotes);
+            Assert.All(notes.GroupBy(note => note.groupIndex), group => Assert.Single(group, note => note.lastInGroup));
             // The map's scroll speed drops to 0 where its boss section begins.
             Assert.Contains(RhythmEngine.Instance.scrollSpeedChanges, s => s.speed == 0 && s.msIn > 0);
             Assert.NotNull(MapManager.Instance.GetCurrentBoss().bossRef);
@@ -209,6 +213,11 @@ namespace Game.Tests
             double off = Math.Abs(first.MSecOff);
             Assert.True(off <= 200, "pressed " + off + " ms off");
             Assert.Equal(off <= 35 ? 1 : off <= 120 ? 2 : 3, first.getGrade());
+
+            // The turret that comes into view first, a single gun with no start time, fires at the ship.
+            while (SongMs < 30000 && BulletManager.Instance.bullets.All(b => b.IsPlayerBullet))
+                Step(SongMs + 250);
+            Assert.Contains(BulletManager.Instance.bullets, b => !b.IsPlayerBullet);
 
             int buttons = CountButtons(notes);
             SkipTo(Levels.loadedLevel.length * 1000 + 600);
