@@ -133,20 +133,20 @@ namespace DPSF.ParticleSystems {
             // This must run first, because the lines below overwrite its position, velocity and
             // lifetime.
             this.InitializeParticleUsingInitialProperties(cParticle);
-            Vector2 enginePosition;
+            Vector2 offset;
             // Outer radius is 1.5 to 2.0 + beamWidth; with beamWidth 1 a spark starts 1.5 to 3.0
             // units out.
-            float camDistance = DPSFHelper.RandomNumberBetween(1.5f,2.0f + beamWidth);
+            float radius = DPSFHelper.RandomNumberBetween(1.5f,2.0f + beamWidth);
             // The angle is drawn within one unit either side of aimingAngle, and the circle point
             // lies in the X/Z plane at that radius.
-            enginePosition = DPSFHelper.PointOnCircle(DPSFHelper.RandomNumberBetween(this.aimingAngle - 1.0f, this.aimingAngle + 1.0f)) * camDistance;
-            cParticle.Position = new Vector3(enginePosition.X, 0, enginePosition.Y);
+            offset = DPSFHelper.PointOnCircle(DPSFHelper.RandomNumberBetween(this.aimingAngle - 1.0f, this.aimingAngle + 1.0f)) * radius;
+            cParticle.Position = new Vector3(offset.X, 0, offset.Y);
             // Velocity is twice the offset, pointing back at the emitter; with the preset's zero
             // acceleration a spark would reach it in 0.5 seconds.
             cParticle.Velocity = -cParticle.Position * 2f;
             // Lifetime grows with distance: at radius 2 it is 0.2 seconds, covering 0.8 of the 2
             // units before it dies.
-            cParticle.Lifetime = camDistance * 0.1f;
+            cParticle.Lifetime = radius * 0.1f;
             
             // Adding Pi turns the sprite to face away from its direction of travel.
             cParticle.Rotation = (float)Math.Atan2(cParticle.Velocity.Z, cParticle.Velocity.X) + MathHelper.Pi;

@@ -186,15 +186,15 @@ namespace DPSF.ParticleSystems
             particle.EndSize = ExplosionParticleSize;
             particle.Velocity = DPSFHelper.RandomNormalizedVector();
 
-            int _mZ;
-            Vector3 rZ;
+            int spread;
+            Vector3 target;
             // Some of the debris is aimed at a random point within 10 units of the camera on each
             // axis, so it flies toward the viewer; the rest keep a random direction.
             if(RandomNumber.Between(0,5) == 0)
             {
-                _mZ = 10;
-                rZ = new Vector3(CameraPosition.X + RandomNumber.Next(-_mZ, _mZ), CameraPosition.Y + RandomNumber.Next(-_mZ, _mZ), CameraPosition.Z + RandomNumber.Next(-_mZ, _mZ));
-                particle.Velocity = rZ - particle.Position;
+                spread = 10;
+                target = new Vector3(CameraPosition.X + RandomNumber.Next(-spread, spread), CameraPosition.Y + RandomNumber.Next(-spread, spread), CameraPosition.Z + RandomNumber.Next(-spread, spread));
+                particle.Velocity = target - particle.Position;
                 particle.Velocity.Normalize();
             }
             

@@ -38,7 +38,7 @@ namespace DPSF.ParticleSystems
             Emitter.EmitParticlesAutomatically = true;
         }
 
-        private bool bp;
+        private bool fallFast;
         /// <summary>
         /// When set, every particle is pushed 0.15 along Z on each update, on top of its normal
         /// motion.
@@ -47,11 +47,11 @@ namespace DPSF.ParticleSystems
         {
             get
             {
-                return bp;
+                return fallFast;
             }
             set
             {
-                bp = value;
+                fallFast = value;
             }
         }
 

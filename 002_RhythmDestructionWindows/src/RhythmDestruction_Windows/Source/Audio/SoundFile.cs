@@ -95,10 +95,10 @@ namespace RhythmDestruction_Windows.Source.Audio
 		{
 			get
 			{
-				double currCurTime = m_curSongOffset;
+				double previousOffset = m_curSongOffset;
 				m_curSongOffset = CurrentTime.TotalMilliseconds;
 
-				if (m_curSongOffset != 0 && currCurTime == m_curSongOffset)
+				if (m_curSongOffset != 0 && previousOffset == m_curSongOffset)
 				{
 					// Position has not moved since the last read, so extrapolate with the wall
 					// clock. For example, 1000 ms stuck for 30 ticks returns 1030.

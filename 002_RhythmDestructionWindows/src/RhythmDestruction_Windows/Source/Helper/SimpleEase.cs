@@ -13,7 +13,7 @@ namespace RhythmDestruction_Windows.Source.Helper
         float currentTime;
         float currentValue;
         float startingValue;
-        float targetValue;
+        float changeInValue;
         float duration;
         bool isRunning = false;
 
@@ -35,7 +35,7 @@ namespace RhythmDestruction_Windows.Source.Helper
             startingValue = curVal;
             // Stored as the change from start, not the absolute target; the easing functions take
             // this delta.
-            targetValue = targetVal - startingValue;
+            changeInValue = targetVal - startingValue;
             // Zero duration becomes 0.1 ms so the easing math never divides by zero.
             duration = durationVal == 0 ? 0.1f : durationVal;
             isRunning = true;
@@ -53,16 +53,16 @@ namespace RhythmDestruction_Windows.Source.Helper
                 currentTime = (currentTick == -1 ? Environment.TickCount : currentTick) - startTime;
                 switch (easeType)
                 {
-                    case EASE_TYPE.QUADRIC_OUT: currentValue = EaseOutQuad(currentTime, startingValue, targetValue, duration); break;
-                    case EASE_TYPE.SINE: currentValue = EaseInOutSine(currentTime, startingValue, targetValue, duration); break;
-                    case EASE_TYPE.LINEAR: currentValue = EaseLinear(currentTime, startingValue, targetValue, duration); break;
-                    case EASE_TYPE.QUADRIC_IN: currentValue = EaseInQuad(currentTime, startingValue, targetValue, duration); break;
+                    case EASE_TYPE.QUADRIC_OUT: currentValue = EaseOutQuad(currentTime, startingValue, changeInValue, duration); break;
+                    case EASE_TYPE.SINE: currentValue = EaseInOutSine(currentTime, startingValue, changeInValue, duration); break;
+                    case EASE_TYPE.LINEAR: currentValue = EaseLinear(currentTime, startingValue, changeInValue, duration); break;
+                    case EASE_TYPE.QUADRIC_IN: currentValue = EaseInQuad(currentTime, startingValue, changeInValue, duration); break;
                 }
                 // Past the duration the value is snapped to the exact target, because the last
                 // eased frame may overshoot or fall short.
-                if (currentValue == targetValue + startingValue || currentTime > duration)
+                if (currentValue == changeInValue + startingValue || currentTime > duration)
                 {
-                    currentValue = targetValue + startingValue;
+                    currentValue = changeInValue + startingValue;
                     isRunning = false;
                 }
             }

@@ -9,7 +9,7 @@ namespace RhythmDestruction_Windows.Source.Helper
         private SimpleEase easeX;
         private SimpleEase easeY;
         private SimpleEase easeZ;
-        private SimpleEase.EASE_TYPE at;
+        private SimpleEase.EASE_TYPE easeTypeValue;
 
         // Access the current location of this easer
         public Vector3 CurrentLocation
@@ -31,8 +31,8 @@ namespace RhythmDestruction_Windows.Source.Helper
 
         public SimpleEase.EASE_TYPE easeType
         {
-            get { return at; }
-            set { at = value; }
+            get { return easeTypeValue; }
+            set { easeTypeValue = value; }
         }
         public VectorEase()
         {

@@ -788,12 +788,12 @@ namespace RhythmDestruction_Windows.Source.Map
                         // cannon Z. At d <= -16 the cannon gets turnOff true and Update(false).
                         // For -16 < d < 17 it gets turnOff false and Update(true). At d >= 17 it
                         // gets turnOff false and Update(false).
-                        bool turnOff = Engine3D.Instance.GetCamera().Target.Z - turretPos.Z > -minDraw;
-                        bool dontDraw = Engine3D.Instance.GetCamera().Target.Z - turretPos.Z < minDraw + 1;
+                        bool aboveLowerBound = Engine3D.Instance.GetCamera().Target.Z - turretPos.Z > -minDraw;
+                        bool belowUpperBound = Engine3D.Instance.GetCamera().Target.Z - turretPos.Z < minDraw + 1;
                         if (rhythmRunning)
                         {
-                            beamCannons[i].turnOff = dontDraw && !turnOff;
-                            beamCannons[i].Update(!dontDraw ? false : turnOff);
+                            beamCannons[i].turnOff = belowUpperBound && !aboveLowerBound;
+                            beamCannons[i].Update(!belowUpperBound ? false : aboveLowerBound);
                         }
 
                         // Destroyed cannons are shut down and dropped here in Draw, after their

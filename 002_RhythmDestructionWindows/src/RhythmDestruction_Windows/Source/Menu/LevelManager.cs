@@ -310,7 +310,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                     reader.MoveToNextAttribute();
                     int preLength = reader.ReadContentAsInt();
                     int image = -1;
-                    int grayImage = -1;
+                    int bannerImage = -1;
                     // The tutorial entries have no banners, so their LevelObj gets -1 and draws
                     // nothing.
                     if (file != "Tutorial" && file != "PlayableTutorial")
@@ -318,11 +318,11 @@ namespace RhythmDestruction_Windows.Source.Menu
                         image = MediaManager.Instance.LoadImage(content, "menuItems\\levelSelectMenu\\banners\\" + file + "banner", 1, 158, 158);
                         // The second image is the b_ banner variant, which the LevelObj
                         // constructor receives as its banner index.
-                        grayImage = MediaManager.Instance.LoadImage(content, "menuItems\\levelSelectMenu\\banners\\b_" + file.ToLower(), 1, 158, 158);
+                        bannerImage = MediaManager.Instance.LoadImage(content, "menuItems\\levelSelectMenu\\banners\\b_" + file.ToLower(), 1, 158, 158);
 
                     }
 
-                    LevelObj level = new LevelObj(image, grayImage);
+                    LevelObj level = new LevelObj(image, bannerImage);
                     level.length = length;
                     level.offset = offset;
                     level.bg = bg;

@@ -495,7 +495,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             bool seenAlready = false;
             float yOffsetLeft = 0f;
             // curLevel is reset to the first level of tier 1 and then replaced inside the loop by
-            // the selected level, which the loop marks with isSelected == false. The banner code
+            // the selected level, which the loop marks with notSelected == false. The banner code
             // below reads it.
             curLevel = LevelManager.Instance.GetLevel(0, 1);
 
@@ -504,7 +504,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                 LevelTier currentTier = LevelManager.Instance.GetTier(j);
                 for (int i = 0; i < currentTier.levels.Count; i++)
                 {
-                    bool isSelected = true;
+                    bool notSelected = true;
 
                     Vector2 position = new Vector2(703f, 229f);
                     // The level and tier indices are compared to the selection here, so
@@ -512,7 +512,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                     // compared to the tier's id, which is 1-based, while j is 0-based.
                     if (i == currentLevelSelected && currentTier.id == currentLevelTier)
                     {
-                        isSelected = false;
+                        notSelected = false;
                         seenAlready = true;
                         // While scrolling up, only the selected entry is lifted by the cube margin
                         // for this frame. This keeps it in line with the rows above it during the
@@ -553,7 +553,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                         levelLock.Draw(sb, new Vector2(position.X + 299, position.Y + 20), Color.White,
                             0.0f, Vector2.Zero, Program.game.Res.MenuSizeOffset);
                     }
-                    if (!isSelected)
+                    if (!notSelected)
                     {
                         curLevel = currentTier.levels[i];
                     }

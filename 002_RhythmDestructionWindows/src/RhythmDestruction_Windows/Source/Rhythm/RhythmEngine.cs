@@ -1001,7 +1001,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                 return noteResult;
 
             int start = 0;
-            int closestNoteIndex = -1; //to keep track of the note closest to the vertical bar
+            int judgedGrade = -1;
 
             #region Check For Beat Note
             // While the asteroid field is active the scan starts from note 0, so earlier notes
@@ -1044,7 +1044,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     if(msecOffAbs <= 35)
                     {
                         noteResult = note;
-                        closestNoteIndex = 1;
+                        judgedGrade = 1;
                         note.setGrading(1, msecOffAbs);
                         note.Hit = true;
 
@@ -1052,14 +1052,14 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     else if (msecOffAbs <= 120)
                     {
                         noteResult = note;
-                        closestNoteIndex = 2;
+                        judgedGrade = 2;
                         note.setGrading(2, msecOffAbs);
                         note.Hit = true;
                     }
                     else if (msecOffAbs <= 200)
                     {
                         noteResult = note;
-                        closestNoteIndex = 3;
+                        judgedGrade = 3;
                         note.setGrading(3, msecOffAbs);
                         note.Hit = true;
                     }
@@ -1090,19 +1090,19 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                         if (msecOffAbs <= 35)
                         {
                             noteResult = note;
-                            closestNoteIndex = 1;
+                            judgedGrade = 1;
                             note.setSecondNoteGrading(1, msecOffAbs);
                         }
                         else if (msecOffAbs <= 120)
                         {
                             noteResult = note;
-                            closestNoteIndex = 2;
+                            judgedGrade = 2;
                             note.setSecondNoteGrading(2, msecOffAbs);
                         }
                         else if (msecOffAbs <= 200)
                         {
                             noteResult = note;
-                            closestNoteIndex = 3;
+                            judgedGrade = 3;
                             note.setSecondNoteGrading(3, msecOffAbs);
                         }
 
@@ -1121,7 +1121,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                 }
             }
 
-            if (closestNoteIndex != -1) { m_iLastJudgmentP1 = closestNoteIndex; }
+            if (judgedGrade != -1) { m_iLastJudgmentP1 = judgedGrade; }
 
             // For notes with BaddyID 1 the grade is kept, but the note is not returned to the
             // caller.

@@ -808,14 +808,14 @@ namespace RhythmDestruction_Windows.Source.UI
 
             int friendListLength = 0;
 
-            int drawnFriendId = 0;
+            int onlineFriendCount = 0;
 
             int numPendingFriends = 0;
 
             if (ProfileManager.Instance.friends != null)
             {
                 friendListLength = ProfileManager.Instance.friends.Count;
-                drawnFriendId = ProfileManager.Instance.GetNumFriendsOnline();
+                onlineFriendCount = ProfileManager.Instance.GetNumFriendsOnline();
                 numPendingFriends = ProfileManager.Instance.GetNumPendingFriends();
             }
 
@@ -830,7 +830,7 @@ namespace RhythmDestruction_Windows.Source.UI
 
             // Shows online friends over total friends, for example "3/10", in the bottom strip
             // that stays visible when collapsed.
-            TextDrawer.DrawText(spriteBatch, Font.VerySmallFont, (drawnFriendId).ToString() + "/" + friendListLength.ToString(),
+            TextDrawer.DrawText(spriteBatch, Font.VerySmallFont, (onlineFriendCount).ToString() + "/" + friendListLength.ToString(),
                                 new Rectangle((int)location.X + 50, (int)location.Y + FRIENDS_LIST_HEIGHT - FRIENDS_LIST_SMALL_HEIGHT, FRIENDS_LIST_WIDTH, 200), TextHorizontalAlignment.Left,
                                 TextVerticalAlignment.Top, Color.White);
 
@@ -1013,12 +1013,12 @@ namespace RhythmDestruction_Windows.Source.UI
 
             int friendListLength = 0;
 
-            int drawnFriendId = 0;
+            int onlineFriendCount = 0;
 
             if (ProfileManager.Instance.friends != null)
             {
                 friendListLength = ProfileManager.Instance.friends.Count;
-                drawnFriendId = ProfileManager.Instance.GetNumFriendsOnline();
+                onlineFriendCount = ProfileManager.Instance.GetNumFriendsOnline();
             }
 
             int draggerOffset = 0;

@@ -542,8 +542,8 @@ namespace RhythmDestruction_Windows.Source.UI
             Game1.hudScoreFont.DrawString(1080, 19, Color.White, combo);
             DrawGrades();
 
-            Sprite lifes = MediaManager.Instance.ContentList[proxScale].spriteContainer;
-            lifes.Draw(
+            Sprite proxSprite = MediaManager.Instance.ContentList[proxScale].spriteContainer;
+            proxSprite.Draw(
                    Program.game.SpriteBatch,
                    new Vector2(1140 , 69),
                    Color.White,
@@ -551,8 +551,8 @@ namespace RhythmDestruction_Windows.Source.UI
                      Vector2.Zero,
                      1f);
 
-            lifes = MediaManager.Instance.ContentList[proxTitle].spriteContainer;
-            lifes.Draw(
+            proxSprite = MediaManager.Instance.ContentList[proxTitle].spriteContainer;
+            proxSprite.Draw(
                  Program.game.SpriteBatch,
                    new Vector2(1140, 55),
                    Color.White,
@@ -560,14 +560,14 @@ namespace RhythmDestruction_Windows.Source.UI
                    Vector2.Zero,
                    1f);
 
-            lifes = MediaManager.Instance.ContentList[proxSlider].spriteContainer;
+            proxSprite = MediaManager.Instance.ContentList[proxSlider].spriteContainer;
 
             // The proximity bonus is capped at 25 and spread over 110 px, e.g. 10 -> 10/25*110 =
             // 44 px -> x = 1184.
             int max = Math.Min(RhythmEngine.Instance.lastProximityBonus, 25);
             
 
-            lifes.Draw(
+            proxSprite.Draw(
                   Program.game.SpriteBatch,                
                   new Vector2(1140 + ((((float)max) / 25f) * 110), 66),
                   Color.White,
@@ -612,29 +612,29 @@ namespace RhythmDestruction_Windows.Source.UI
                     }
                 }
 
-                Sprite boosts = null;
+                Sprite bonusPointsSprite = null;
 
                 // Only these four amounts have a popup graphic. Any other value still starts the
                 // timer and animates the score, but nothing is drawn.
                 switch (bonusPointsAmount)
                 {
                     case 1000:
-                        boosts = MediaManager.Instance.ContentList[PointsPowerup.pointsText0].spriteContainer;
+                        bonusPointsSprite = MediaManager.Instance.ContentList[PointsPowerup.pointsText0].spriteContainer;
                         break;
                     case 3000:
-                        boosts = MediaManager.Instance.ContentList[PointsPowerup.pointsText1].spriteContainer;
+                        bonusPointsSprite = MediaManager.Instance.ContentList[PointsPowerup.pointsText1].spriteContainer;
                         break;
                     case 5000:
-                        boosts = MediaManager.Instance.ContentList[PointsPowerup.pointsText2].spriteContainer;
+                        bonusPointsSprite = MediaManager.Instance.ContentList[PointsPowerup.pointsText2].spriteContainer;
                         break;
                     case 10000:
-                        boosts = MediaManager.Instance.ContentList[PointsPowerup.pointsTextBossBonus].spriteContainer;
+                        bonusPointsSprite = MediaManager.Instance.ContentList[PointsPowerup.pointsTextBossBonus].spriteContainer;
                         break;
                 }
 
-                if (boosts != null)
+                if (bonusPointsSprite != null)
                 {
-                    boosts.Draw(Program.game.SpriteBatch,
+                    bonusPointsSprite.Draw(Program.game.SpriteBatch,
                             new Vector2(bonusPointsPosition.X, bonusPointsPosition.Y + -bounceAmount),
                             new Color(Color.White, bonusPointsAlpha),
                             0f,

@@ -1516,16 +1516,16 @@ namespace RhythmDestruction_Windows.Source.UI
                         break;
                     case "who": // Stay under the boss for entirety of boss Goal 0
                         {
-                            bool dontLeaveBossDistance;
+                            bool goalFailed;
                             if (MapManager.Instance.GetCurrentBoss().stayedCloseToBoss && fullComboBoss)
                             {
-                                dontLeaveBossDistance = MapManager.Instance.GetCurrentBoss().diedDuringBoss;
+                                goalFailed = MapManager.Instance.GetCurrentBoss().diedDuringBoss;
                             }
                             else
                             {
-                                dontLeaveBossDistance = true;
+                                goalFailed = true;
                             }
-                            if (!dontLeaveBossDistance)
+                            if (!goalFailed)
                             {
                                 goalsCompleted.Add(0);
                             }
@@ -1645,17 +1645,17 @@ namespace RhythmDestruction_Windows.Source.UI
                         break;
                     case "landofthelost":  // Don't get hit Goal 0
                         {
-                            bool dontGetHit;
+                            bool goalFailed;
                             if (noShooting && collectedAllPowerups)
                             {
-                                dontGetHit = livesLost != 0;
+                                goalFailed = livesLost != 0;
                             }
                             else
                             {
-                                dontGetHit = true;
+                                goalFailed = true;
                             }
 
-                            if (!dontGetHit)
+                            if (!goalFailed)
                             {
                                 goalsCompleted.Add(0);
                             }
@@ -1797,16 +1797,16 @@ namespace RhythmDestruction_Windows.Source.UI
                         break;
                     case "youbringtherain": // No perfects no goods Goal 0
                         {
-                            bool noPerfectsOrGoods;
+                            bool goalFailed;
                             if (GameEngine.Instance.GetPlayer().stayedInUpperAreaOfScreen)
                             {
-                                noPerfectsOrGoods = !gotFullCombo;
+                                goalFailed = !gotFullCombo;
                             }
                             else
                             {
-                                noPerfectsOrGoods = true;
+                                goalFailed = true;
                             }
-                            if (!noPerfectsOrGoods)
+                            if (!goalFailed)
                             {
                                 goalsCompleted.Add(0);
                             }
@@ -1886,16 +1886,16 @@ namespace RhythmDestruction_Windows.Source.UI
                         break;
                     case "themessage": // Go with full dash, full combo, never get hit, don't move in first minute nor need to / no powerups besides life Goal 0
                         {
-                            bool noPerfectsOrGoods;
+                            bool goalFailed;
                             if (noShooting && collectedAllPowerups)
                             {
-                                noPerfectsOrGoods = livesLost != 0;
+                                goalFailed = livesLost != 0;
                             }
                             else
                             {
-                                noPerfectsOrGoods = true;
+                                goalFailed = true;
                             }
-                            if (!noPerfectsOrGoods)
+                            if (!goalFailed)
                             {
                                 goalsCompleted.Add(0);
                             }
