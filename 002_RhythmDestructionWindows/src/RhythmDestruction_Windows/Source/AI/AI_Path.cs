@@ -139,8 +139,7 @@ namespace RhythmDestruction_Windows.Source.AI
                     
                     //get the next desired point
                     curNode = ai_nodes[currentNodeIdx];
-                    Vector3 tmpPos = curNode.Position;
-                    unitForwardVector = tmpPos - curPos;
+                    unitForwardVector = curNode.Position - curPos;
                     // If curPos equals the node position this is a zero vector, and Normalize
                     // yields NaN components.
                     unitForwardVector.Normalize();

@@ -392,8 +392,7 @@ namespace RhythmDestruction_Windows.Source.Engine
                 mat = ((RDTexture)RhythmDestruction_Windows.Source.Graphics.MediaManager.Instance.RDTextures[midx]).material;
             else
             {
-                RDTexture tex = ((RDTexture)RhythmDestruction_Windows.Source.Graphics.MediaManager.Instance.RDTextures[instancedModel.textureIndex]);
-                mat = tex.material;
+                mat = ((RDTexture)RhythmDestruction_Windows.Source.Graphics.MediaManager.Instance.RDTextures[instancedModel.textureIndex]).material;
             }
 
             mat.BeginBatch(RhythmDestruction_Windows.Source.Graphics.MediaManager.Instance.ModelList[instancedModel.modelIndex].model);

@@ -161,8 +161,7 @@ namespace RhythmDestruction_Windows.Source.Engine
         {
             float totalMsc = (float)this.masterVolume;
             float ratio = (float)this.musicVolume;
-            float newVal = totalMsc * 0.01f * (ratio * 0.01f) * 0.12f;
-            return newVal;
+            return totalMsc * 0.01f * (ratio * 0.01f) * 0.12f;
         }
 
         public float GetSoundFXVolume()
@@ -170,8 +169,7 @@ namespace RhythmDestruction_Windows.Source.Engine
             float totalFX = (float)this.masterVolume;
             float ratio = (float)this.fxVolume;
 
-            float newVal = totalFX * 0.01f * (ratio * 0.01f) * 0.15f;
-            return newVal;
+            return totalFX * 0.01f * (ratio * 0.01f) * 0.15f;
         }
 
         public bool DrawShadows

@@ -74,8 +74,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
 
         public void AddWarpBubble(Vector2 warpPosition)
         {
-            WarpInstance bubble = new WarpInstance(warpPosition);
-            warpBubbles.AddLast(bubble);
+            warpBubbles.AddLast(new WarpInstance(warpPosition));
         }
 
         public void Update(GameTime gameTime)

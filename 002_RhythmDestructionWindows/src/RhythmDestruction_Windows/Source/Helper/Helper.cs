@@ -139,8 +139,7 @@ namespace RhythmDestruction_Windows.Source.Helper
                 P = A + t * v;
             }
 
-            float distance = Vector2.Distance(P, p);
-            return distance;
+            return Vector2.Distance(P, p);
         }
 
         /// <summary>
@@ -237,9 +236,7 @@ namespace RhythmDestruction_Windows.Source.Helper
             ICryptoTransform desdecrypt = desCrypto.CreateDecryptor();
             CryptoStream cryptostreamDecr = new CryptoStream(fsInput, desdecrypt, CryptoStreamMode.Read);
             StreamReader reader = new StreamReader(cryptostreamDecr);
-            string sResult = reader.ReadToEnd();
-
-            return sResult;
+            return reader.ReadToEnd();
         }
     }
 }

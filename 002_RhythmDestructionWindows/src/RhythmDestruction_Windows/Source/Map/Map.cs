@@ -1090,7 +1090,7 @@ namespace RhythmDestruction_Windows.Source.Map
                         System.Threading.Thread.Sleep(1);
                         // Progress is the walls read so far over the count from the first pass, so
                         // 250 of 1000 shows 0.25. A count of 0 shows the load as complete.
-                        LoadingScreen.amountLoaded = numReads == 0 ? 1 : (float)((float)++currentNumLoaded / (float)numReads);
+                        LoadingScreen.amountLoaded = numReads == 0 ? 1 : (float)++currentNumLoaded / (float)numReads;
 
                         // Skips forward to the next Obj element, passing over the children of the
                         // previous one.

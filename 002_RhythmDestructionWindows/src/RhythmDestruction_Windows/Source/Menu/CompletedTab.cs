@@ -519,7 +519,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             // Difficulty is stored as text and counts half stars: 7 gives three full stars and one
             // half star. Parse throws if the text is not a whole number.
             int diff = Int32.Parse(challengedLevel.levelDifficulty);
-            for (int i = 0; i < (int)(diff / 2); i++) //draw all full stars
+            for (int i = 0; i < diff / 2; i++) //draw all full stars
             {
                 fullStar.DrawWholeImage(sb, new Vector2(774 + offset, pos.Y + 20));
                 // Stars are laid out from right to left, 19 pixels apart, starting at x 774.

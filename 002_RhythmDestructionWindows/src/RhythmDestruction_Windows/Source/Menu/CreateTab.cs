@@ -971,7 +971,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                 // The difficulty is in half stars and int.Parse throws if it is not a number.
                 // Example: 7 gives 3 full stars 17 pixels apart, then one half star.
                 int difficulty = int.Parse(levelObj.levelDifficulty);
-                for (int s = 0; s < (int)(difficulty / 2); s++)
+                for (int s = 0; s < difficulty / 2; s++)
                 {
                     starSprite.DrawWholeImage(spriteBatch, new Vector2(levelsSelectPosition.X + starsOffset + starOffset, levelsSelectPosition.Y + 1 + (levelEntrySize * i)));
                     starsOffset += 17;

@@ -294,7 +294,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                               TextVerticalAlignment.Top, grayish);
 
             // Length is given in seconds and shown as m:ss. For example, 125 gives "2:05".
-            int seconds = (int)curLevel.length % 60;
+            int seconds = curLevel.length % 60;
             string zerosPadded = "";
 
             if (seconds < 10)
@@ -719,8 +719,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                 currentLevelTier--;
                 // Count - 1 is the last valid index in the tier. A tier with no levels would give
                 // -1 here.
-                int levelsInTier = LevelManager.Instance.GetTier(currentLevelTier - 1).levels.Count - 1;
-                currentLevelSelected = levelsInTier;
+                currentLevelSelected = LevelManager.Instance.GetTier(currentLevelTier - 1).levels.Count - 1;
             }
 
             if (changed)

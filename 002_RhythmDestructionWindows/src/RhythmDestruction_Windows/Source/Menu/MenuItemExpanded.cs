@@ -329,7 +329,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                             // mouse picking covers at most four tabs.
                             int[] offset = { 0,78,120,190}; 
                             int[] width = { 75, 55,70,70 };
-                            Rectangle btnRect = new Rectangle((int)position.X + (int)70 + offset[i], 294, width[i], 31);
+                            Rectangle btnRect = new Rectangle((int)position.X + 70 + offset[i], 294, width[i], 31);
                             Vector2 delta = Vector2.Zero;
                             // Adds a per-mode vertical offset to the mouse point so the fixed hit
                             // boxes at y 294 line up on 16:10 and 4:3 screens.

@@ -350,7 +350,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             Sprite halfStar = MediaManager.Instance.ContentList[Game1.halfStarImageIndex].spriteContainer;
             int offset = 0;
             int diff = Int32.Parse(challengedLevel.levelDifficulty);
-            for (int i = 0; i < (int)(diff / 2); i++)
+            for (int i = 0; i < diff / 2; i++)
             {
                 fullStar.DrawWholeImage(sb, new Vector2(774 + offset, pos.Y + 20));
                 offset -= 19;

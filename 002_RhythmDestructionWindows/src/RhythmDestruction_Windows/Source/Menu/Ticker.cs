@@ -300,7 +300,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                 string titleName = ProfileManager.Instance.currentTitle.ToUpper();
                 userNameFont.DrawString((int)tickerPos.X + 47, (int)tickerPos.Y + 15, titleName);
 
-                Sprite img = MediaManager.Instance.ContentList[levelImages[(int)ProfileManager.Instance.challengeLevel]].spriteContainer;
+                Sprite img = MediaManager.Instance.ContentList[levelImages[ProfileManager.Instance.challengeLevel]].spriteContainer;
                 img.DrawWholeImageToDestinationRect(sb, new Rectangle((int)tickerPos.X + 5, (int)tickerPos.Y + 5, 38, 38), Color.White);
                 userNameFont.DrawString((int)tickerPos.X + 47, (int)tickerPos.Y + 34, "CP: " + ProfileManager.Instance.challengePoints );
             }

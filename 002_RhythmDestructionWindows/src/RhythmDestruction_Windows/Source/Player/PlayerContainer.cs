@@ -494,9 +494,9 @@ namespace RhythmDestruction_Windows.Source.Player
                 if (shipColor != Color.White)
                 {
                     Vector3 color = shipColor.ToVector3();
-                    color.X += 0.05f * (float)GameEngine.GetSpeedOffset();
-                    color.Y += 0.05f * (float)GameEngine.GetSpeedOffset();
-                    color.Z += 0.05f * (float)GameEngine.GetSpeedOffset();
+                    color.X += 0.05f * GameEngine.GetSpeedOffset();
+                    color.Y += 0.05f * GameEngine.GetSpeedOffset();
+                    color.Z += 0.05f * GameEngine.GetSpeedOffset();
                     if (color.X > 1)
                     {
                         color.X = 1;
@@ -522,12 +522,12 @@ namespace RhythmDestruction_Windows.Source.Player
             
             if (m_maxSpeed > DEFAULT_SPEED)
             {
-                speedBurstAlpha += 0.1f * (float)GameEngine.GetSpeedOffset();
+                speedBurstAlpha += 0.1f * GameEngine.GetSpeedOffset();
                 speedBurstAlpha = Math.Min(1, speedBurstAlpha);
             }
             else if (speedBurstAlpha > 0)
             {
-                speedBurstAlpha -= 0.1f * (float)GameEngine.GetSpeedOffset();
+                speedBurstAlpha -= 0.1f * GameEngine.GetSpeedOffset();
                 speedBurstAlpha = Math.Max(0, speedBurstAlpha);
             }
             if (speedBurstAlpha > 0)
@@ -590,7 +590,7 @@ namespace RhythmDestruction_Windows.Source.Player
             {
                 // i-- after RemoveAt keeps the loop from skipping the element that shifts into
                 // slot i.
-                bulletShots[i] -= new Vector3(0, 0, 0.4f * (float)GameEngine.GetSpeedOffset());
+                bulletShots[i] -= new Vector3(0, 0, 0.4f * GameEngine.GetSpeedOffset());
                 // Bullets are dropped once they are more than 15 units ahead of the camera target.
                 if (bulletShots[i].Z - Engine3D.Instance.GetCamera().Target.Z < -15)
                     bulletShots.RemoveAt(i--);
@@ -618,7 +618,7 @@ namespace RhythmDestruction_Windows.Source.Player
                 // The sprint meter drains 2 per frame unit and refills 1. Once empty it stays
                 // locked until it fully refills to 100, so a sprint cannot be restarted from a
                 // partial meter.
-                sprintAmount -= 2 * (float)GameEngine.GetSpeedOffset();
+                sprintAmount -= 2 * GameEngine.GetSpeedOffset();
                 sprintAmount = Math.Max(0, sprintAmount);
                 if (sprintAmount == 0)
                 {
@@ -627,7 +627,7 @@ namespace RhythmDestruction_Windows.Source.Player
             }
             else
             {
-                sprintAmount += 1 * (float)GameEngine.GetSpeedOffset();
+                sprintAmount += 1 * GameEngine.GetSpeedOffset();
                 sprintAmount = Math.Min(100, sprintAmount);
                 if (sprintAmount == 100)
                 {
@@ -747,7 +747,7 @@ namespace RhythmDestruction_Windows.Source.Player
             }
 
             // The force is scaled by the frame-time offset so speed does not depend on frame rate.
-            m_Position += forceToApply * (float)GameEngine.GetSpeedOffset() * GameEngine.SPEED_OFFSET;
+            m_Position += forceToApply * GameEngine.GetSpeedOffset() * GameEngine.SPEED_OFFSET;
 
             #region Look like you are turning a little
             float rate = .01f;

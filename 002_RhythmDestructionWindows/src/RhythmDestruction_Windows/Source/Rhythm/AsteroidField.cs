@@ -31,7 +31,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             {
                 // Random values above 1 are clamped, so about 38% of cells are fully opaque and
                 // the rest range from 0.5 to 1.
-                alpha = (float)Math.Min(1, Helper.Helper.RandomBetween(0.5f, 1.3f));
+                alpha = Math.Min(1, Helper.Helper.RandomBetween(0.5f, 1.3f));
                 colorEase.Start(Color.White.ToVector3(), Color.White.ToVector3(), 0, 0, 0);
                 colorEase.easeType = SimpleEase.EASE_TYPE.LINEAR;
                 ease.Start(new Vector3(0, 0f, 1), new Vector3(0, 0, 1), 0, 0, 0);
@@ -314,7 +314,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
             // This records the camera depth at the start of the section. FinishedAsteroidField
             // resets it to -1, which marks that no section is running.
-            ZPosAsteroidSectionStart = (float)Engine3D.Instance.GetCamera().Target.Z;
+            ZPosAsteroidSectionStart = Engine3D.Instance.GetCamera().Target.Z;
             Vector2 screenPoint = Engine3D.Instance.Point3DToScreen2D(GameEngine.Instance.GetPlayersPosition());
             GameEngine.Instance.RippleThatBitch(screenPoint, true);
             RhythmEngine.Instance.UpdateMultiplier();
@@ -350,8 +350,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                 // When leaving, the fade-out delay grows with the cell's Y position, so the top
                 // row (y = -70) gives a negative delay and starts at once, and the bottom row (y =
                 // 770) waits about 577 ms.
-                float dif = hyperCubes[i].pos.Y;
-                hyperCubes[i].SetToFade((int)(dif * 0.75f), 0);
+                hyperCubes[i].SetToFade((int)(hyperCubes[i].pos.Y * 0.75f), 0);
             }
         }
         private void FinishedAsteroidField() {
@@ -599,7 +598,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                             spriteToDraw = MediaManager.Instance.ContentList[ribbonVert].spriteContainer;
                             spriteToDraw.DrawWholeImageToDestinationRect(Program.game.SpriteBatch, ribbonDestRect, new Color(Color.White, 0.8f * contentAlpha));
 
-                            float distFromPlayer = (float)(n.MSIntoSong - timeIn);
+                            float distFromPlayer = n.MSIntoSong - timeIn;
                             // A note still ungraded (9999) 200 ms after its time is graded as a
                             // miss (grade 4) and scored, so notes the player lets pass are still
                             // counted.
@@ -762,7 +761,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     
                     // A 3000 px tall block reaching above the last ribbon piece, 150 px wider on
                     // each side, keeps asteroids off the ribbon beyond its last note.
-                    Rectangle tempR = new Rectangle(((Rectangle)moveAbleBlocks[moveAbleBlocks.Count - 1]).X-150, ((Rectangle)moveAbleBlocks[moveAbleBlocks.Count - 1]).Y-3000, ((Rectangle)moveAbleBlocks[moveAbleBlocks.Count - 1]).Width+300, 3000);
+                    Rectangle tempR = new Rectangle(moveAbleBlocks[moveAbleBlocks.Count - 1].X-150, moveAbleBlocks[moveAbleBlocks.Count - 1].Y-3000, moveAbleBlocks[moveAbleBlocks.Count - 1].Width+300, 3000);
                     moveAbleBlocks.Add(tempR);
                     // This makes 550 placement attempts. Any attempt that overlaps the ribbon, or
                     // an asteroid already placed, with a 10 px margin, is dropped, so the final
@@ -777,7 +776,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                         bool success = true;
                         for (int j = 0; j < moveAbleBlocks.Count; j++)
                         {
-                            if (((Rectangle)moveAbleBlocks[j]).Intersects(new Rectangle((int)b.pos.X, (int)b.pos.Y, b.width + 10, b.height + 10)))
+                            if (moveAbleBlocks[j].Intersects(new Rectangle((int)b.pos.X, (int)b.pos.Y, b.width + 10, b.height + 10)))
                             {
                                 success = false;
                                 break;

@@ -238,8 +238,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
         public float getMilliSecondsPerBeat()
         {
             //we want total ms of the songs devided by the total number of beats
-            float msPerBeat = m_fSongLength / getTotalBeats();
-            return msPerBeat;
+            return m_fSongLength / getTotalBeats();
         }
 
         public void start()

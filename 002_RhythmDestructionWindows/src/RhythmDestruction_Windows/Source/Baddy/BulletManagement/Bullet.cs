@@ -393,7 +393,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
             {
                 // Sprite rotation from travel direction, offset by a half turn minus a quarter
                 // turn to match the sprite art's orientation.
-                rotation = (float)(Math.Atan2(updateVector.Z, updateVector.X) - Math.Atan2(idealVector.Z, idealVector.X)) - (float)MathHelper.PiOver2 + MathHelper.Pi;
+                rotation = (float)(Math.Atan2(updateVector.Z, updateVector.X) - Math.Atan2(idealVector.Z, idealVector.X)) - MathHelper.PiOver2 + MathHelper.Pi;
             }
 
 

@@ -101,8 +101,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
 		  this.degToRad = new List<float>();
 		  for (int i = 0; i < 360; i++)
 		  {
-			  float func = (float)(i * Math.PI / 180);
-			  this.degToRad.Add(func);
+			  this.degToRad.Add((float)(i * Math.PI / 180));
 		  }
 	  }
 
