@@ -552,7 +552,7 @@ namespace RhythmDestruction_Windows.Source.Engine
 
                 if (goBackToMainMenu)
                 {
-                    MenuManager.Instance.GoToScreenId(0);
+                    MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
                 }
             }
         }
@@ -1846,11 +1846,11 @@ namespace RhythmDestruction_Windows.Source.Engine
         {
             if(leftAChallenge)
             {
-                MenuManager.Instance.GoToScreenId(5);
+                MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID);
             }
             else if (gotoEndRoundResults)
             {
-                MenuManager.Instance.GoToScreenId(4);
+                MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.RESULTS_SCREEN_ID);
             }
             else
             {

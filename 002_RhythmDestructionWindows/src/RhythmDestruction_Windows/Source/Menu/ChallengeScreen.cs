@@ -62,7 +62,7 @@ namespace RhythmDestruction_Windows.Source.Menu
         {
             this.menuItems = new List<MenuItem>();
             this.curSelection = 0;
-            this.previousMenuID = 0;
+            this.previousMenuID = (int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID;
             this.allowFog = false;
         }
 

@@ -40,7 +40,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             menuItems = new List<MenuItem>();
 
             curSelection = 0;
-            previousMenuID = -1;
+            previousMenuID = MenuManager.INVALID_MENU_ID;
             downloadingDLC = false;
             downloadAnimating = false;
         }
@@ -89,7 +89,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             }
             else if (curSelection == 1)
             {
-                MenuManager.Instance.GoToScreenId(0);
+                MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
             }
         }
 
@@ -166,7 +166,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                     downloadAnimating = false;
                     downloadingDLC = false;
 
-                    MenuManager.Instance.GoToScreenId(0);
+                    MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
                 }
             }
         }

@@ -13,7 +13,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             menuItems = new List<MenuItem>();
 
             curSelection = 0;
-            previousMenuID = 0;
+            previousMenuID = (int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID;
         }
 
         public override void Initialize()

@@ -188,7 +188,7 @@ namespace RhythmDestruction_Windows.Source.Menu
         private void ContinueOffline()
         {
             ProfileManager.Instance.SetOnlineMode(false);
-            MenuManager.Instance.GoToScreenId(0);
+            MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                 if (ThingsToDownload.Count > 0)
                 {
                     Program.game.downloadQueue = ThingsToDownload;
-                    MenuManager.Instance.GoToScreenId(3);
+                    MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.DLC_DOWNLOADER_SCREEN_ID);
                     return;
                 }
             }
@@ -374,7 +374,7 @@ namespace RhythmDestruction_Windows.Source.Menu
 
                             if (SimpleCollision.Instance.PointInRect(Game1.mousePosition, new Rectangle((int)createAccountButton.position.X, (int)createAccountButton.position.Y, Popup.POPUP_BUTTON_WIDTH, Popup.POPUP_BUTTON_HEIGHT)))
                             {
-                                MenuManager.Instance.GoToScreenId(8);
+                                MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.REGISTER_SCREEN_ID);
                             }
 
                             if (SimpleCollision.Instance.PointInRect(Game1.mousePosition, new Rectangle((int)lostPasswordButton.position.X, (int)lostPasswordButton.position.Y, Popup.POPUP_BUTTON_WIDTH, Popup.POPUP_BUTTON_HEIGHT)))
@@ -439,7 +439,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                                 MenuManager.Instance.ClosePopup();
                             }
 
-                            MenuManager.Instance.GoToScreenId(0);
+                            MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
                         }
                         break;
                 }

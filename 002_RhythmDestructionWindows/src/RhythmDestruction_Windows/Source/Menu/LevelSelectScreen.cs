@@ -866,7 +866,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                 // The preview is stopped before leaving the screen so it does not keep playing on
                 // the next screen.
                 StopPlayingMusic();
-                MenuManager.Instance.GoToScreenId(9);
+                MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.LOADING_SCREEN_ID);
             }
         }
 

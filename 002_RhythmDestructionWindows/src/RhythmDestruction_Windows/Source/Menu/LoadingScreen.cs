@@ -43,7 +43,7 @@ namespace RhythmDestruction_Windows.Source.Menu
         {
             menuItems = new List<MenuItem>();
             curSelection = 0;
-            previousMenuID = -1;
+            previousMenuID = MenuManager.INVALID_MENU_ID;
 
             allowFog = false;
         }

@@ -66,7 +66,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             if (curSelection < ProfileManager.Instance.GetNumProfiles())
             {
                 ProfileManager.Instance.SetCurrentProfile(curSelection);
-                MenuManager.Instance.GoToScreenId(0);
+                MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
             }
             else
             {

@@ -52,7 +52,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             curSelection = 0;
 
             // Screen that Back, Escape, Cancel and a successful sign-up all return to.
-            previousMenuID = 1;
+            previousMenuID = (int)MenuManager.SCREEN_IDS.INTRO_SCREEN_ID;
 
             registerBG = MediaManager.Instance.LoadImage(GameEngine.Instance.getContentManager(), "MenuItems\\register\\createAccount", 1, 1, 1);
             xMark = MediaManager.Instance.LoadImage(GameEngine.Instance.getContentManager(), "MenuItems\\register\\xMark", 1, 1, 1);

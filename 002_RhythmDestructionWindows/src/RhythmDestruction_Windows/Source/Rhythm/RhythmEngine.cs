@@ -693,7 +693,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
         public void ExitTutorial()
         {
-            MenuManager.Instance.GoToScreenId(0);
+            MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
             GameEngine.Instance.ExitResultsScreen(); //exit the game
             GameEngine.Instance.GetPlayer().Shutdown();
 
@@ -713,7 +713,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
         public void ExitCalibration()
         {
-            MenuManager.Instance.GoToScreenId(0);
+            MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
             
 
             Game1.SHOW_CALIBRATION = 0;

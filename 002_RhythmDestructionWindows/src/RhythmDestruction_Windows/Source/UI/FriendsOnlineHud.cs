@@ -224,7 +224,7 @@ namespace RhythmDestruction_Windows.Source.UI
         {
             // Skips all panel input and animation while updating is off or while the menu is on
             // screen 9.
-            if (!Program.game.UPDATING || MenuManager.Instance.CurrentScreenIdx == 9)
+            if (!Program.game.UPDATING || MenuManager.Instance.CurrentScreenIdx == (int)MenuManager.SCREEN_IDS.LOADING_SCREEN_ID)
                 return;
 
             if (scrollbar != null)

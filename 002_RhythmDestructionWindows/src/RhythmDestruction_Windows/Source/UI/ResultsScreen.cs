@@ -984,7 +984,7 @@ namespace RhythmDestruction_Windows.Source.UI
         {
             GameEngine.Instance.ExitResultsScreen();
             PrepForHide();
-            MenuManager.Instance.GoToScreenId(0);
+            MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.MAIN_MENU_SCREEN_ID);
         }
 
         public void ExitToLevelSelect()
@@ -998,14 +998,14 @@ namespace RhythmDestruction_Windows.Source.UI
         {
             GameEngine.Instance.ExitResultsScreen();
             PrepForHide();
-            MenuManager.Instance.GoToScreenId(5);
+            MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.CHALLENGE_SCREEN_ID);
         }
 
         public void ReplayStage()
         {
             GameEngine.Instance.ExitResultsScreen(); // Everything must stop sort of
             PrepForHide();
-            MenuManager.Instance.GoToScreenId(9);
+            MenuManager.Instance.GoToScreenId((int)MenuManager.SCREEN_IDS.LOADING_SCREEN_ID);
         }
 
         public override void OnSelection()
