@@ -536,9 +536,9 @@ namespace RhythmDestruction_Windows.Source.Engine
             {
                 RhythmDestruction_Windows.Source.Rhythm.Note note = RhythmDestruction_Windows.Source.Rhythm.RhythmEngine.Instance.SongNotes.getNotes(i);
 
-                // A grade of 9999 marks a note that is skipped here. Every other note counts
-                // toward the timing stats.
-                if (note.getGrade() != 9999)
+                // An ungraded note (NO_GRADE) is skipped here. Every other note counts toward the
+                // timing stats.
+                if (note.getGrade() != RhythmDestruction_Windows.Source.Rhythm.Note.NO_GRADE)
                 {
                     // Offsets within ±10 ms count as exact. Positive offsets beyond that count as
                     // early, and negative ones as late.

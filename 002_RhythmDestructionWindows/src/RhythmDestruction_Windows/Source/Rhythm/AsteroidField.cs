@@ -604,9 +604,9 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                             // counted.
                             if (distFromPlayer < -200)
                             {
-                                if (n.getGrade() == 9999)
+                                if (n.getGrade() == Note.NO_GRADE)
                                 {
-                                    n.setGrading(4, 200);
+                                    n.setGrading(Note.MISS, 200);
                                     RhythmEngine.Instance.UpdateScore(n.getGrade(), 200, 0, n);
                                 }
                             }
@@ -614,7 +614,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                             // The ship moves once per note: either when the note has been graded,
                             // or once it is 50 ms late without a grade, so the ship follows the
                             // ribbon even on a miss.
-                            if (!n.hyperNoteSeen && (n.getGrade() != 9999 || distFromPlayer < -50))
+                            if (!n.hyperNoteSeen && (n.getGrade() != Note.NO_GRADE || distFromPlayer < -50))
                             {
                                 n.hyperNoteSeen = true;
 

@@ -1113,10 +1113,9 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             ringPosition.X = pos.X + 19;
             ringPosition.Y = pos.Y + 19;
 
-            // More than 200 ms past the beat, any grade still missing becomes a MISS. This matches
-            // MISS_TIMING and scores only once, because the grade is no longer NO_GRADE
-            // afterwards.
-            if ((msecIntoSong - curMsec) < -200)
+            // More than MISS_TIMING (200 ms) past the beat, any grade still missing becomes a MISS.
+            // It scores only once, because the grade is no longer NO_GRADE afterwards.
+            if ((msecIntoSong - curMsec) < -MISS_TIMING)
             {
                 if (grade == NO_GRADE)
                 {

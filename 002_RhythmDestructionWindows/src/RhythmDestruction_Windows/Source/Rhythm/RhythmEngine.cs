@@ -779,7 +779,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
         public void UpdateScore(int grade, float msecOff, float proximity, Note curNote)
         {
             // A grade of 9999 is the ungraded sentinel, so an unhit note adds nothing.
-            if (grade == 9999)
+            if (grade == Note.NO_GRADE)
             {
             }
             else
@@ -950,14 +950,14 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             {
                 var note = m_SongNotes.getNotes(i);
 
-                if (note.getGrade() == 9999)
+                if (note.getGrade() == Note.NO_GRADE)
                 {
                     if (note.MSIntoSong >= curMillisecond && note.MSIntoSong <= curMillisecond + 2000)
                     {
-                        note.setGrading(4, 200);
+                        note.setGrading(Note.MISS, 200);
 
                         if (note.SecondButtonId != -1)
-                            note.setSecondNoteGrading(4, 200);
+                            note.setSecondNoteGrading(Note.MISS, 200);
 
                         note.Destroy(Vector3.Zero, true);
 
@@ -1032,7 +1032,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                 }
 
                 //This loop continues as long as we haven't hit a beat or go through the entire note stack
-                if (note.getGrade() == 9999 && note.ButtonID == buttonIndicator)
+                if (note.getGrade() == Note.NO_GRADE && note.ButtonID == buttonIndicator)
                 {
                     // Positive means the press was early, and negative means it was late.
                     note.MSecOffRelative = note.MSIntoSong - msecIn;
@@ -1040,26 +1040,26 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     //We want an absolute value of the msecOff for grading parsing only
                     double msecOffAbs = Math.Abs(note.MSecOffRelative);
 
-                    if(msecOffAbs <= 35)
+                    if(msecOffAbs <= Note.FANTASTIC_TIMING)
                     {
                         noteResult = note;
-                        judgedGrade = 1;
-                        note.setGrading(1, msecOffAbs);
+                        judgedGrade = Note.FANTASTIC;
+                        note.setGrading(Note.FANTASTIC, msecOffAbs);
                         note.Hit = true;
 
                     }
-                    else if (msecOffAbs <= 120)
+                    else if (msecOffAbs <= Note.EXCELLENT_TIMING)
                     {
                         noteResult = note;
-                        judgedGrade = 2;
-                        note.setGrading(2, msecOffAbs);
+                        judgedGrade = Note.EXCELLENT;
+                        note.setGrading(Note.EXCELLENT, msecOffAbs);
                         note.Hit = true;
                     }
-                    else if (msecOffAbs <= 200)
+                    else if (msecOffAbs <= Note.DECENT_TIMING)
                     {
                         noteResult = note;
-                        judgedGrade = 3;
-                        note.setGrading(3, msecOffAbs);
+                        judgedGrade = Note.DECENT;
+                        note.setGrading(Note.DECENT, msecOffAbs);
                         note.Hit = true;
                     }
 
@@ -1077,7 +1077,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     }
                 }
 
-                if (note.getSecondNoteGrade() == 9999 && note.SecondButtonId != -1)
+                if (note.getSecondNoteGrade() == Note.NO_GRADE && note.SecondButtonId != -1)
                 {
                     if (note.SecondButtonId == buttonIndicator)
                     {
@@ -1086,23 +1086,23 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                         //We want an absolute value of the msecOff for grading parsing only
                         double msecOffAbs = Math.Abs(note.MSecOffRelative);
 
-                        if (msecOffAbs <= 35)
+                        if (msecOffAbs <= Note.FANTASTIC_TIMING)
                         {
                             noteResult = note;
-                            judgedGrade = 1;
-                            note.setSecondNoteGrading(1, msecOffAbs);
+                            judgedGrade = Note.FANTASTIC;
+                            note.setSecondNoteGrading(Note.FANTASTIC, msecOffAbs);
                         }
-                        else if (msecOffAbs <= 120)
+                        else if (msecOffAbs <= Note.EXCELLENT_TIMING)
                         {
                             noteResult = note;
-                            judgedGrade = 2;
-                            note.setSecondNoteGrading(2, msecOffAbs);
+                            judgedGrade = Note.EXCELLENT;
+                            note.setSecondNoteGrading(Note.EXCELLENT, msecOffAbs);
                         }
-                        else if (msecOffAbs <= 200)
+                        else if (msecOffAbs <= Note.DECENT_TIMING)
                         {
                             noteResult = note;
-                            judgedGrade = 3;
-                            note.setSecondNoteGrading(3, msecOffAbs);
+                            judgedGrade = Note.DECENT;
+                            note.setSecondNoteGrading(Note.DECENT, msecOffAbs);
                         }
 
                         //this is so the wall position is calculated properly for showing point total
@@ -1186,11 +1186,11 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     adjustForXboxOffSet = 4;
                 }
 
-                if (note.getGrade() == 9999 || (note.BaddyID == 1 && !note.Destroyed && note.getGrade() != 4))
+                if (note.getGrade() == Note.NO_GRADE || (note.BaddyID == 1 && !note.Destroyed && note.getGrade() != Note.MISS))
                 {
                     iconToDraw = MediaManager.Instance.ContentList[note.ButtonID + adjustForXboxOffSet].spriteContainer;
                 }
-                else if (note.getGrade() == 4)
+                else if (note.getGrade() == Note.MISS)
                 {
                     iconToDraw = MediaManager.Instance.ContentList[GetNoteGradeIcon(note.getGrade())].spriteContainer; //grab the right icon
                 }
@@ -1291,11 +1291,11 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                 Sprite secondIconToDraw = null;
                 if (note.SecondButtonId != -1)
                 {
-                    if (note.getSecondNoteGrade() == 9999 || (note.BaddyID == 1 && !note.Destroyed && note.getSecondNoteGrade() != 4))
+                    if (note.getSecondNoteGrade() == Note.NO_GRADE || (note.BaddyID == 1 && !note.Destroyed && note.getSecondNoteGrade() != Note.MISS))
                     {
                         secondIconToDraw = MediaManager.Instance.ContentList[note.SecondButtonId + adjustForXboxOffSet].spriteContainer;
                     }
-                    else if (note.getSecondNoteGrade() == 4)
+                    else if (note.getSecondNoteGrade() == Note.MISS)
                     {
                         secondIconToDraw = MediaManager.Instance.ContentList[GetNoteGradeIcon(note.getSecondNoteGrade())].spriteContainer; //grab the right icon
                     }
@@ -1339,7 +1339,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
                         // If the first button is ungraded or missed, the points readout colour and
                         // marker come from the second button's grade.
-                        if ((note.getGrade() == 9999 || note.getGrade() == 4))
+                        if ((note.getGrade() == Note.NO_GRADE || note.getGrade() == Note.MISS))
                         {
                             gradePointsGradeToShow = note.getSecondNoteGrade();
                         }

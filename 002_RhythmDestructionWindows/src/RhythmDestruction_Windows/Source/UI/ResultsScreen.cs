@@ -300,8 +300,8 @@ namespace RhythmDestruction_Windows.Source.UI
 
                     numDecent++;
                 }
-                else if (RhythmEngine.Instance.SongNotes.getNotes(i).getGrade() == 4 ||
-                        RhythmEngine.Instance.SongNotes.getNotes(i).getGrade() == 9999)
+                else if (RhythmEngine.Instance.SongNotes.getNotes(i).getGrade() == Note.MISS ||
+                        RhythmEngine.Instance.SongNotes.getNotes(i).getGrade() == Note.NO_GRADE)
                 {
                     if (thisIsaBossNote == true)
                     {
@@ -327,8 +327,8 @@ namespace RhythmDestruction_Windows.Source.UI
 
                         numDecent++;
                     }
-                    else if (RhythmEngine.Instance.SongNotes.getNotes(i).getSecondNoteGrade() == 4 ||
-                            RhythmEngine.Instance.SongNotes.getNotes(i).getSecondNoteGrade() == 9999)
+                    else if (RhythmEngine.Instance.SongNotes.getNotes(i).getSecondNoteGrade() == Note.MISS ||
+                            RhythmEngine.Instance.SongNotes.getNotes(i).getSecondNoteGrade() == Note.NO_GRADE)
                     {
                         if (thisIsaBossNote == true)
                         {
@@ -1428,20 +1428,20 @@ namespace RhythmDestruction_Windows.Source.UI
                             {
                                 if (notes[i].ButtonID == 0)
                                 {
-                                    if (notes[i].getGrade() != 4)
+                                    if (notes[i].getGrade() != Note.MISS)
                                     {
                                         dontHitDownNoMisses = false;
                                         break;
                                     }
                                     if (notes[i].SecondButtonId != -1 &&
-                                        notes[i].getSecondNoteGrade() != 4)
+                                        notes[i].getSecondNoteGrade() != Note.MISS)
                                     {
                                         dontHitDownNoMisses = false;
                                         break;
                                     }
                                 }
 
-                                if (notes[i].getGrade() == 4 || notes[i].getGrade() == 3)
+                                if (notes[i].getGrade() == Note.MISS || notes[i].getGrade() == 3)
                                 {
                                     if (notes[i].ButtonID != 0)
                                     {
@@ -1450,7 +1450,7 @@ namespace RhythmDestruction_Windows.Source.UI
                                     }
                                 }
                                 if ((notes[i].SecondButtonId != -1 &&
-                                     notes[i].getSecondNoteGrade() == 4) ||
+                                     notes[i].getSecondNoteGrade() == Note.MISS) ||
                                     (notes[i].getSecondNoteGrade() == 3))
                                 {
                                     if (notes[i].ButtonID != 0)
@@ -1470,13 +1470,13 @@ namespace RhythmDestruction_Windows.Source.UI
                             bool noMisses = true;
                             for (int i = 0; i < notes.Count; i++)
                             {
-                                if (notes[i].getGrade() == 4 || notes[i].getGrade() == 1)
+                                if (notes[i].getGrade() == Note.MISS || notes[i].getGrade() == 1)
                                 {
                                     noMisses = false;
                                     break;
                                 }
                                 if ((notes[i].SecondButtonId != -1 &&
-                                   notes[i].getSecondNoteGrade() == 4) ||
+                                   notes[i].getSecondNoteGrade() == Note.MISS) ||
                                   (notes[i].getSecondNoteGrade() == 1))
                                 {
                                     noMisses = false;
@@ -1551,7 +1551,7 @@ namespace RhythmDestruction_Windows.Source.UI
                             bool neverHitRedBlue = true;
                             for (int i = 0; i < notes.Count; i++)
                             {
-                                if (notes[i].getGrade() == 4)
+                                if (notes[i].getGrade() == Note.MISS)
                                 {
                                     if (notes[i].ButtonID == 0 || notes[i].ButtonID == 1)
                                     {
@@ -1567,7 +1567,7 @@ namespace RhythmDestruction_Windows.Source.UI
 
                                 if (notes[i].SecondButtonId != -1)
                                 {
-                                    if (notes[i].getSecondNoteGrade() == 4)
+                                    if (notes[i].getSecondNoteGrade() == Note.MISS)
                                     {
                                         if (notes[i].SecondButtonId == 0 || notes[i].SecondButtonId == 1)
                                         {
@@ -1703,7 +1703,7 @@ namespace RhythmDestruction_Windows.Source.UI
                                     (future.MSIntoSong - note.MSIntoSong) < (500f * (100f/(RhythmEngine.Instance.getBPM() + 0.001f))))
                                 {
                                     previousJack = true;
-                                    if (note.getGrade() != 4)
+                                    if (note.getGrade() != Note.MISS)
                                     {
                                         noLongJacks = false;
                                         break;
@@ -1713,7 +1713,7 @@ namespace RhythmDestruction_Windows.Source.UI
                                 {
                                     if (previousJack)
                                     {
-                                        if (note.getGrade() != 4)
+                                        if (note.getGrade() != Note.MISS)
                                         {
                                             noLongJacks = false;
                                             break;
@@ -1725,7 +1725,7 @@ namespace RhythmDestruction_Windows.Source.UI
                                     }
                                     else
                                     {
-                                        if(note.getGrade() == 4 || note.getSecondNoteGrade() == 4)
+                                        if(note.getGrade() == Note.MISS || note.getSecondNoteGrade() == Note.MISS)
                                         {
                                             noLongJacks = false;
                                             break;
@@ -1823,7 +1823,7 @@ namespace RhythmDestruction_Windows.Source.UI
                                     (future.MSIntoSong - note.MSIntoSong) < (500f * (100f / (RhythmEngine.Instance.getBPM() + 0.001f))))
                                 {
                                     previousJack = true;
-                                    if (note.getGrade() == 4)
+                                    if (note.getGrade() == Note.MISS)
                                     {
                                         neverMovedDown = false;
                                         break;
@@ -1833,7 +1833,7 @@ namespace RhythmDestruction_Windows.Source.UI
                                 {
                                     if (previousJack)
                                     {
-                                        if (note.getGrade() == 4)
+                                        if (note.getGrade() == Note.MISS)
                                         {
                                             neverMovedDown = false;
                                             break;
@@ -1845,8 +1845,8 @@ namespace RhythmDestruction_Windows.Source.UI
                                     }
                                     else
                                     {
-                                        if (note.getGrade() != 4 ||
-                                            (note.SecondButtonId != -1 && note.getSecondNoteGrade() == 4))
+                                        if (note.getGrade() != Note.MISS ||
+                                            (note.SecondButtonId != -1 && note.getSecondNoteGrade() == Note.MISS))
                                         {
                                             neverMovedDown = false;
                                             break;
