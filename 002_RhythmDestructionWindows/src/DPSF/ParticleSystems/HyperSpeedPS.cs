@@ -158,7 +158,7 @@ namespace DPSF.ParticleSystems
             cParticle.Lifetime = 1;
 
             // 90 degrees expressed in radians, about 1.5708.
-            cParticle.Rotation = (float)(90 * (Math.PI / 180));
+            cParticle.Rotation = MathHelper.PiOver2;
 
             // Emitter position is added by hand because PositionIsAffectedByEmittersPosition is
             // off.

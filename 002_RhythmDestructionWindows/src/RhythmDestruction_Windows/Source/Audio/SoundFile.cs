@@ -14,7 +14,7 @@ namespace RhythmDestruction_Windows.Source.Audio
 		/// -1 marks that no pause point is set.
 		/// </summary>
 		public static long PAUSE_DEFAULT_VAL = -1;
-		long mPausePoint = -1;
+		long mPausePoint = PAUSE_DEFAULT_VAL;
 		public double mPauseMillisecond=-1;
 		double lastGoodMS = -1;
 

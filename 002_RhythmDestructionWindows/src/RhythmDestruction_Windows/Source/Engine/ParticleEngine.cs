@@ -571,8 +571,8 @@ namespace RhythmDestruction_Windows.Source.Engine
             colorfulExplosion.SetParticleColors(startColor, startColor, endColor, endColor);
             colorfulExplosions.Add(colorfulExplosion);
 
-            // Debris spawns only when the quality setting's numeric value is at least 2.
-            if (spawnDebris && (int)GameEngine.graphicsSettings >= 2)
+            // Debris spawns only when the quality setting is at least HIGH.
+            if (spawnDebris && GameEngine.graphicsSettings >= GameEngine.GRAPHICS_QUALITY.HIGH)
             {
                 ExplosionDebrisParticleSystem explosionDebris = new ExplosionDebrisParticleSystem(Program.game);
                 explosionDebris.SetSize(0.35f,0.65f);
@@ -683,9 +683,9 @@ namespace RhythmDestruction_Windows.Source.Engine
                     break;
             }
 
-            // Same numeric threshold as in Explosion. This debris is larger, 0.75 to 1.25 against
+            // Same quality threshold as in Explosion. This debris is larger, 0.75 to 1.25 against
             // 0.35 to 0.65.
-            if ((int)GameEngine.graphicsSettings >= 2)
+            if (GameEngine.graphicsSettings >= GameEngine.GRAPHICS_QUALITY.HIGH)
             {
                 ExplosionDebrisParticleSystem explosionDebris = new ExplosionDebrisParticleSystem(Program.game);
                 explosionDebris.SetSize(0.75f, 1.25f);

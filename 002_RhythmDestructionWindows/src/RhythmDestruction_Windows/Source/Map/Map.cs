@@ -1411,11 +1411,11 @@ namespace RhythmDestruction_Windows.Source.Map
                             wall.hasLabel = true;
                         }
                         wall.Init();
-                        // On graphics settings below 2, collidable walls at Y -1 or lower are left
+                        // On graphics settings below HIGH, collidable walls at Y -1 or lower are left
                         // out. For example, a wall at Y = -2 with Col true is dropped at setting
-                        // 1. Init has already run for it, and later Light, note and boss lookups
+                        // MEDIUM. Init has already run for it, and later Light, note and boss lookups
                         // will not find it.
-                        if ((int)GameEngine.graphicsSettings >= 2 || wall.matrix.Translation.Y > -1 || !isCol)
+                        if (GameEngine.graphicsSettings >= GameEngine.GRAPHICS_QUALITY.HIGH || wall.matrix.Translation.Y > -1 || !isCol)
                         {
                             walls.Add(wall);
                         }
@@ -1812,7 +1812,7 @@ namespace RhythmDestruction_Windows.Source.Map
                         Wall turr;
                         // gunType 1 builds a BeamCannon, and any other value builds a Turret that
                         // gets gunType passed to Init.
-                        if (gunType == 1)
+                        if (gunType == (int)Turret.GunType.BEAMCANNON)
                         {
                             turr = new BeamCannon();
                         }
@@ -1890,7 +1890,7 @@ namespace RhythmDestruction_Windows.Source.Map
                         turr.loopAtEnd = loop;
                         turr.matrix = Matrix.CreateTranslation(x, y, z);
 
-                        if (gunType == 1)
+                        if (gunType == (int)Turret.GunType.BEAMCANNON)
                         {
                             BeamCannon bc = (BeamCannon)turr;
                             bc.msToStartFire = msToStartFire;

@@ -87,7 +87,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             achievementRight = MediaManager.Instance.LoadImage(GameEngine.Instance.getContentManager(), "MenuItems\\medals\\medalUnlockRight", 1, 256, 256, 1);
             font = new BitmapFont("Content\\Fonts\\useralphabet.xml");
             font.Reset(Program.game.GraphicsDevice);
-            font.ALIGNMENT = 0;
+            font.ALIGNMENT = TextAlignment.LEFT;
         }
 
         static public string FULLCOMBO = "FullCombo";

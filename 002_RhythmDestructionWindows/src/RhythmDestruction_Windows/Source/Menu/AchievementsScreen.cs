@@ -39,7 +39,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             int curMedalY = 0;
             while (curIndex < AchievementManager.Instance.GetNumAchievements())
             {
-                MenuItem item = new MenuItem(new Vector2(MEDALSTARTX + (curMedalX * MEDALXSPACING), MEDALSTARTY + (curMedalY * MEDALYSPACING)), medalImageIndex, -1, -1);
+                MenuItem item = new MenuItem(new Vector2(MEDALSTARTX + (curMedalX * MEDALXSPACING), MEDALSTARTY + (curMedalY * MEDALYSPACING)), medalImageIndex, -1, MenuManager.INVALID_MENU_ID);
                 item.HideBorder();
                 menuItems.Add(item);
                 curIndex++;

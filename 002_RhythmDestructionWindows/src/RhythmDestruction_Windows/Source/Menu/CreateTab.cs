@@ -481,7 +481,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                         // Cycles through the goal types by their numeric value; values of 2 and
                         // above wrap back to POINTS, so only two goals are reachable.
                         curSelectedGoal++;
-                        if ((int)curSelectedGoal >= 2)
+                        if (curSelectedGoal >= ChallengeGoalType.NUM_CHALLENGE_TYPES)
                         {
                             curSelectedGoal = ChallengeGoalType.POINTS;
                         }
@@ -810,7 +810,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                 if (Game1.MOUSE_LEFT_JUST_CLICKED)
                 {
                     curSelectedGoal = curSelectedGoal + 1;
-                    if ((int)curSelectedGoal >= 2)
+                    if (curSelectedGoal >= ChallengeGoalType.NUM_CHALLENGE_TYPES)
                     {
                         curSelectedGoal = ChallengeGoalType.POINTS;
                     }

@@ -114,7 +114,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             casualModeOverlay = MediaManager.Instance.LoadImage(GameEngine.Instance.getContentManager(), "MenuItems\\levelSelectMenu\\casualModeOverlay", 1, 1, 1, 1.0f);
             arialBlack15 = new BitmapFont("Content\\Fonts\\arialBlack15White.xml");
             arialBlack15.Reset(Program.game.GraphicsDevice);
-            arialBlack15.ALIGNMENT = 0;
+            arialBlack15.ALIGNMENT = TextAlignment.LEFT;
             currentlySelectedMode = GameMode.Normal;
         }
 

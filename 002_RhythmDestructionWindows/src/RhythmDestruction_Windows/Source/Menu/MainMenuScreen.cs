@@ -823,10 +823,9 @@ namespace RhythmDestruction_Windows.Source.Menu
 													SoundEffectManager.Instance.PlaySoundEffect(SoundEffectManager.SWITCH_LEVEL);
                                                     
 												}
-												// Index 3 is optionsIndex, so focus stays on the
-												// options entry and GetIsOptionExpandedInFocus keeps
-												// returning true.
-												curSelection = 3;
+												// Focus stays on the options entry, so
+												// GetIsOptionExpandedInFocus keeps returning true.
+												curSelection = optionsIndex;
 											}
 
 											if (GameEngine.leftMouseClicked)

@@ -59,7 +59,7 @@ namespace RhythmDestruction_Windows.Source.Menu
 
         public int GetNextScreenID()
         {
-            return this.enabled ? this.nextScreenId : -1;
+            return this.enabled ? this.nextScreenId : MenuManager.INVALID_MENU_ID;
         }
 
         public Vector2 GetPosition()

@@ -380,10 +380,10 @@ namespace RhythmDestruction_Windows.Source.Menu
              
             menuScreenTemp = new Source.Menu.DLCDownloader();
             menuScreenTemp.Initialize();
-            // The two downloader buttons lead to -1 (INVALID_MENU_ID, so nothing happens) and 0
-            // (the main menu).
-            menuScreenTemp.AddMenuItem(new Vector2(590, 400), popupButtonBGIndex, popupButtonHighlightBGIndex, -1);
-            menuScreenTemp.AddMenuItem(new Vector2(590, 450), popupButtonBGIndex, popupButtonHighlightBGIndex, 0);
+            // The two downloader buttons lead nowhere (INVALID_MENU_ID, so nothing happens) and to
+            // the main menu.
+            menuScreenTemp.AddMenuItem(new Vector2(590, 400), popupButtonBGIndex, popupButtonHighlightBGIndex, INVALID_MENU_ID);
+            menuScreenTemp.AddMenuItem(new Vector2(590, 450), popupButtonBGIndex, popupButtonHighlightBGIndex, (int)SCREEN_IDS.MAIN_MENU_SCREEN_ID);
             menuScreens.Add(menuScreenTemp);
             
             menuScreenTemp = new Source.UI.ResultsScreen();
@@ -692,9 +692,9 @@ namespace RhythmDestruction_Windows.Source.Menu
         {
             // Pushes the current audio offset into the options menu. The hard-coded tab 1 and
             // option 3 positions must match the layout built by MainMenuScreen.
-            if (((MainMenuScreen)menuScreens[0]).optionsExpanded != null)
+            if (((MainMenuScreen)menuScreens[(int)SCREEN_IDS.MAIN_MENU_SCREEN_ID]).optionsExpanded != null)
             {
-                ((MainMenuScreen)menuScreens[0]).optionsExpanded.menuTabs[1].options[3].option = RhythmEngine.AUDIO_OFFSET.ToString();
+                ((MainMenuScreen)menuScreens[(int)SCREEN_IDS.MAIN_MENU_SCREEN_ID]).optionsExpanded.menuTabs[1].options[3].option = RhythmEngine.AUDIO_OFFSET.ToString();
             }
         }
         /// <summary>

@@ -134,10 +134,10 @@ namespace RhythmDestruction_Windows.Source.Menu
         }
         public int GetNextScreenID()
         {
-            // With no items this returns -1 instead of indexing an empty list.
+            // With no items this returns INVALID_MENU_ID instead of indexing an empty list.
             if (menuItems.Count > 0)
                 return menuItems[curSelection].GetNextScreenID();
-            return -1;
+            return MenuManager.INVALID_MENU_ID;
         }
         public int GetPreviousMenu()
         {

@@ -62,7 +62,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             {
                 // A cycles the goal type through values 0 and 1, wrapping to POINTS.
                 defaultGoalType = (ChallengeGoalType)((int)defaultGoalType + 1);
-                if ((int)defaultGoalType >= 2)
+                if (defaultGoalType >= ChallengeGoalType.NUM_CHALLENGE_TYPES)
                 {
                     defaultGoalType = ChallengeGoalType.POINTS;
                 }
@@ -89,7 +89,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             {
                 // Y cycles the receive type through values 0 to 2, wrapping to ANYONE.
                 defaultReceiveType = (ChallengeReceiveType)((int)defaultReceiveType + 1);
-                if ((int)defaultReceiveType >= 3)
+                if (defaultReceiveType >= ChallengeReceiveType.NUM_RECEIVE_TYPES)
                 {
                     defaultReceiveType = ChallengeReceiveType.ANYONE;
                 }
@@ -152,7 +152,7 @@ namespace RhythmDestruction_Windows.Source.Menu
                     int spaceBetweenLines = 18;
                     // Rows are 18 pixels apart; loop index i is cast to the enum, so row order
                     // must match the enum values.
-                    for (int i = 0; i < 2; i++)
+                    for (int i = 0; i < (int)ChallengeGoalType.NUM_CHALLENGE_TYPES; i++)
                     {
                         if (SimpleCollision.Instance.PointInRect(Game1.mousePosition, new Rectangle((int)hiliteGoalPos.X, (int)hiliteGoalPos.Y + yOffset, 236, 17)))
                         {
@@ -164,7 +164,7 @@ namespace RhythmDestruction_Windows.Source.Menu
 
                     hiliteGoalPos = new Vector2(534, 396);
                     yOffset = 0;
-                    for (int i = 0; i < 3; i++)
+                    for (int i = 0; i < (int)ChallengeReceiveType.NUM_RECEIVE_TYPES; i++)
                     {
                         if (SimpleCollision.Instance.PointInRect(Game1.mousePosition, new Rectangle((int)hiliteGoalPos.X, (int)hiliteGoalPos.Y + yOffset, 236, 17)))
                         {

@@ -106,7 +106,7 @@ namespace RhythmDestruction_Windows.Source.Menu
             tickerPos = new Vector2( 0, 1024 - 352 );
             userNameFont = new BitmapFont( "Content\\Fonts\\useralphabet.xml" );
             userNameFont.Reset( Program.game.GraphicsDevice );
-            userNameFont.ALIGNMENT = 0;
+            userNameFont.ALIGNMENT = TextAlignment.LEFT;
         }
 
         public void GetTickerNews()
@@ -118,8 +118,8 @@ namespace RhythmDestruction_Windows.Source.Menu
                 parsingNews = true;
                 readyToShow = false;
 
-                newsTabs = new NewsTab[5];
-                for ( int i = 0; i < 5; ++i )
+                newsTabs = new NewsTab[MAX_TABS];
+                for ( int i = 0; i < MAX_TABS; ++i )
                 {
                     newsTabs[i] = new NewsTab();
                     newsTabs[i].id = i;
@@ -229,7 +229,7 @@ namespace RhythmDestruction_Windows.Source.Menu
         {
             if ( newsTabs != null && !parsingNews )
             {
-                for (int i = 0; i < 5; ++i)
+                for (int i = 0; i < MAX_TABS; ++i)
                 {
                     if (SimpleCollision.Instance.PointInRect(Game1.mousePosition, newsTabs[i].colRect))
                     {

@@ -862,7 +862,7 @@ namespace RhythmDestruction_Windows.Source.Player
                 bullet.ScreenCoords = false;
                 bullet.Position = GetWorldPosition();
                 bullet.SpriteIdx = Baddy.BulletManagement.BulletManager.Instance.MissileBulletSpriteIndex;//Set up the missle type
-                bullet.BulletType = 0;
+                bullet.BulletType = Baddy.BulletManagement.Bullet.NORMAL;
                 bullet.Vector = new Vector3(0, 0, 0);
                 if (npc.BaddyID == (int)NoteManager.Baddies.MissileMan)
                 {

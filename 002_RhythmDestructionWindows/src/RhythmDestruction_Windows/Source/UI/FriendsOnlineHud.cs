@@ -134,7 +134,7 @@ namespace RhythmDestruction_Windows.Source.UI
 
             arialBlack15White = new BitmapFont("Content\\Fonts\\arialBlack15White.xml");
             arialBlack15White.Reset(Program.game.GraphicsDevice);
-            arialBlack15White.ALIGNMENT = 0;
+            arialBlack15White.ALIGNMENT = TextAlignment.LEFT;
         }
 
         private void ShowAddFriendPop()
