@@ -64,7 +64,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             }
 
             // Baddy 5 starts mostly transparent and fades in from 800 ms before its beat.
-            if (baddyID == 5)
+            if (baddyID == BaddyManager.STEALTH_ID)
             {
                 alpha = 0.2f;
             }
@@ -79,7 +79,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             }
 
             // Baddy 8 ignores authored path nodes and chases the player.
-            if (baddyID == 8)
+            if (baddyID == BaddyManager.EXPLODYBITS_ID)
             {
                 aiPath.ai_nodes.Clear();
                 aiPath.SetChasePlayer(true);
@@ -128,8 +128,8 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             {
                 // Held notes, baddy 1, keep their icon through the hold before fading. The icon
                 // fades in from 1300 ms before the beat and fades out from 1300 ms after it.
-                if ((curMsec >= msecIntoSong + 1300 && BaddyID != 1) || 
-                    (BaddyID == 1 && curMsec >= msecIntoSong + holdLength + 1300))
+                if ((curMsec >= msecIntoSong + 1300 && BaddyID != BaddyManager.HOLD_ID) || 
+                    (BaddyID == BaddyManager.HOLD_ID && curMsec >= msecIntoSong + holdLength + 1300))
                 {
                     iconAlpha -= 0.05f * GameEngine.GetSpeedOffset();
                 }
@@ -629,7 +629,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                 aiPath.ActivateAI();
                 iconVisible = true;
 
-                if (baddyID == 0 && !hiddenNote)
+                if (baddyID == BaddyManager.BADGUY1_ID && !hiddenNote)
                 {
                     leftTrail = ParticleEngine.Instance.AddTrail(trailColor);
                     rightTrail = ParticleEngine.Instance.AddTrail(trailColor);
@@ -638,7 +638,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     rightTrailPos.X = 0.3f;
                     rightTrailPos.Z = -0.9f;
                 }
-                else if (baddyID == 2 && !hiddenNote)
+                else if (baddyID == BaddyManager.TWOHIT_ID && !hiddenNote)
                 {
                     leftTrail = ParticleEngine.Instance.AddTrail(trailColor);
 
@@ -664,7 +664,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     rightTrailPos.X = 0.7f;
                     rightTrailPos.Z = -1.1f;
                 }
-                else if (baddyID == 3 && !hiddenNote)
+                else if (baddyID == BaddyManager.EXPLODY_ID && !hiddenNote)
                 {
                     leftTrail = ParticleEngine.Instance.AddTrail(trailColor);
                     rightTrail = ParticleEngine.Instance.AddTrail(trailColor);
@@ -673,7 +673,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     rightTrailPos.X = 0.7f;
                     rightTrailPos.Z = -1.8f;
                 }
-                else if (baddyID == 8 && !hiddenNote)
+                else if (baddyID == BaddyManager.EXPLODYBITS_ID && !hiddenNote)
                 {
                     leftTrail = ParticleEngine.Instance.AddTrail(trailColor);
                     leftTrailPos.X = 0f;
@@ -720,7 +720,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             // Held-note handling only runs while the grade is better than MISS and the hold has
             // not already completed at frame 15, so letting go after completion or after a miss
             // does nothing further.
-            if (baddyID == 1 && grade < Note.MISS && curHoldFrame != 15)
+            if (baddyID == BaddyManager.HOLD_ID && grade < Note.MISS && curHoldFrame != 15)
             {
                 holding = true;
                 bool buttonHeld = true;
@@ -755,7 +755,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     // Hold progress is quantised into 16 frames, 0 to 15; e.g. holding 600 ms of a
                     // 1000 ms hold gives floor(16 * 0.6) = 9. Frame 15 is reached at about 94% of
                     // the hold, which counts as complete.
-                    curHoldFrame = (int)Math.Floor(16f * holdProgress);
+                    curHoldFrame = (int)Math.Floor(BaddyManager.NUM_HOLD_FRAMES * holdProgress);
 
                     if (curHoldFrame >= 15)
                     {
@@ -847,7 +847,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                 alpha += 0.05f;
             }
 
-            if ((aiPath.ai_nodes != null && aiPath.ai_nodes.Count > 0) || baddyID == 8)
+            if ((aiPath.ai_nodes != null && aiPath.ai_nodes.Count > 0) || baddyID == BaddyManager.EXPLODYBITS_ID)
             {
                 Vector3 direction = aiPath.Update(position, ref stopMoving, lastPosition);
 
@@ -880,7 +880,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     // While baddy 8 still has a forced velocity and its beat is more than 250 ms
                     // away, it drifts on that velocity. X decays toward zero by 0.015 per frame
                     // and snaps to 0 inside ±0.15, while Z rises toward 0 and is capped there.
-                    if (baddyID == 8 && forcedVelocity != Vector3.Zero &&
+                    if (baddyID == BaddyManager.EXPLODYBITS_ID && forcedVelocity != Vector3.Zero &&
                         msecIntoSong - RhythmEngine.Instance.getMSecIn() > 250)
                     {
                         appliedVector = Vector3.Zero;
@@ -915,7 +915,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
                             // Baddy 8 only starts homing in the last 250 ms before its beat, and
                             // then at 0.35 instead of 0.1 so the late turn is fast enough.
-                            if (baddyID == 8)
+                            if (baddyID == BaddyManager.EXPLODYBITS_ID)
                             {
                                 if (msecIntoSong - RhythmEngine.Instance.getMSecIn() > 250)
                                     steer = false;
@@ -947,7 +947,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                         }
 
                         // Lock the heading shortly before the beat.
-                        if (forwardNormalFixed == Vector3.Zero && baddyID == 8 &&
+                        if (forwardNormalFixed == Vector3.Zero && baddyID == BaddyManager.EXPLODYBITS_ID &&
                             RhythmEngine.Instance.getMSecIn() > msecIntoSong - 500)
                         {
                             forwardNormalFixed = direction;
@@ -1030,7 +1030,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
         /// </summary>
         public void Draw()
         {
-            if (baddyID == 1)
+            if (baddyID == BaddyManager.HOLD_ID)
             {
                 if (grade < Note.MISS)
                 {
@@ -1058,7 +1058,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
                 // Baddy 0 picks its model variant by button, so it needs at least four model
                 // indices.
-                if (baddyID == 0)
+                if (baddyID == BaddyManager.BADGUY1_ID)
                 {
                     modelIndex = ButtonID;
                 }
@@ -1196,7 +1196,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
         {
             // A two-button note that is not part of a boss survives a miss on either button,
             // unless the explosion is forced.
-            if (BaddyID == 2 && !isAPartOfBoss)
+            if (BaddyID == BaddyManager.TWOHIT_ID && !isAPartOfBoss)
             {
                 if (!forceExplosion && (getGrade() == Note.MISS || getSecondNoteGrade() == Note.MISS))
                 {
@@ -1307,7 +1307,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
             if (attackWallOnRhythm.Count == 0)
             {
-                if (BaddyID == 1)
+                if (BaddyID == BaddyManager.HOLD_ID)
                 {
                     draw = false;
 
@@ -1316,7 +1316,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                         ParticleEngine.Instance.DisableLazer(beamID);
                     }
                 }
-                else if (BaddyID == 2)
+                else if (BaddyID == BaddyManager.TWOHIT_ID)
                 {
                     Vector2 force = new Vector2(forceToApply.X, forceToApply.Z);
                     ApplyImpulse(force * 10);
@@ -1329,7 +1329,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                         draw = false;
                     }
                 }
-                else if (BaddyID == 3)
+                else if (BaddyID == BaddyManager.EXPLODY_ID)
                 {
                     RhythmEngine.Instance.SpawnExplodyBits(this);
                     draw = false;
@@ -1343,7 +1343,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
                 bool firstHit = (numInGroup == 0);
 
-                if (BaddyID == 1)
+                if (BaddyID == BaddyManager.HOLD_ID)
                 {
                     for (int i = 0; i < m.collisionGroups.Count; i++)
                     {
@@ -1375,7 +1375,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             // Held notes are scored here with the player's distance to the note, or to its first
             // wall, measured on the ground plane since Y is zeroed. Other note types are not
             // scored in this method.
-            if (BaddyID == 1)
+            if (BaddyID == BaddyManager.HOLD_ID)
             {
                 Vector3 scorePosition = attackWallOnRhythm.Count == 0 ? Position : attackWallOnRhythm[0].matrix.Translation;
                 scorePosition.Y = 0f;

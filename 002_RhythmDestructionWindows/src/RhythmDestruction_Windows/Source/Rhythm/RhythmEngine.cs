@@ -1124,7 +1124,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
             // For notes with BaddyID 1 the grade is kept, but the note is not returned to the
             // caller.
-            if (noteResult != null && noteResult.BaddyID == 1) return null;
+            if (noteResult != null && noteResult.BaddyID == BaddyManager.HOLD_ID) return null;
 
             #endregion
 
@@ -1186,7 +1186,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                     adjustForXboxOffSet = 4;
                 }
 
-                if (note.getGrade() == Note.NO_GRADE || (note.BaddyID == 1 && !note.Destroyed && note.getGrade() != Note.MISS))
+                if (note.getGrade() == Note.NO_GRADE || (note.BaddyID == BaddyManager.HOLD_ID && !note.Destroyed && note.getGrade() != Note.MISS))
                 {
                     iconToDraw = MediaManager.Instance.ContentList[note.ButtonID + adjustForXboxOffSet].spriteContainer;
                 }
@@ -1200,11 +1200,11 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
                 switch (note.BaddyID)
                 {
-                    case 1:
+                    case BaddyManager.HOLD_ID:
                         frameOffset = -80;
                         frameOffsetY = 20;
                         break;
-                    case 8:
+                    case BaddyManager.EXPLODYBITS_ID:
                         frameOffset = 35;
                         frameOffsetY = 45;
                         break;
@@ -1254,11 +1254,11 @@ namespace RhythmDestruction_Windows.Source.Rhythm
 
                     switch (nextNote.BaddyID)
                     {
-                        case 1:
+                        case BaddyManager.HOLD_ID:
                             nextFramePos.X += 0;
                             nextFramePos.Y -= 20;
                             break;
-                        case 8:
+                        case BaddyManager.EXPLODYBITS_ID:
                             nextFramePos.X += 0;
                             nextFramePos.Y -= 45;
                             break;
@@ -1291,7 +1291,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                 Sprite secondIconToDraw = null;
                 if (note.SecondButtonId != -1)
                 {
-                    if (note.getSecondNoteGrade() == Note.NO_GRADE || (note.BaddyID == 1 && !note.Destroyed && note.getSecondNoteGrade() != Note.MISS))
+                    if (note.getSecondNoteGrade() == Note.NO_GRADE || (note.BaddyID == BaddyManager.HOLD_ID && !note.Destroyed && note.getSecondNoteGrade() != Note.MISS))
                     {
                         secondIconToDraw = MediaManager.Instance.ContentList[note.SecondButtonId + adjustForXboxOffSet].spriteContainer;
                     }
@@ -1308,7 +1308,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
                 Note.IconState canDrawIcon = note.getCanDrawIcon(m_iMilliSecondsSinceStart);
                 if (canDrawIcon == Note.IconState.Indicator)
                 {
-                    if (note.BaddyID == 1)
+                    if (note.BaddyID == BaddyManager.HOLD_ID)
                     {
                         MediaManager.Instance.ContentList[BaddyManager.holdIndicator[note.curHoldFrame]].spriteContainer.Draw
                             (theSpriteBatch, new Vector2(framePosition.X - 16f, framePosition.Y - 7f), new Color(Color.White, note.IconAlpha), 0, Vector2.Zero, 1.0f);
@@ -1408,7 +1408,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             for (int i = m_SongNotes.GetNotesCount(), j = start; j < i; j++)
             {
                 var note = m_SongNotes.getNotes(j);
-                if (note.BaddyID == 5)
+                if (note.BaddyID == BaddyManager.STEALTH_ID)
                 {
                     drawOnSpinningBoss.Add(note);
                     continue;
@@ -1441,7 +1441,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             {
                 if (startSpawning)
                 {
-                    if (m_SongNotes.getNotes(i).BaddyID != 8)
+                    if (m_SongNotes.getNotes(i).BaddyID != BaddyManager.EXPLODYBITS_ID)
                         break;
 
                     Note corner = m_SongNotes.getNotes(i);
@@ -1582,7 +1582,7 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             Vector3 pos = new Vector3();
             for (int i = currentNoteIndex; i < m_SongNotes.getNumNotes(); i++)
             {
-                if (m_SongNotes.getNotes(i).BaddyID == 4 && note.MSIntoSong < m_SongNotes.getNotes(i).MSIntoSong)
+                if (m_SongNotes.getNotes(i).BaddyID == BaddyManager.CARRIER_ID && note.MSIntoSong < m_SongNotes.getNotes(i).MSIntoSong)
                 {
                     pos = m_SongNotes.getNotes(i).Position;
                     break;
