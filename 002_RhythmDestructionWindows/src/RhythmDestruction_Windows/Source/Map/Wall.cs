@@ -153,7 +153,7 @@ namespace RhythmDestruction_Windows.Source.Map
                     //Do the stuff dependent on what the condition is:
                     switch (startingCondition.type)
                     {
-                        case 0: //Millisec into the song
+                        case (int)StartingCondition.ConditionTypes.MSEC_IN: //Millisec into the song
                             if (RhythmEngine.Instance.getMSecIn() > startingCondition.param0)
                             {
                                 this.TriggerMovement(TriggerEvent.MSEC_IN); //Trigger it.
@@ -162,7 +162,7 @@ namespace RhythmDestruction_Windows.Source.Map
                             // rest of Update is skipped, so an inactive wall neither moves,
                             // rotates nor updates its light.
                             return;
-                        case 1: //Vertical y position.
+                        case (int)StartingCondition.ConditionTypes.VERTICAL_POS: //Vertical y position.
                             Vector2 loc = Engine3D.Instance.Point3DToScreen2D(matrix.Translation); //Get 2D location
                             if (loc.Y > startingCondition.param0)
                             {
@@ -170,7 +170,7 @@ namespace RhythmDestruction_Windows.Source.Map
                                 TriggerMovement(TriggerEvent.VER_POS);
                             }
                             return;
-                        case 2: //Distance from player, or Z location.
+                        case (int)StartingCondition.ConditionTypes.DISTANCE: //Distance from player, or Z location.
                             if (startingCondition.param0 == 0) //Z location
                             {
                                 if (GameEngine.Instance.GetPlayer().GetWorldPosition().Z < matrix.Translation.Z)
@@ -188,7 +188,7 @@ namespace RhythmDestruction_Windows.Source.Map
                             }
 
                             return;
-                        case 3: //"Wall x, is activated"
+                        case (int)StartingCondition.ConditionTypes.OTHER_NODE_ACTIVATED: //"Wall x, is activated"
                             // extra starts at -1 and caches the looked-up wall index, so the ID
                             // search runs only on the first frame.
                             if (startingCondition.extra == -1) //Better then searching the list each frame to find the wall :P
@@ -225,7 +225,7 @@ namespace RhythmDestruction_Windows.Source.Map
                             // wall waiting on another wall still runs the rotation and light code
                             // below.
                             break;
-                        case 4: //"Note x is destroyed"
+                        case (int)StartingCondition.ConditionTypes.NOTE_X_DESTROYED: //"Note x is destroyed"
                             Note n;
                             if ((n = RhythmEngine.Instance.SongNotes.getNotes(startingCondition.param0)) != null)
                             {
@@ -235,7 +235,7 @@ namespace RhythmDestruction_Windows.Source.Map
                                 }
                             }
                             return;
-                        case 5: //"Note x is Pressed"
+                        case (int)StartingCondition.ConditionTypes.NOTE_X_PRESSED: //"Note x is Pressed"
                             Note pressed = RhythmEngine.Instance.SongNotes.getNotes(startingCondition.param0);
                             if (pressed != null && pressed.Hit)
                             {

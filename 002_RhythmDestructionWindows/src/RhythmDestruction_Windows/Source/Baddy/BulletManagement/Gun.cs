@@ -173,7 +173,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
 
         public void SetCircular(double degShotAngle, double degShotSpan, double changeInInitialAngle, int numTotalShots, int bulletsPerShot, int delayBetweenShotsFrames, float bulletSpeed, float bulletSpeedChange, int numShotsBeforeAngleChange, int p_angleChangeSpan, bool p_oscillate, int p_whenToSkip, int p_numToSkip, Color p_color, int p_dir, int p_changeDirDelay, int p_angleToChangeAfterDelay, int p_life, float p_bulletSize, int p_numAngleChanges, List<int> p_msIntoToFire, int p_stopAngleChangeAfterX, int p_resumeAngleChangeAfterX, bool p_invertAngleChanges, List<int> p_msToStopFiring)
         {
-            type = 2;
+            type = Bullet.CIRCULAR;
             fireDelayInFrames = delayBetweenShotsFrames;
             
             fireAngleDeg = degShotAngle;
@@ -236,7 +236,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
 
         public void SetCannonBlast(bool aimedAtPlayer, double degShotAngle, int numFramesBetweenShots, int numShotsPerCannon, int numTotalShots, int delayBetweenShotsFrames, float bulletSpeed, float bulletSpeedChange)
         {
-            type = 4;
+            type = Bullet.CANNONBLAST;
             fireDelayInFrames = delayBetweenShotsFrames;
             fireAngleDeg = degShotAngle;
             framesBetweenShots = numFramesBetweenShots;
@@ -274,7 +274,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
 
         public void SetNormal(bool aimedAtPlayer, double degShotAngle, int numTotalShots, int delayBetweenShotsFrames, float bulletSpeed, float bulletSpeedChange, Color p_color, List<int> p_msIntoToFire, float p_bulletSize, List<int> p_msToStopFiring, int p_life)
         {
-            type = 0;
+            type = Bullet.NORMAL;
             fireDelayInFrames = delayBetweenShotsFrames;
             fireAngleDeg = degShotAngle;
             shotsFired = 0;
@@ -368,7 +368,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
 
             if (fireBullet)
             {
-                if (type == 0)
+                if (type == Bullet.NORMAL)
                 {
                     fireBullet = false;
                     numCannonShotsFired = 0;
@@ -376,7 +376,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
                     curfireAngle = fireAngleDeg;
                     shotsFired++;
                 }
-                else if (type == 4)
+                else if (type == Bullet.CANNONBLAST)
                 {
                     // A cannon blast spreads over several updates. fireBullet stays true until
                     // numShotsPerCannonBlast bullets have gone out, one every framesBetweenShots
@@ -402,7 +402,7 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
                         shotsFired++;
                     }
                 }
-                else if (type == 2)
+                else if (type == Bullet.CIRCULAR)
                 {
                     fireBullet = false;
                     curfireAngle = fireAngleDeg;
@@ -680,8 +680,8 @@ namespace RhythmDestruction_Windows.Source.Baddy.BulletManagement
             aimingVector.Z = (float)Math.Cos(BulletManager.Instance.DegToRad((int)curfireAngle + angleOffset));
 
             // Increment the angle for subsequent shots
-            if (type == 3 || 
-                type == 2) 
+            if (type == Bullet.CIRCULAR_MAZE || 
+                type == Bullet.CIRCULAR) 
             {
                 curfireAngle = curfireAngle + fireStepDeg;
                 if (curfireAngle >= 360)
