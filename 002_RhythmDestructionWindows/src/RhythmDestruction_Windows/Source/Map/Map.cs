@@ -2130,28 +2130,29 @@ namespace RhythmDestruction_Windows.Source.Map
 
 
 
-                    // BaddyIDs 0 to 5 and 8 get scale 1, and other ids keep the Note default.
+                    // Enemies BADGUY1 to STEALTH and EXPLODYBITS get scale 1, and other ids keep the Note
+                    // default.
                     switch (currentNote.BaddyID)
                     {
-                        case 0:
+                        case BaddyManager.BADGUY1_ID:
                             currentNote.Scale = 1;
                             break;
-                        case 4:
+                        case BaddyManager.CARRIER_ID:
                             currentNote.Scale = 1;
                             break;
-                        case 3:
+                        case BaddyManager.EXPLODY_ID:
                             currentNote.Scale = 1;
                             break;
-                        case 8:
+                        case BaddyManager.EXPLODYBITS_ID:
                             currentNote.Scale = 1;
                             break;
-                        case 5:
+                        case BaddyManager.STEALTH_ID:
                             currentNote.Scale = 1;
                             break;
-                        case 2:
+                        case BaddyManager.TWOHIT_ID:
                             currentNote.Scale = 1;
                             break;
-                        case 1:
+                        case BaddyManager.HOLD_ID:
                             currentNote.Scale = 1;
                             break;
                     }
