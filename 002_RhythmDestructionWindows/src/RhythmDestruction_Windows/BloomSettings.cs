@@ -23,7 +23,8 @@ namespace RhythmDestruction_Windows
         public readonly float BaseIntensity;
 
         /// <summary>
-        /// Colour saturation of the bloom and of the original scene: 0 is greyscale, 1 unchanged, above 1 stronger colour.
+        /// Colour saturation of the bloom and of the original scene: 0 is greyscale, 1 unchanged,
+        /// above 1 stronger colour.
         /// </summary>
         public readonly float BloomSaturation;
         public readonly float BaseSaturation;
