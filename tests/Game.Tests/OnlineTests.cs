@@ -183,6 +183,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AChallengeLostByItsChallengerCountsAsALoss()
+        {
+            // The win and loss totals are counted on the first ping after the game starts.
+            Online.Login("bob");
+            Game1.HAS_PINGED = false;
+            Online.Ping();
+            int wins = ProfileManager.Instance.challengeWins, losses = ProfileManager.Instance.challengeLosses;
+            Challenge("carol", "who");
+            Online.Ping();
+            int id = ProfileManager.Instance.challenges.Last(c => c.challenger == "bob" && c.opponent == "carol").id;
+            Score("carol", id, 2000);
+            Score("bob", id, 1000);
+            Game1.HAS_PINGED = false;
+            Online.Ping();
+            Assert.Equal("carol", Find(id).winner);
+            Assert.Equal(wins, ProfileManager.Instance.challengeWins);
+            Assert.Equal(losses + 1, ProfileManager.Instance.challengeLosses);
+        }
+
+        [Fact]
         public void FriendIsAddedAcceptedAndRemoved()
         {
             Online.Login("alice");
