@@ -50,6 +50,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASoundWithCopiesIsReadAndStoppedOnTheCopyPlaying()
+        {
+            SoundEngine.Instance.LoadSound("WhoCopies", "Content\\Levels\\Who\\Who.rda", 2);
+            SoundEngine.Instance.PlaySound("WhoCopies", 0);
+            RunFor(300);
+
+            // The idle copy waits at its end (the song's whole length); the copy playing is 300 ms in.
+            Assert.InRange(SoundEngine.Instance.GetSoundOffset("WhoCopies"), 0, 1000);
+            SoundEngine.Instance.StopSound("WhoCopies");
+            Assert.True(SoundEngine.Instance.GetSoundOffset("WhoCopies") > 100000);
+        }
+
+        [Fact]
         public void PausedSongResumesWhereItStopped()
         {
             SoundEngine.Instance.LoadSound("Who", "Content\\Levels\\Who\\Who.rda", 1);

@@ -47,16 +47,16 @@ namespace RhythmDestruction_Windows.Source.Audio
 
             public void PlaySound(int offset, float volume)
             {
-                currentSoundFile.PausePoint = SoundFile.PAUSE_DEFAULT_VAL;
-                this.currentSoundFile.Position = 0;
-                this.currentSoundFile.Offset = TimeSpan.FromMilliseconds(offset);
-                this.currentSoundFile.mChannelStream.Volume = volume;
-
                 // determine what the next sound index should be...
                 curIndex++;
 
                 if (curIndex >= soundFiles.Count)
                     curIndex = 0;
+
+                currentSoundFile.PausePoint = SoundFile.PAUSE_DEFAULT_VAL;
+                this.currentSoundFile.Position = 0;
+                this.currentSoundFile.Offset = TimeSpan.FromMilliseconds(offset);
+                this.currentSoundFile.mChannelStream.Volume = volume;
             }
 
             public void StopSound()
