@@ -329,17 +329,14 @@ namespace RhythmDestruction_Windows.Source.Rhythm
             return m_fOffset;
         }
 
-        /// <summary>
-        /// This getter returns m_sSampleLength and getSampleLength returns m_sSampleStart.
-        /// </summary>
         public float getSampleStart()
         {
-            return m_sSampleLength;
+            return m_sSampleStart;
         }
 
         public float getSampleLength()
         {
-            return m_sSampleStart;
+            return m_sSampleLength;
         }
 
         public string getSongTitle()
