@@ -94,5 +94,13 @@ namespace Game.Tests
             fixture.Press(Keys.Escape);
             Assert.Equal(before, GameEngine.USE_GAMEPAD_ICONS);
         }
+
+        [Fact]
+        public void TheProfileScreenHasARowForEachProfileAndOneToCreate()
+        {
+            ProfileSelectScreen screen = new ProfileSelectScreen(0);
+            screen.Initialize();
+            Assert.Equal(ProfileManager.Instance.GetNumProfiles() + 1, screen.GetMaxSelections());
+        }
     }
 }

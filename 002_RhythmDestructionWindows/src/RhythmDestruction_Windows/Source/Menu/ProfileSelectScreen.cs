@@ -44,6 +44,12 @@ namespace RhythmDestruction_Windows.Source.Menu
             creatingNewProfileInProgress = false;
             prepareToCreateNewProfile = false;
             menuItems = new List<MenuItem>();
+
+            // One row for each profile, then the create row.
+            for (int i = 0; i <= ProfileManager.Instance.GetNumProfiles(); i++)
+            {
+                AddMenuItem(new Vector2(MENU_ITEM_X, MENU_ITEM_Y + i * MENU_ITEM_STEP), -1, -1, MenuManager.INVALID_MENU_ID);
+            }
         }
 
         public override void Update()
