@@ -265,12 +265,4 @@ namespace RhythmDestruction_Windows.Source.Graphics
             return pos;
         }
     }
-
-    public enum ScreenMode
-    {
-        Res4x3,
-        Res16x9,
-        Res16x10,
-        ResCustom
-    }
 }

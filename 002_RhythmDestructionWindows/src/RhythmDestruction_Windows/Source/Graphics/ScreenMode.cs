@@ -7,6 +7,7 @@ namespace RhythmDestruction_Windows.Source.Graphics
     {
         Res4x3,
         Res16x9,
-        Res16x10
+        Res16x10,
+        ResCustom
     }
 }
