@@ -199,7 +199,7 @@ namespace RhythmDestruction_Windows.Source.Audio
         public void ModifyMusicVolume(string fileName, float volume)
         {
             SoundFileContainer container = GetSound(fileName);
-            container.soundFiles[0].mChannelStream.Volume = GameEngine.Instance.GetMusicVolume() * volume;
+            container.currentSoundFile.mChannelStream.Volume = GameEngine.Instance.GetMusicVolume() * volume;
         }
 
         public void StopSound(int id)
